@@ -12,6 +12,7 @@ namespace Brarerix.Comunicador
 {
     internal class BiometriaVirdiStrategy : StrategyBiometria
     {
+        private const int SUCESSO = 0, ERR_DESCONHECIDO = 2, ERR_TIMEOUT = 3, ERR_RESPOSTA_INVALIDA = 33, ERR_RESPOSTA_OCUPADO = 34, ERR_RESPOSTA_EQUIP_SEM_LOGIN = 35;
         internal delegate int DadosPacote(int quantidadePacotesReceber,
                                 int quantidadePacotesRecebido,
                                 ref PacoteVirdi pacoteVirdi);

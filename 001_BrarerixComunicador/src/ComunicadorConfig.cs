@@ -20,6 +20,10 @@ namespace Brarerix.Comunicador
         const string GERAL_SECAO = "GERAL";
         const string GERAL_CHAVE_ESPELHO = "Espelho";        
 
+        const string REDE_SECAO = "REDE";
+        const string REDE_CHAVE_ENDERECOBUSCA = "EnderecoBusca";
+        const string REDE_CHAVE_PORTABUSCA = "PortaBusca";
+
 
         IniFile arqConfiguracao;
         string pastaLog;
@@ -30,6 +34,8 @@ namespace Brarerix.Comunicador
         int tempoTimeoutConfirmarRecebimento = 3000;
         int tempoEsperaRespostaBio = 5000; 
         int tempoReenvioComando = 1500;
+        string enderecoBusca = "255.255.255.255";
+        int portaBusca = 0;
 
 
         public string PastaLog
@@ -55,6 +61,22 @@ namespace Brarerix.Comunicador
                 return  equipamentoEspelho; 
             }
             set { arqConfiguracao.IniWriteValue(GERAL_SECAO, GERAL_CHAVE_ESPELHO, value); }
+        }
+
+        /// <summary>
+        /// Endereço para onde é enviada a busca dos módulos de rede (lido uma vez, ao criar a configuração).
+        /// </summary>
+        public string EnderecoBusca
+        {
+            get { return enderecoBusca; }
+        }
+
+        /// <summary>
+        /// Porta UDP dos módulos de rede; 0 quando não informada (lida uma vez, ao criar a configuração).
+        /// </summary>
+        public int PortaBusca
+        {
+            get { return portaBusca; }
         }
 
         public int TamMaximoLog
@@ -95,6 +117,7 @@ namespace Brarerix.Comunicador
                 arqConfiguracao.IniWriteValue(ComunicadorConfig.LOG_SECAO, ComunicadorConfig.LOG_CHAVE_PASTA, pastaLog);
                 arqConfiguracao.IniWriteValue(ComunicadorConfig.LOG_SECAO, ComunicadorConfig.LOG_CHAVE_TAMMAXIMO, tamMaximoLog);
                 arqConfiguracao.IniWriteValue(ComunicadorConfig.DEBUG_SECAO, ComunicadorConfig.DEBUG_CHAVE_ATIVO, debugAtivo);
+                arqConfiguracao.IniWriteValue(ComunicadorConfig.REDE_SECAO, ComunicadorConfig.REDE_CHAVE_ENDERECOBUSCA, enderecoBusca);
             }
             else
             {
@@ -102,6 +125,9 @@ namespace Brarerix.Comunicador
                 tamMaximoLog = 5;
                 pastaLog = "";
             }
+
+            enderecoBusca = arqConfiguracao.IniReadValue(REDE_SECAO, REDE_CHAVE_ENDERECOBUSCA, enderecoBusca);
+            int.TryParse(arqConfiguracao.IniReadValue(REDE_SECAO, REDE_CHAVE_PORTABUSCA, "0"), out portaBusca);
         }
 
         internal void SetLatencia(int tempoLatencia)

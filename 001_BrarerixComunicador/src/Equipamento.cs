@@ -97,11 +97,6 @@ namespace Brarerix.Comunicador
         private int processandoComando;
 
         /// <summary>
-        /// Enum de status equipamento.
-        /// </summary>
-        public enum StatusEquipamento : int { Conectado, Desconectado };
-
-        /// <summary>
         /// Status do protocolo associado ao equipamento
         /// </summary>
         private StatusProtocolo statusProtocolo = StatusProtocolo.Desocupado;
@@ -1384,7 +1379,7 @@ namespace Brarerix.Comunicador
             protocolo = new ProtocoloPacotes();
             protocolo.OnRecebeRetorno += new PacoteRetornoRecebidoDelegate(this.ReceberRetorno);
             protocolo.OnRecebePacote += new PacoteRecebidoDelegate(this.TratarPacoteRecebido);
-            protocolo.OnDesconecta += new DesconectaDelegate(this.TratarDesconexao);
+            protocolo.OnDesconecta += this.TratarDesconexao;
    
             tmrAguardarRespostaEquipamento = new TimeCount();
             tmrEnviaManterConexao = new TimeCount();

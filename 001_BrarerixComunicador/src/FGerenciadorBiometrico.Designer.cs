@@ -790,14 +790,19 @@ namespace Brarerix.Comunicador
             // 
             // imgListBKPRestore
             // 
-            this.imgListBKPRestore.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imgListBKPRestore.ImageStream")));
+            this.imgListBKPRestore.Images.Add((System.Drawing.Image)(resources.GetObject("imgListBKPRestore.catraca__tratadaSAIDA.bmp")));
+            this.imgListBKPRestore.Images.Add((System.Drawing.Image)(resources.GetObject("imgListBKPRestore.catraca__tratadaENT2.bmp")));
             this.imgListBKPRestore.TransparentColor = System.Drawing.Color.LightYellow;
             this.imgListBKPRestore.Images.SetKeyName(0, "catraca__tratadaSAIDA.bmp");
             this.imgListBKPRestore.Images.SetKeyName(1, "catraca__tratadaENT2.bmp");
             // 
             // img16x16
             // 
-            this.img16x16.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("img16x16.ImageStream")));
+            this.img16x16.Images.Add((System.Drawing.Image)(resources.GetObject("img16x16.Ferramentas.ico")));
+            this.img16x16.Images.Add((System.Drawing.Image)(resources.GetObject("img16x16.Apagar.ico")));
+            this.img16x16.Images.Add((System.Drawing.Image)(resources.GetObject("img16x16.Bi@.bmp")));
+            this.img16x16.Images.Add((System.Drawing.Image)(resources.GetObject("img16x16.ConversaoBKP.bmp")));
+            this.img16x16.Images.Add((System.Drawing.Image)(resources.GetObject("img16x16.Atualizar.ico")));
             this.img16x16.TransparentColor = System.Drawing.Color.White;
             this.img16x16.Images.SetKeyName(0, "Ferramentas.ico");
             this.img16x16.Images.SetKeyName(1, "Apagar.ico");

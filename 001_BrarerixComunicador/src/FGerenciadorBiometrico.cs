@@ -16,10 +16,6 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using Brarerix.DbDriver;
-using Brarerix.FMK;
-using Brarerix.FMK.Log;
-using Brarerix.FMK.Ext;
 
 namespace Brarerix.Comunicador
 {

@@ -615,7 +615,7 @@ namespace Brarerix.Comunicador
             // 
             // imgStatus
             // 
-            this.imgStatus.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imgStatus.ImageStream")));
+            for (int i = 0; i < 4; i++) this.imgStatus.Images.Add((System.Drawing.Image)(resources.GetObject("imgStatus.Image" + i)));
             this.imgStatus.TransparentColor = System.Drawing.Color.Magenta;
             this.imgStatus.Images.SetKeyName(0, "Ok.bmp");
             this.imgStatus.Images.SetKeyName(1, "Error.bmp");
@@ -809,7 +809,7 @@ namespace Brarerix.Comunicador
             // 
             // imgEquipamento
             // 
-            this.imgEquipamento.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imgEquipamento.ImageStream")));
+            this.imgEquipamento.Images.Add((System.Drawing.Image)(resources.GetObject("imgEquipamento.Image0")));
             this.imgEquipamento.TransparentColor = System.Drawing.Color.Transparent;
             this.imgEquipamento.Images.SetKeyName(0, "Logomarca Comunicador 3.bmp");
             // 

@@ -14,12 +14,10 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
-using Brarerix.Comunicador.Firmware.Tarefas;
 using System.Windows.Forms;
 using Brarerix.Util;
 using System.Reflection;
 using Brarerix.Net.Protocolo;
-using Brarerix.Presenca.MODELO;
 
 namespace Brarerix.Comunicador
 {

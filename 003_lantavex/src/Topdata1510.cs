@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using System.Threading;
 using Sdk_Inner_Rep;
-using WatchComm;
 using System.Globalization;
 
 namespace lantavex
@@ -222,7 +221,7 @@ namespace lantavex
                             senha, // Senha
                             b // Atualizar Bio ?
                 );
-                if (ret == 0) user.Add("index", index);
+                if (ret == 0) user.Add("index", index++);
                 else {
                     int code = GetResIncluirEmpregado(ret);
                     err_msg = MakeResultMsg(user, "Falha ao incluir", code);
@@ -231,7 +230,6 @@ namespace lantavex
                     err_msg = Result.GetMsg(code);
                     verboseDEBUG(err_msg);
                 }
-                index++;
             }
 
             if (!(index > 0)) return 0;
@@ -264,6 +262,7 @@ namespace lantavex
             innerRep.InicializarListaPisEmpregadosExclusao();
             foreach (JObject user in users) {
                 if (!ContainsKeys(user, new string[] { "pis" } )) continue;
+                user.Remove("index");
 
                 op = "";
                 tipo = "";
@@ -274,11 +273,9 @@ namespace lantavex
 
                 DeleteUserBio(innerRep, pis);
 
-                index++;
                 ret = innerRep.IncluirPisEmpregadoListaExclusao(pis);
                 if (ret == 0) {
-                    msg = MakeResultMsg(user, "Exclui", 0);
-                    AddResult(user, results, msg, 0);
+                    user.Add("index", index++);
 
                     msg = Result.GetMsg(0);
                     verboseDEBUG(msg);
@@ -297,7 +294,10 @@ namespace lantavex
                 ret = handleEnviarLista(innerRep, users, "exclusao", results);
                 verboseINFO(ret.ToString() + "/" + index.ToString() + " empregados excluidos.");
             }
-            else verboseERROR("Erro ao tentar excluir empregados... (" + ret.ToString() + ")");
+            else {
+                handleEnviarLista(innerRep, users, "exclusao", results);
+                verboseERROR("Erro ao tentar excluir empregados... (" + ret.ToString() + ")");
+            }
 
             return index;
         }
@@ -603,8 +603,6 @@ namespace lantavex
             int ret = 0;
             string model = "Topdata";
 
-            innerRep.InicializarListaBio();
-
             if (config.ContainsKey("modelo_biometrico")) model = config.GetValue("modelo_biometrico").ToString();
             
             foreach (JObject user in users) {
@@ -612,6 +610,7 @@ namespace lantavex
 
                 string pis = user.GetValue("pis").ToString().TrimStart(new char[] { '0' });
                 
+                innerRep.InicializarListaBio();
                 innerRep.IncluirPisEmpregadoListaBio(pis);
                 innerRep.SolicitarTemplatesListaBio();
                 int qtd = innerRep.LerQtdeListaBio();
@@ -620,7 +619,7 @@ namespace lantavex
                 innerRep.LerPosicaoListaBio(0);
                 string template = innerRep.LerTemplate();
                 string template2 = null;
-                if (qtd > 1) template2 = innerRep.LerTemplate2();
+                template2 = innerRep.LerTemplate2();
 
                 JArray arr = new JArray();
                 if (user.ContainsKey("templates")) user.Remove("templates");
@@ -631,7 +630,7 @@ namespace lantavex
                 tpl.Add("template", template);
                 tpl.Add("vendor", model);
 
-                if (template2 != null && qtd > 1) {
+                if (!string.IsNullOrEmpty(template2)) {
                     tpl = new JObject();
                     arr.Add(tpl);
                     tpl.Add("template", template2);

@@ -54,7 +54,7 @@ namespace lantavex
 
 			if (tipo == "3")
 			{
-				cpf = line.Substring(34, 11);
+				cpf = line.Substring(35, 11);
 				row.Add("cpf", cpf);
 			}
 
@@ -216,6 +216,7 @@ namespace lantavex
 			{
 				if (!ContainsKeys(user, new string[] { "cpf" }))
 					continue;
+				user.Remove("index");
 
 				tipo_operacao = "";
 				tipo = "";
@@ -236,7 +237,6 @@ namespace lantavex
 				 * Delete biometria
 				 */
 				DeleteUserBio(innerRep, cpf);
-				logged++;
 
 				/*
 				 * Delete user
@@ -244,8 +244,7 @@ namespace lantavex
 				ret = innerRep.IncluirCpfFuncionarioListaExclusao(cpf);
 				if (ret == 0)
 				{
-					msg = MakeResultMsg(user, "Exclui", 0);
-					AddResult(user, results, msg, 0);
+					user.Add("index", logged++);
 
 					msg = Result.GetMsg(0);
 					verboseDEBUG(msg);
@@ -273,6 +272,7 @@ namespace lantavex
 			}
 			else
 			{
+				handleEnviarLista(innerRep, users, "exclusao", results);
 				msg = "Erro ao tentar excluir empregados... (" + ret + ")";
 				verboseERROR(msg);
 			}
@@ -322,6 +322,7 @@ namespace lantavex
 				else
 				{
 					msg = "CPF: " + cpf_fail + " Falha cadastro.";
+					code = operacao.Equals("inclusao") ? 600 : 700;
 				}
 
 				result_msg = MakeResultMsg(user, msg, code);
@@ -531,7 +532,7 @@ namespace lantavex
 			n_inserted = InsertUsers(sortedUsers, results);
 			n_removed = DeleteUsers(sortedUsers, results);
 
-			return 1500;
+			return n_inserted + n_removed;
 		}
 
 		public override Newtonsoft.Json.Linq.JArray GetUsers()

@@ -196,31 +196,33 @@ namespace UCBioBSP.Cama
 
             VirdiDefinicoes.ucbioapi_version vVersionResult;
 
-            // Reads the file version of the native library and expects four comma-separated
-            // numbers. For example, "4,1,0,2" gives Major1=4, Major2=1, Minor1=0 and Minor2=2.
-            System.Diagnostics.FileVersionInfo fvi = System.Diagnostics.FileVersionInfo.GetVersionInfo("SPL_ASO15.dll");
+            // Reads the four parts of the file version of the native library beside this assembly
+            // (or, where that file is absent, of this assembly). For example, 4.1.0.2 gives
+            // Major1=4, Major2=1, Minor1=0 and Minor2=2.
+            string caminhoDll = Path.Combine(Path.GetDirectoryName(typeof(CamaBio).Assembly.Location), "SPL_ASO15.dll");
+            System.Diagnostics.FileVersionInfo fvi = System.Diagnostics.FileVersionInfo.GetVersionInfo(File.Exists(caminhoDll) ? caminhoDll : typeof(CamaBio).Assembly.Location);
 
-            vVersionResult.Major1 = Convert.ToUInt16(fvi.FileVersion.Split(',')[0]);
-            vVersionResult.Major2 = Convert.ToUInt16(fvi.FileVersion.Split(',')[1]);
-            vVersionResult.Minor1 = Convert.ToUInt16(fvi.FileVersion.Split(',')[2]);
-            vVersionResult.Minor2 = Convert.ToUInt16(fvi.FileVersion.Split(',')[3]);
+            vVersionResult.Major1 = (ushort)fvi.FileMajorPart;
+            vVersionResult.Major2 = (ushort)fvi.FileMinorPart;
+            vVersionResult.Minor1 = (ushort)fvi.FileBuildPart;
+            vVersionResult.Minor2 = (ushort)fvi.FilePrivatePart;
 
             return vVersionResult;
 
         }
 
-        public VirdiDefinicoes.ucbioapi_device_info_0 getDeviceInfo()
+        public VirdiDefinicoes.Type.DEVICE_INFO_0 getDeviceInfo()
         {
             byte brightness = 0;
 
-            VirdiDefinicoes.ucbioapi_device_info_0 vinfo = new VirdiDefinicoes.ucbioapi_device_info_0();
+            VirdiDefinicoes.Type.DEVICE_INFO_0 vinfo = new VirdiDefinicoes.Type.DEVICE_INFO_0();
             vinfo.StructureType = 0;
             // Width and height are fixed values rather than values read from the device.
             vinfo.ImageWidth = 390;
             vinfo.ImageHeight = 350;
-            // When SFEP_GetBrightness returns 0 the reported brightness is 0. Any other return
-            // reports the byte the call filled in.
-            vinfo.Brightness = (uint)(ASO15_DEF.SFEP_GetBrightness(ref brightness) == 0 ? 0 : brightness);
+            // When SFEP_GetBrightness succeeds (returns 0) the reported brightness is the byte the
+            // call filled in. Any other return reports 0.
+            vinfo.Brightness = (uint)(ASO15_DEF.SFEP_GetBrightness(ref brightness) == 0 ? brightness : 0);
             vinfo.Contrast = 0;
             vinfo.Gain = 0;
 
@@ -420,10 +422,10 @@ namespace UCBioBSP.Cama
             qualidade = 0;
             byte[] template = new byte[498];
 
-            // Zero or a negative value falls back to 10000. The same value is both passed to the
-            // native call and compared against elapsed milliseconds multiplied by 1000.
+            // The timeout is in seconds; zero or a negative value falls back to 10. The same value
+            // is both passed to the native call and compared against elapsed milliseconds / 1000.
             if (timeOut <= 0)
-                timeOut = 10000;
+                timeOut = 10;
 
             if (handle != IntPtr.Zero)
             { MetodosExportados.escrevenoLOG("antes SFEP_SetConfig"); ASO15_DEF.SFEP_SetConfig(handle); }
@@ -456,6 +458,7 @@ namespace UCBioBSP.Cama
                         // This counter rises once per capture attempt, including retries, and the
                         // outer quality loop stops once it passes 3.
                         taytativaQualD1++;
+                        vtentCapture++;
                     } while ((retorno == -22 && vtentCapture <= 4 || retorno == -10) && (vsw.ElapsedMilliseconds < timeOut * 1000 || timeOut == 0));  // tentar até o timeout
                 }
 
@@ -604,12 +607,15 @@ namespace UCBioBSP.Cama
                 else
                 {
                     // Places the template in the last 498 bytes. That is offset 0 for a 498-byte
-                    // array and offset 1 for a 499-byte array, leaving the zero prefix in front.
+                    // array and offset 1 for a 499-byte array, leaving the zero prefix in front. An
+                    // empty slot is invalid data.
+                    if (bufferDigital[phCapturedFIR].Template == null) return (uint)CodigosErro.ASO01_DADOS_INVALIDOS;
                     Array.Copy(bufferDigital[phCapturedFIR].Template, 0, template, template.Length - 498, 498);
                 }
             }
             else if (phCapturedFIR == CamaBio.TAM_BUFER_CIRCULA_AND_ID_TEMP) //template temporário para captura
             {
+                if (templateTemporario.Template == null) return (uint)CodigosErro.ASO01_DADOS_INVALIDOS;
                 Array.Copy(templateTemporario.Template, 0, template, template.Length - 498, 498);
             }
             else
@@ -639,28 +645,28 @@ namespace UCBioBSP.Cama
         /// <summary>
         /// Loads each input into the static temp1 and temp2 by its form. A HANDLE form is a buffer
         /// id read through getTemplatesData. A FULLFIR form is a marshalled FIR whose data is
-        /// copied. A TEXTENCODE form is a UTF-16 Base64 string that is decoded. For FULLFIR and
+        /// copied. A TEXTENCODE form is a Base64 string (UTF-16 or ANSI by IsWideChar) that is decoded. For FULLFIR and
         /// TEXTENCODE the first byte is skipped and the next 498 are taken as the template.
         /// </summary>
-        public unsafe UInt32 ComparaTemplates(VirdiDefinicoes._UCBioAPI_INPUT_FIR* FIR1, VirdiDefinicoes._UCBioAPI_INPUT_FIR* FIR2, out Boolean compativeis)
+        internal unsafe UInt32 ComparaTemplates(VirdiDefinicoes._UCBioAPI_INPUT_FIR* FIR1, VirdiDefinicoes._UCBioAPI_INPUT_FIR* FIR2, out Boolean compativeis)
         {
             compativeis = false;
 
             int quanth3 = 0;
-            uint retorno;
+            uint retorno = 0;
 
-            if (FIR1->Form == VirdiDefinicoes.Type.INPUT_FIR_FORM.HANDLE) retorno = getTemplatesData(*FIR1->InputFIR.FIRinBSP, out temp1, out quanth3);
-            else if (FIR1->Form == VirdiDefinicoes.Type.INPUT_FIR_FORM.FULLFIR)
+            if ((VirdiDefinicoes.Type.INPUT_FIR_FORM)FIR1->Form == VirdiDefinicoes.Type.INPUT_FIR_FORM.HANDLE) retorno = getTemplatesData(*FIR1->InputFIR.FIRinBSP, out temp1, out quanth3);
+            else if ((VirdiDefinicoes.Type.INPUT_FIR_FORM)FIR1->Form == VirdiDefinicoes.Type.INPUT_FIR_FORM.FULLFIR)
             {
                 IntPtr pData = (IntPtr)FIR1->InputFIR.FIR;
-                VirdiDefinicoes.FIR mfir = (VirdiDefinicoes.FIR)System.Runtime.InteropServices.Marshal.PtrToStructure(pData, typeof(VirdiDefinicoes.FIR));
+                VirdiDefinicoes._UCBioAPI_FIR mfir = (VirdiDefinicoes._UCBioAPI_FIR)System.Runtime.InteropServices.Marshal.PtrToStructure(pData, typeof(VirdiDefinicoes._UCBioAPI_FIR));
                 byte[] retorno2 = new byte[(Int32)mfir.Header.DataLength];
                 System.Runtime.InteropServices.Marshal.Copy((IntPtr)mfir.Data, retorno2, 0, System.Convert.ToInt32(mfir.Header.DataLength));
                 Array.Resize(ref temp1, 498);
                 Array.Copy(retorno2, 1, temp1, 0, 498);
             }
 
-            else if (FIR1->Form == VirdiDefinicoes.Type.INPUT_FIR_FORM.TEXTENCODE)
+            else if ((VirdiDefinicoes.Type.INPUT_FIR_FORM)FIR1->Form == VirdiDefinicoes.Type.INPUT_FIR_FORM.TEXTENCODE)
             {
                 IntPtr pDataTextEncode = (IntPtr)FIR1->InputFIR.FIR;
                 VirdiDefinicoes._UCBioAPI_FIR_TEXTENCODE base64encode = (VirdiDefinicoes._UCBioAPI_FIR_TEXTENCODE)System.Runtime.InteropServices.Marshal.PtrToStructure(pDataTextEncode, typeof(VirdiDefinicoes._UCBioAPI_FIR_TEXTENCODE));
@@ -668,7 +674,7 @@ namespace UCBioBSP.Cama
                 string _base64String = "";
 
 
-                _base64String = System.Runtime.InteropServices.Marshal.PtrToStringUni((IntPtr)base64encode.TextFIR);
+                _base64String = base64encode.IsWideChar != 0 ? System.Runtime.InteropServices.Marshal.PtrToStringUni((IntPtr)base64encode.TextFIR) : System.Runtime.InteropServices.Marshal.PtrToStringAnsi((IntPtr)base64encode.TextFIR);
 
                 if (_base64String.Length > 0)
                 {
@@ -678,25 +684,25 @@ namespace UCBioBSP.Cama
                 }
             }
 
-            if (FIR2->Form == VirdiDefinicoes.Type.INPUT_FIR_FORM.HANDLE) retorno = getTemplatesData(*FIR2->InputFIR.FIRinBSP, out temp2, out quanth3);
-            else if (FIR2->Form == VirdiDefinicoes.Type.INPUT_FIR_FORM.FULLFIR)
+            if (retorno == 0 && (VirdiDefinicoes.Type.INPUT_FIR_FORM)FIR2->Form == VirdiDefinicoes.Type.INPUT_FIR_FORM.HANDLE) retorno = getTemplatesData(*FIR2->InputFIR.FIRinBSP, out temp2, out quanth3);
+            else if ((VirdiDefinicoes.Type.INPUT_FIR_FORM)FIR2->Form == VirdiDefinicoes.Type.INPUT_FIR_FORM.FULLFIR)
             {
                 IntPtr pData = (IntPtr)FIR2->InputFIR.FIR;
-                VirdiDefinicoes.FIR mfir = (VirdiDefinicoes.FIR)System.Runtime.InteropServices.Marshal.PtrToStructure(pData, typeof(VirdiDefinicoes.FIR));
+                VirdiDefinicoes._UCBioAPI_FIR mfir = (VirdiDefinicoes._UCBioAPI_FIR)System.Runtime.InteropServices.Marshal.PtrToStructure(pData, typeof(VirdiDefinicoes._UCBioAPI_FIR));
                 byte[] retorno2 = new byte[(Int32)mfir.Header.DataLength];
                 System.Runtime.InteropServices.Marshal.Copy((IntPtr)mfir.Data, retorno2, 0, System.Convert.ToInt32(mfir.Header.DataLength));
                 Array.Resize(ref temp2, 498);
                 Array.Copy(retorno2, 1, temp2, 0, 498);
             }
 
-            else if (FIR2->Form == VirdiDefinicoes.Type.INPUT_FIR_FORM.TEXTENCODE)
+            else if ((VirdiDefinicoes.Type.INPUT_FIR_FORM)FIR2->Form == VirdiDefinicoes.Type.INPUT_FIR_FORM.TEXTENCODE)
             {
                 IntPtr pDataTextEncode = (IntPtr)FIR2->InputFIR.FIR;
                 VirdiDefinicoes._UCBioAPI_FIR_TEXTENCODE base64encode = (VirdiDefinicoes._UCBioAPI_FIR_TEXTENCODE)System.Runtime.InteropServices.Marshal.PtrToStructure(pDataTextEncode, typeof(VirdiDefinicoes._UCBioAPI_FIR_TEXTENCODE));
 
                 string _base64String = "";
 
-                _base64String = System.Runtime.InteropServices.Marshal.PtrToStringUni((IntPtr)base64encode.TextFIR);
+                _base64String = base64encode.IsWideChar != 0 ? System.Runtime.InteropServices.Marshal.PtrToStringUni((IntPtr)base64encode.TextFIR) : System.Runtime.InteropServices.Marshal.PtrToStringAnsi((IntPtr)base64encode.TextFIR);
 
                 if (_base64String.Length > 0)
                 {
@@ -706,8 +712,9 @@ namespace UCBioBSP.Cama
                 }
             }
 
-            // A match score of 0 counts as compatible. The method returns 0 whatever happened
-            // while loading the inputs.
+            // A match score of 0 counts as compatible. A handle to an empty slot returns invalid
+            // data without matching.
+            if (retorno != 0) return retorno;
             Byte tentativa = 3;
             Thread.Sleep(50);
             Int32 vnMatchScore = ASO15_DEF.SFEP_Match2Template(ref temp1[0], ref temp2[0], tentativa);
@@ -760,12 +767,14 @@ namespace UCBioBSP.Cama
             return ASO15_DEF.SFEP_IsFingerPress();
         }
 
-        public void Enroll()
+        public UInt32 Enroll(out UInt32 idHfir)
         {
             // Passes this instance to the enrollment form. ShowDialog blocks the caller until the
-            // form closes.
+            // form closes; the enrolled id is handed back only when the form saved some finger.
             UCBioBSP.Telas.Cadastro cad = new UCBioBSP.Telas.Cadastro(this);
             cad.ShowDialog();
+            idHfir = cad.idHfir;
+            return (uint)(cad.DialogResult == System.Windows.Forms.DialogResult.OK && CountIdsTemplates(cad.idsTemplates) > 0 ? CodigosErro.ASO01_OK : CodigosErro.ASO01_CANCELADO);
         }
 
 

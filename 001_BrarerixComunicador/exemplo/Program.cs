@@ -135,9 +135,9 @@ namespace Brarerix.Comunicador.Exemplo
                     return ComArquivos(fila.Dequeue(), pasta =>
                     {
                         string nome = Nome(fila.Dequeue());
-                        DateTime inicio = DateTime.ParseExact(fila.Dequeue(), "dd/MM/yyyy", CultureInfo.InvariantCulture);
-                        DateTime fim = DateTime.ParseExact(fila.Dequeue(), "dd/MM/yyyy", CultureInfo.InvariantCulture);
-                        return equipamento.RecuperarRegistros(pasta, nome, inicio.Year, inicio.Month, inicio.Day, fim.Year, fim.Month, fim.Day, fila.Dequeue() == "1");
+                        string[] inicio = fila.Dequeue().Split('/'), fim = fila.Dequeue().Split('/');
+                        return equipamento.RecuperarRegistros(pasta, nome, int.Parse(inicio[2]), int.Parse(inicio[1]), int.Parse(inicio[0]),
+                            int.Parse(fim[2]), int.Parse(fim[1]), int.Parse(fim[0]), fila.Dequeue() == "1");
                     });
                 case "atualizar":
                     string pastaAtualizacao = fila.Dequeue();
@@ -148,6 +148,9 @@ namespace Brarerix.Comunicador.Exemplo
                     return equipamento.FormatarEquipamento();
             }
 
+            int retornoBio; // biometria: operações de exemplo/Biometria.cs
+            if (Biometria.Executar(equipamento, operacao, fila, out retornoBio))
+                return retornoBio;
             Console.WriteLine("Operação desconhecida: {0}", operacao);
             return -1;
         }

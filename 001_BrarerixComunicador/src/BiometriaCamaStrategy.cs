@@ -907,6 +907,8 @@ namespace Brarerix.Comunicador
                             return retorno;
                     }
                 }
+                else
+                    return ERRO_PARAMETROS_INVALIDOS;
             }
 
             return 0;

@@ -358,7 +358,7 @@ namespace Brarerix.Comunicador
                 //Para 10 caracteres 
                 for (int i = 16 + offset; i < 24 + offset; i++)
                 {
-                    pisAux += dados[i].ToString();
+                    pisAux += dados[i].ToString("X2");
                 }
                 //Limpa o dado para nada informado
                 if (Convert.ToInt64(pisAux) == 0)

@@ -1092,7 +1092,10 @@ namespace Brarerix.Comunicador
                 return (int)ModuloBiometrico.Retorno.ParametroIvalido;
             try
             {
-                
+                // The badge list is reloaded first, so ids written or deleted since the last load are not used.
+                ret = CarregarInformacoesModuloBio(false);
+                if (ret != 0) return ret;
+
                 Funcionario funcAux = new Funcionario();
                 long cracha = Convert.ToInt64(crachaUsuario);
                 for (int i = 0; i < listaFuncionariosBiometricos.Count; i++)
@@ -1112,6 +1115,7 @@ namespace Brarerix.Comunicador
             }
             catch
             {
+                ret = (int)ModuloBiometrico.Retorno.Erro;
             }
 
             return ret;
@@ -1135,6 +1139,7 @@ namespace Brarerix.Comunicador
             }
             catch
             {
+                ret = (int)ModuloBiometrico.Retorno.Erro;
             }
 
             return ret;

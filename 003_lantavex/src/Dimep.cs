@@ -114,6 +114,7 @@ namespace lantavex
             catch (Exception exception)
             {
                 this.verboseERROR(exception.Message);
+                return false;
             }
             finally
             {
@@ -131,7 +132,7 @@ namespace lantavex
 
             if (!jcartao.ContainsKey("nro"))
                 return 0;
-            if (jcartao.ContainsKey("ativo") && Object.Equals(jcartao.GetValue("ativo"), "0"))
+            if (jcartao.ContainsKey("ativo") && (string)jcartao.GetValue("ativo") == "0")
                 return 0;
             if (rep.type == WatchProtocolType.PrintPoint_3 || rep.type == WatchProtocolType.Smart_671)
                 rep._watchComm.AddCredencialWithCpf((string)jcartao.GetValue("nro"), cpf, 0);
@@ -175,11 +176,11 @@ namespace lantavex
                     Console.Error.WriteLine("add: nome " + nome + "\npis " + pis + "\ncracha " + cracha);
                 }
                 rep.AddResult(juser, results, 0);
+                count++;
                 if (!juser.ContainsKey("nro_cartao"))
                     return 0;
                 cartoesiter = (JArray)juser.GetValue("nro_cartao");
                 Utils.jsonIter(cartoesiter, callback,new object[]{rep,pis,cpf}, ref ncount);
-                count++;
             }
             catch (Exception exception)
             {
@@ -194,12 +195,12 @@ namespace lantavex
             object[] pars = new object[] { this, results };
             int count = 0;
             Utils.jsonIter(users, callback, pars, ref count);
-            JObject juser = (JObject)users[0];
-            string verDigBio = (string)juser["verificar_biometria"];
             try
             {
                 if (count < 1)
                     return 0;
+                JObject juser = (JObject)users[0];
+                string verDigBio = (string)juser["verificar_biometria"];
                 _watchComm.OpenConnection();
                 if (type == WatchProtocolType.PrintPoint_3 || type == WatchProtocolType.Smart_671)
                 {
@@ -403,7 +404,7 @@ namespace lantavex
                 if (this._watchComm != null)
                     this._watchComm.CloseConnection();
             }
-
+            getUsersCredentials(jusers);
             return jusers;
         }
 
@@ -588,6 +589,7 @@ namespace lantavex
             biobj.Add("dedo2", (int)fingerPrintMessage.FingerprintTypeTwo);
             biobj.Add("vendor", fingerPrintMessage.FingerPrintSensor.ToString());
             biobj.Add("template",digital);
+            biobj.Add("encode", "raw");
             count++;
 
             return 0;

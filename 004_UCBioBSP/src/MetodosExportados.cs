@@ -1,9 +1,10 @@
 /*
  * Os pontos de entrada UCBioAPI_* que a SwitchCV exporta, implementados sobre o sensor Cama (CamaBio) e o
- * diálogo de cadastro. Cada método tem a mesma assinatura da declaração que a 002 importa. Os handles de FIR
- * são os ids de template da CamaBio (0 a 99 no buffer circular, 100 a última captura); os registros de
- * digitais são os da CamaBio: [dedo 0..9][498 bytes] por dedo. No FP_INFO e na exportação o dedo é o índice
- * da Cama mais 1 (1..10, como os dedos do sensor).
+ * diálogo de cadastro. Cada método tem a mesma assinatura da declaração que a 002 importa; são internal porque
+ * as estruturas nativas da 002 são internas a ela (visíveis à 004) e o carregador da SwitchCV os acha por
+ * reflexão. Os handles de FIR são os ids de template da CamaBio (0 a 99 no buffer circular, 100 a última
+ * captura); os registros de digitais são os da CamaBio: [dedo 0..9][498 bytes] por dedo. No FP_INFO e na
+ * exportação o dedo é o índice da Cama mais 1 (1..10, como os dedos do sensor).
  */
 using System;
 using System.Collections.Generic;

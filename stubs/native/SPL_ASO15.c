@@ -1,7 +1,8 @@
 /*
  * STAND-IN de SPL_ASO15.dll (SDK nativo do sensor biométrico Cama ASO15), usado pela 004 (ASO15_DEF).
- * Simula um sensor de digitais: o dedo posto no sensor é o nome na variável de ambiente SPL_ASO15_DEDO
- * (vazia ou ausente: nenhum dedo; "ruim": um dedo que só dá leituras instáveis, -22). A captura guarda a
+ * Simula um sensor de digitais: o dedo posto no sensor é o nome na variável de ambiente SPL_ASO15_DEDO, ou
+ * na primeira linha do arquivo que ela nomeia (vazio ou ausente: nenhum dedo; "ruim": um dedo que só dá
+ * leituras instáveis, -22). A captura guarda a
  * imagem do dedo (BMP) e um template de 498 bytes derivado do nome do dedo, com um pouco de ruído por
  * leitura; o dedo "sai" do sensor após cada template e volta na próxima captura. A comparação devolve 0
  * quando os dois templates são do mesmo dedo. Só as funções que a 004 chama.
@@ -24,9 +25,19 @@ static char caminho_bd[1024];
 static struct { unsigned int usuario; unsigned char dedo; } bd[MAX_BD];
 static int quant_bd = 0;
 
+/* O dedo é o valor de SPL_ASO15_DEDO ou, se ele nomeia um arquivo, a primeira linha do arquivo (lida a cada vez). */
 static const char *dedo_atual(void)
 {
+    static char lido[128];
     const char *d = getenv("SPL_ASO15_DEDO");
+    FILE *f;
+    if (d && *d && (f = fopen(d, "r")) != NULL)
+    {
+        if (!fgets(lido, sizeof lido, f)) lido[0] = 0;
+        fclose(f);
+        lido[strcspn(lido, "\r\n")] = 0;
+        d = lido;
+    }
     return (d && *d) ? d : NULL;
 }
 

@@ -28,7 +28,7 @@ namespace Lantavex.Tests
         public static int Rodar(string parametros, string op, string usuarios, out string saida, out string erro, params string[] mais)
         {
             string pasta = Pasta();
-            string[] args = { "-p", Arquivo(pasta, "params.txt", parametros), "-op", op, "-u", Arquivo(pasta, "users.json", usuarios ?? "[]") };
+            string[] args = { "-p", Arquivo(pasta, "params.txt", parametros), "-op", op, "-u", Arquivo(pasta, "users.json", usuarios ?? "[]"), "-v", "0" };
             var o = new StringWriter(); var e = new StringWriter();
             TextWriter antesO = Console.Out, antesE = Console.Error;
             Console.SetOut(o); Console.SetError(e);

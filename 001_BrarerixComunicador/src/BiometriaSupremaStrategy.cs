@@ -267,7 +267,7 @@ namespace Brarerix.Comunicador {
                 auxValor = Convert.ToInt32(strValorParametro, 16);
             } else if (strValorParametro.IndexOf("0x") != -1) {
                 strValorParametro = strValorParametro.Replace("0x", "");
-                auxValor = Convert.ToInt32(strValorParametro);
+                auxValor = Convert.ToInt32(strValorParametro, 16);
             } else
                 auxValor = Convert.ToInt32(strValorParametro);
 

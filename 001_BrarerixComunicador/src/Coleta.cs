@@ -362,7 +362,7 @@ namespace Brarerix.Comunicador
             // Verifica se já existe um arquivo já aberto
             if (arquivoColeta != null)
             {
-                retorno = arquivoColeta.SalvarArquivo();
+                retorno = arquivoColeta.FecharArquivo();
                 if (retorno != RESULTADO.SUCESSO)
                     return retorno;
             }

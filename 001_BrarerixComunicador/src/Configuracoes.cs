@@ -100,7 +100,7 @@ namespace Brarerix.Comunicador
             int pos = 0, valorHexa = 0;
             for (int x = 0; x < valorParametro.Length; x += 3)
             {
-                valor = valorParametro.Substring(x, 3);
+                valor = valorParametro.Substring(x, 3).ToUpper();
                 valorHexa = Convert.ToInt16(valor.Substring(1, 2));
 
                 if (valor.Substring(0, 1) == "F")

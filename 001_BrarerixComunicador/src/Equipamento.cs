@@ -1637,6 +1637,7 @@ namespace Brarerix.Comunicador
                 else if (retornoComandoRequisicao.dadosRecebidos[0] == (int)StatusSaida.PasswordIO)
                 {
                     comunicadorObjetos.LogEventos.AdicionarErro(string.Format("A senha para login no equipamento {0} esta inválida.", NumeroEquipamento));
+                    Protocolo.Desconectar();
                     return (int)StatusIOPortaTibbo.PasswordEquipamento;
                 }
 

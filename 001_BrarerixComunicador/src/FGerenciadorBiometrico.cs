@@ -438,6 +438,8 @@ namespace Brarerix.Comunicador
 		/// </summary>
 		private void HabilitaControlTabs(Control Objeto, Boolean Enabled)
 		{
+			// O Mono desabilita este formulário acoplado quando abre o diálogo modal que o contém.
+			this.Enabled = true;
             tbpBackRestore.Enabled = Enabled;
             tbpAvancado.Enabled = Enabled;
             tbpUtilitarios.Enabled = Enabled;
@@ -621,7 +623,7 @@ namespace Brarerix.Comunicador
 				_altF4Pressed = true;
 
 			//ctrl + shift + Q
-			if ((e.KeyCode == Keys.Q) && e.Control && e.Shift && gerenciadorBiometrico.ComunicadorObjetos.TipoLeitorBio == LeitorBio.Nenhum)
+			if ((e.KeyCode == Keys.Q) && e.Control && e.Shift && gerenciadorBiometrico.ComunicadorObjetos.TipoLeitorBio == LeitorBio.Virdi)
             {
                 if (tbcGB.TabPages.IndexOf(tbpPersonalizado) < 0)
 				{

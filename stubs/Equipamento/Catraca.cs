@@ -149,6 +149,7 @@ namespace EquipamentoStandIn
                         continue;
                     }
                     cliente = novo;
+                    novo.NoDelay = true;
                     fluxo = novo.GetStream();
                     logado = false;
                     byte[] descartado;

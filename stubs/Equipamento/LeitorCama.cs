@@ -18,7 +18,7 @@ namespace EquipamentoStandIn
         /// <summary>
         /// Quantidade de posições (33 crachás por página, 91 páginas).
         /// </summary>
-        internal const int POSICOES = 3003;
+        public const int POSICOES = 3003;
         private const int POR_PAGINA = 33;
         private const int TAMANHO_REGISTRO = 500;
         private const short FIRMWARE = 0x0203;
@@ -54,7 +54,7 @@ namespace EquipamentoStandIn
         /// <summary>
         /// Quantidade de posições ocupadas.
         /// </summary>
-        internal int Ocupadas
+        public int Ocupadas
         {
             get
             {

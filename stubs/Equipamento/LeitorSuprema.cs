@@ -21,7 +21,7 @@ namespace EquipamentoStandIn
         private const byte SET_PARAM = 0x01, GET_PARAM = 0x02, SAVE_PARAM = 0x03, GET_TEMPLATE = 0x04,
             DEL_USER = 0x05, UPD_USER = 0x06, LIST_USER = 0x07, CLEAR_ALL = 0x08;
         // Parâmetros
-        internal const byte FIRMWARE = 0x01, SERIAL = 0x02, BUILD_NUMBER = 0x03, TYPE_OF_TEMPLATE = 0x04,
+        public const byte FIRMWARE = 0x01, SERIAL = 0x02, BUILD_NUMBER = 0x03, TYPE_OF_TEMPLATE = 0x04,
             RESPONSE_DELAY = 0x05, ENROLL_MODE = 0x06, NUM_OF_TEMPLATE = 0x07, TEMPLATE_LEFT = 0x08,
             TEMPLATE_SIZE = 0x09, FREE_SCAN = 0x0A, ULTIMO_PARAMETRO = 0x1F;
         // Flags das respostas
@@ -103,7 +103,7 @@ namespace EquipamentoStandIn
         /// <summary>
         /// Valor atual de um parâmetro (os dois contadores de templates vêm dos usuários).
         /// </summary>
-        internal int Parametro(byte parametro)
+        public int Parametro(byte parametro)
         {
             lock (usuarios)
             {
@@ -118,7 +118,7 @@ namespace EquipamentoStandIn
         /// <summary>
         /// Valor de um parâmetro gravado na flash pelo último SAVE_PARAM.
         /// </summary>
-        internal int ParametroSalvo(byte parametro)
+        public int ParametroSalvo(byte parametro)
         {
             lock (usuarios)
             {
@@ -130,7 +130,7 @@ namespace EquipamentoStandIn
         /// <summary>
         /// Quantidade de usuários cadastrados.
         /// </summary>
-        internal int Usuarios
+        public int Usuarios
         {
             get { lock (usuarios) return usuarios.Count; }
         }

@@ -21,7 +21,7 @@ namespace EquipamentoStandIn
     /// </summary>
     public class LeitorVirdi : LeitorSerial
     {
-        internal const int FIRMWARE_ANTIGO = 0x263110, FIRMWARE_PEDE_ATUALIZACAO = 0x263206, FIRMWARE_NOVO = 0x263207;
+        public const int FIRMWARE_ANTIGO = 0x263110, FIRMWARE_PEDE_ATUALIZACAO = 0x263206, FIRMWARE_NOVO = 0x263207;
 
         // Comandos
         private const byte TEMPLATE_SEND = 0x01, TEMPLATE_RSP = 0x02, ENQ = 0x03, SYNC = 0x04, LFD_CONTROL = 0x05,
@@ -105,7 +105,7 @@ namespace EquipamentoStandIn
         /// <summary>
         /// Firmware em execução.
         /// </summary>
-        internal int Firmware
+        public int Firmware
         {
             get { lock (usuarios) return firmware; }
         }
@@ -113,12 +113,12 @@ namespace EquipamentoStandIn
         /// <summary>
         /// Blocos e bytes da última carga de firmware completa ou em andamento.
         /// </summary>
-        internal int FirmwareBlocos
+        public int FirmwareBlocos
         {
             get { lock (usuarios) return firmwareBlocos; }
         }
 
-        internal int FirmwareBytes
+        public int FirmwareBytes
         {
             get { lock (usuarios) return firmwareRecebido; }
         }
@@ -126,7 +126,7 @@ namespace EquipamentoStandIn
         /// <summary>
         /// Quantidade de dedos de cada usuário, por id.
         /// </summary>
-        internal IDictionary<int, int> Usuarios
+        public IDictionary<int, int> Usuarios
         {
             get { lock (usuarios) return usuarios.ToDictionary(u => u.Key, u => u.Value.Dedos.Count); }
         }
@@ -134,7 +134,7 @@ namespace EquipamentoStandIn
         /// <summary>
         /// Modo de cadastro gravado por USER_REG_MODE (param1, param2).
         /// </summary>
-        internal int[] ModoCadastro
+        public int[] ModoCadastro
         {
             get { lock (usuarios) return new int[] { modoCadastro1, modoCadastro2 }; }
         }
@@ -142,7 +142,7 @@ namespace EquipamentoStandIn
         /// <summary>
         /// Valor gravado por SET_VALUE (ou -1).
         /// </summary>
-        internal int Valor(int id)
+        public int Valor(int id)
         {
             lock (usuarios)
             {

@@ -18,14 +18,21 @@ namespace Comunicador.Tests
         public static readonly string Pasta;
         public static readonly int PortaBusca;
 
+        /// <summary>
+        /// Pasta de log de Comunicador.ini ([LOG] Pasta), a mesma para todas as execuções, pois o arquivo é compartilhado
+        /// (o comunicador a relê a cada uso).
+        /// </summary>
+        public static readonly string PastaLog = Path.Combine(Path.GetTempPath(), "comunicador-testes-log") + "/";
+
         static Ambiente()
         {
             Pasta = Path.Combine(Path.GetTempPath(), "comunicador-testes-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Pasta);
+            Directory.CreateDirectory(PastaLog);
             using (UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
                 PortaBusca = ((IPEndPoint)udp.Client.LocalEndPoint).Port;
             string ini = Path.Combine(Path.GetDirectoryName(typeof(Brarerix.Comunicador.Comunicador).Assembly.Location), "Comunicador.ini");
-            File.WriteAllText(ini, "[LOG]\nPasta=" + Pasta + "/\nTamMaximo=5\n[DEBUG]\nAtivo=0\n[REDE]\nEnderecoBusca=127.0.0.1\nPortaBusca=" + PortaBusca + "\n");
+            File.WriteAllText(ini, "[LOG]\nPasta=" + PastaLog + "\nTamMaximo=5\n[DEBUG]\nAtivo=0\n[REDE]\nEnderecoBusca=127.0.0.1\nPortaBusca=" + PortaBusca + "\n");
             if (PortaBuscaLida() != PortaBusca)
                 throw new InvalidOperationException("Comunicador.ini alterado por outra execução.");
         }

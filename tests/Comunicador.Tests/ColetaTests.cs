@@ -31,7 +31,9 @@ namespace Comunicador.Tests
                 string pasta = Ambiente.NovaPasta();
                 Assert.Equal(0, equipamento.ColetarRegistros(pasta, "", false));
 
-                Assert.Equal(new[] { "CRA202511.prv", "CRA202512.prv", "CRA202601.prv" }, Array.ConvertAll(Directory.GetFiles(pasta), Path.GetFileName));
+                string[] arquivos = Array.ConvertAll(Directory.GetFiles(pasta), Path.GetFileName);
+                Array.Sort(arquivos);
+                Assert.Equal(new[] { "CRA202511.prv", "CRA202512.prv", "CRA202601.prv" }, arquivos);
                 string[] linhas = File.ReadAllLines(Path.Combine(pasta, "CRA202512.prv"));
                 Assert.Single(linhas);
                 Assert.StartsWith("0000000000002222;15/12/2025;09:10;0001;1;3;S;1;" + DateTime.Now.ToString("dd/MM/yyyy"), linhas[0]);

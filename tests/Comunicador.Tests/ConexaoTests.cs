@@ -113,6 +113,9 @@ namespace Comunicador.Tests
             int desconexoes = 0;
             protocolo.OnRecebePacote += (canal, dados) => recebido = dados;
             protocolo.OnDesconecta += () => desconexoes++;
+            Brarerix.Net.Monitor monitor = new Brarerix.Net.Monitor();
+            monitor.CaminhoNomeLog = System.IO.Path.Combine(Ambiente.NovaPasta(), "0001.txt");
+            protocolo.Monitor = monitor;
             protocolo.Conectar("127.0.0.1", ((IPEndPoint)servidor.LocalEndpoint).Port, 2000);
 
             using (TcpClient lado = servidor.AcceptTcpClient())
@@ -131,6 +134,9 @@ namespace Comunicador.Tests
                 Assert.Equal(new byte[] { 0x09, 0x07 }, recebido);
             }
             Assert.True(Ambiente.Esperar(() => desconexoes == 1));
+            string quadros = System.IO.File.ReadAllText(monitor.CaminhoNomeLog);
+            Assert.Contains(" RECEBIDO 02 00 01 00 02 09 07 0D 03", quadros);
+            Assert.Contains(" ENVIO    02 01 01 00 01 00 01 03", quadros);
             protocolo.Desconectar();
             protocolo.Desconectar();
             Thread.Sleep(100);

@@ -17,7 +17,7 @@ namespace Comunicador.Tests
             Brarerix.Comunicador.Comunicador comunicador = new Brarerix.Comunicador.Comunicador();
             string log = "";
             Assert.Equal(0, comunicador.Inicializar(ref log));
-            Assert.Equal(Path.Combine(Ambiente.Pasta, "ComunicadorDalrorel.log"), log);
+            Assert.Equal(Ambiente.PastaLog + "ComunicadorDalrorel.log", log);
             Assert.Contains("Comunicador iniciado com sucesso!", File.ReadAllText(log));
             Assert.Equal(4, comunicador.Inicializar(ref log));
         }

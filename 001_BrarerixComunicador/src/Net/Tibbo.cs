@@ -128,32 +128,16 @@ namespace Brarerix.Net
 
         private byte[] Consultar(string endereco, string comando, int timeout)
         {
-            using (UdpClient udp = new UdpClient(0))
-            {
-                udp.EnableBroadcast = true;
-                byte[] dados = Encoding.ASCII.GetBytes(comando);
-                udp.Send(dados, dados.Length, new IPEndPoint(IPAddress.Parse(endereco), portaUdp));
-
-                DateTime limite = DateTime.Now.AddMilliseconds(timeout);
-                while (DateTime.Now < limite)
-                {
-                    udp.Client.ReceiveTimeout = Math.Max(1, (int)(limite - DateTime.Now).TotalMilliseconds);
-                    try
-                    {
-                        IPEndPoint origem = new IPEndPoint(IPAddress.Any, 0);
-                        return udp.Receive(ref origem);
-                    }
-                    catch (SocketException)
-                    {
-                    }
-                }
-                return null;
-            }
+            List<byte[]> respostas = Receber(endereco, comando, timeout, true);
+            return respostas.Count == 0 ? null : respostas[0];
         }
 
-        private List<TibboInfo> Buscar(string endereco, string comando, int tempo, bool primeiro)
+        /// <summary>
+        /// Envia o comando por UDP e recebe as respostas até o tempo acabar (ou até a primeira).
+        /// </summary>
+        private List<byte[]> Receber(string endereco, string comando, int tempo, bool primeira)
         {
-            List<TibboInfo> modulos = new List<TibboInfo>();
+            List<byte[]> respostas = new List<byte[]>();
 
             using (UdpClient udp = new UdpClient(0))
             {
@@ -162,36 +146,43 @@ namespace Brarerix.Net
                 udp.Send(dados, dados.Length, new IPEndPoint(IPAddress.Parse(endereco), portaUdp));
 
                 DateTime limite = DateTime.Now.AddMilliseconds(tempo);
-                while (DateTime.Now < limite)
+                while (DateTime.Now < limite && !(primeira && respostas.Count > 0))
                 {
                     udp.Client.ReceiveTimeout = Math.Max(1, (int)(limite - DateTime.Now).TotalMilliseconds);
-                    byte[] resposta;
                     try
                     {
                         IPEndPoint origem = new IPEndPoint(IPAddress.Any, 0);
-                        resposta = udp.Receive(ref origem);
+                        respostas.Add(udp.Receive(ref origem));
                     }
                     catch (SocketException)
                     {
-                        continue;
                     }
-
-                    string[] campos = Encoding.ASCII.GetString(resposta).Trim().Split(';');
-                    int porta;
-                    if (campos.Length < 5 || campos[0].Length != 16 || !int.TryParse(campos[2], out porta))
-                        continue;
-
-                    TibboInfo modulo = new TibboInfo();
-                    modulo.NumeroEquipamento = campos[0];
-                    modulo.IP = campos[1];
-                    modulo.Porta = porta;
-                    modulo.StatusConexao = campos[3];
-                    modulo.StatusIP = campos[4];
-                    modulos.Add(modulo);
-
-                    if (primeiro)
-                        break;
                 }
+            }
+            return respostas;
+        }
+
+        /// <summary>
+        /// Busca os módulos: cada resposta é "serie;ip;porta;statusConexao;statusIP".
+        /// </summary>
+        private List<TibboInfo> Buscar(string endereco, string comando, int tempo, bool primeiro)
+        {
+            List<TibboInfo> modulos = new List<TibboInfo>();
+
+            foreach (byte[] resposta in Receber(endereco, comando, tempo, primeiro))
+            {
+                string[] campos = Encoding.ASCII.GetString(resposta).Trim().Split(';');
+                int porta;
+                if (campos.Length < 5 || campos[0].Length != 16 || !int.TryParse(campos[2], out porta))
+                    continue;
+
+                TibboInfo modulo = new TibboInfo();
+                modulo.NumeroEquipamento = campos[0];
+                modulo.IP = campos[1];
+                modulo.Porta = porta;
+                modulo.StatusConexao = campos[3];
+                modulo.StatusIP = campos[4];
+                modulos.Add(modulo);
             }
             return modulos;
         }

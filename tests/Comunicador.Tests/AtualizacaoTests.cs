@@ -134,23 +134,28 @@ namespace Comunicador.Tests
                 Assert.Equal(catraca.Memoria.LerPagina(0), new ArraySegment<byte>(espelho, 0, 264));
                 Assert.Equal(catraca.Memoria.LerPagina(1), new ArraySegment<byte>(espelho, 264, 264));
 
+                bool formatado = false;
                 Thread resposta = new Thread(() =>
                 {
-                    for (int respostas = 0; respostas < 2; )
+                    while (!formatado)
                     {
-                        foreach (Form caixa in Application.OpenForms)
-                            if (caixa.GetType().Name.Contains("MessageBox") && caixa.IsHandleCreated)
-                            {
-                                caixa.Invoke((MethodInvoker)(() => caixa.DialogResult = DialogResult.Yes));
-                                respostas++;
-                                break;
-                            }
-                        Thread.Sleep(100);
+                        try
+                        {
+                            foreach (Form caixa in Application.OpenForms)
+                                if (caixa.GetType().Name.Contains("MessageBox") && caixa.IsHandleCreated && caixa.Visible)
+                                    caixa.BeginInvoke((MethodInvoker)(() => caixa.DialogResult = DialogResult.Yes));
+                        }
+                        catch (Exception)
+                        {
+                        }
+                        Thread.Sleep(200);
                     }
                 });
                 resposta.IsBackground = true;
                 resposta.Start();
-                Assert.Equal(0, equipamento.FormatarEquipamento());
+                int formatar = equipamento.FormatarEquipamento();
+                formatado = true;
+                Assert.Equal(0, formatar);
                 Assert.Equal(new byte[] { 0x10, 0x00, 0x01 }, new ArraySegment<byte>(catraca.Memoria.LerPagina(0), 4, 3));
                 Assert.Equal(0, catraca.Memoria.Usuarios);
                 Assert.Equal(0, equipamento.Desconectar());

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 
 namespace Brarerix.Comunicador.Exemplo
 {
@@ -44,13 +43,13 @@ namespace Brarerix.Comunicador.Exemplo
                             Console.WriteLine("crachá {0}: {1} digitais", par.Key, par.Value);
                     return true;
                 case "lertemplates":
-                    cracha = Cracha(fila.Dequeue());
+                    cracha = Program.Nome(fila.Dequeue());
                     arquivo = fila.Dequeue();
                     retorno = equipamento.LerTemplatesUsuario(cracha, out templates);
                     Mostrar(templates, arquivo);
                     return true;
                 case "lertemplatesc":
-                    cracha = Cracha(fila.Dequeue());
+                    cracha = Program.Nome(fila.Dequeue());
                     arquivo = fila.Dequeue();
                     string concatenados;
                     int quantidade;
@@ -59,25 +58,20 @@ namespace Brarerix.Comunicador.Exemplo
                     Mostrar(concatenados == null ? null : new string[] { concatenados }, arquivo);
                     return true;
                 case "gravartemplates":
-                    cracha = Cracha(fila.Dequeue());
+                    cracha = Program.Nome(fila.Dequeue());
                     templates = File.ReadAllLines(fila.Dequeue());
                     retorno = equipamento.GravarTemplatesUsuario(cracha, ref templates);
                     return true;
                 case "gravartemplatesc":
-                    cracha = Cracha(fila.Dequeue());
+                    cracha = Program.Nome(fila.Dequeue());
                     retorno = equipamento.GravarTemplatesUsuario(cracha, File.ReadAllText(fila.Dequeue()).Trim());
                     return true;
                 case "excluirtemplates":
-                    retorno = equipamento.ExcluirTemplatesUsuario(Cracha(fila.Dequeue()));
+                    retorno = equipamento.ExcluirTemplatesUsuario(Program.Nome(fila.Dequeue()));
                     return true;
             }
             retorno = -1;
             return false;
-        }
-
-        private static string Cracha(string argumento)
-        {
-            return argumento == "-" ? "" : argumento;
         }
 
         /// <summary>

@@ -156,9 +156,9 @@ namespace Brarerix.Comunicador.Exemplo
         }
 
         /// <summary>
-        /// "-" na linha de comando é o nome vazio.
+        /// "-" na linha de comando é o nome (ou o crachá) vazio.
         /// </summary>
-        static string Nome(string argumento)
+        internal static string Nome(string argumento)
         {
             return argumento == "-" ? "" : argumento;
         }

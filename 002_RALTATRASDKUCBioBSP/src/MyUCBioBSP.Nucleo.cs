@@ -10,7 +10,7 @@ namespace RALTATRA.SDK.UCBioBSP
         #region Marshalling
 
         // INPUT_FIR -> _UCBioAPI_INPUT_FIR em memória nativa; null quando não há FIR.
-        internal static unsafe _UCBioAPI_INPUT_FIR* AlocarInputFIR(Type.INPUT_FIR InputFIR)
+        private static unsafe _UCBioAPI_INPUT_FIR* AlocarInputFIR(Type.INPUT_FIR InputFIR)
         {
             if (InputFIR == null) return null;
 
@@ -52,7 +52,7 @@ namespace RALTATRA.SDK.UCBioBSP
             return pInput;
         }
 
-        internal static unsafe void LiberarInputFIR(_UCBioAPI_INPUT_FIR* pInput)
+        private static unsafe void LiberarInputFIR(_UCBioAPI_INPUT_FIR* pInput)
         {
             if (pInput == null) return;
 
@@ -65,7 +65,7 @@ namespace RALTATRA.SDK.UCBioBSP
             Marshal.FreeHGlobal((IntPtr)pInput);
         }
 
-        internal static IntPtr AlocarBytes(byte[] Dados)
+        private static IntPtr AlocarBytes(byte[] Dados)
         {
             if (Dados == null) return IntPtr.Zero;
             IntPtr p = Marshal.AllocHGlobal(Math.Max(Dados.Length, 1));
@@ -73,7 +73,7 @@ namespace RALTATRA.SDK.UCBioBSP
             return p;
         }
 
-        internal static unsafe byte[] CopiarBytes(byte* Dados, uint Tamanho)
+        private static unsafe byte[] CopiarBytes(byte* Dados, uint Tamanho)
         {
             byte[] retorno = new byte[Tamanho];
             if (Dados != null && Tamanho > 0) Marshal.Copy((IntPtr)Dados, retorno, 0, (int)Tamanho);

@@ -13,33 +13,29 @@ namespace RALTATRA.SDK.UCBioBSP
             private const int TAM_VALOR = 4;
             private const int TAM_RESPOSTA = 256;
 
-            private static byte[] Recortar(byte[] Buffer, ushort Tamanho)
+            private unsafe delegate uint Leitura(byte* pKey, byte* pBuffer, ushort* pTamanho);
+
+            // Fixa a chave e um buffer de Tamanho bytes, chama a leitura e devolve só a parte preenchida.
+            private static unsafe uint Ler(int Tamanho, byte[] Key, out byte[] ResultBuff, Leitura leitura)
             {
-                byte[] retorno = new byte[Math.Min((int)Tamanho, Buffer.Length)];
-                Array.Copy(Buffer, retorno, retorno.Length);
-                return retorno;
+                byte[] buffer = new byte[Tamanho];
+                ushort tamanho = (ushort)Tamanho;
+                uint result;
+                fixed (byte* pKey = Key, pBuffer = buffer)
+                    result = leitura(pKey, pBuffer, &tamanho);
+                ResultBuff = new byte[result == Error.NONE ? Math.Min(tamanho, Tamanho) : 0];
+                Array.Copy(buffer, ResultBuff, ResultBuff.Length);
+                return result;
             }
 
             public unsafe uint ReadSerial(out byte[] ResultBuff, LED_MODE nLED)
             {
-                byte[] buffer = new byte[TAM_RESPOSTA];
-                ushort tamanho = (ushort)buffer.Length;
-                uint result;
-                fixed (byte* pBuffer = buffer)
-                    result = UCBioAPI_SC_ReadSerial(m_hUCBioBSP, pBuffer, &tamanho, (ushort)nLED);
-                ResultBuff = Recortar(buffer, result == Error.NONE ? tamanho : (ushort)0);
-                return result;
+                return Ler(TAM_RESPOSTA, null, out ResultBuff, (k, b, t) => UCBioAPI_SC_ReadSerial(m_hUCBioBSP, b, t, (ushort)nLED));
             }
 
             public unsafe uint ReadBlock(byte SectorNum, byte BlockNum, out byte[] ResultBuff, byte[] Key, AUTH_MODE nAuthMode, LED_MODE nLED)
             {
-                byte[] buffer = new byte[TAM_BLOCO];
-                ushort tamanho = (ushort)buffer.Length;
-                uint result;
-                fixed (byte* pKey = Key, pBuffer = buffer)
-                    result = UCBioAPI_SC_ReadBlock(m_hUCBioBSP, (byte)nAuthMode, SectorNum, BlockNum, pKey, pBuffer, &tamanho, (ushort)nLED);
-                ResultBuff = Recortar(buffer, result == Error.NONE ? tamanho : (ushort)0);
-                return result;
+                return Ler(TAM_BLOCO, Key, out ResultBuff, (k, b, t) => UCBioAPI_SC_ReadBlock(m_hUCBioBSP, (byte)nAuthMode, SectorNum, BlockNum, k, b, t, (ushort)nLED));
             }
 
             public unsafe uint WriteBlock(byte SectorNum, byte BlockNum, byte[] DataBuff, byte[] Key, AUTH_MODE nAuthMode, LED_MODE nLED)
@@ -50,13 +46,7 @@ namespace RALTATRA.SDK.UCBioBSP
 
             public unsafe uint ReadSector(byte SectorNum, out byte[] ResultBuff, byte[] Key, AUTH_MODE nAuthMode, LED_MODE nLED)
             {
-                byte[] buffer = new byte[TAM_SETOR];
-                ushort tamanho = (ushort)buffer.Length;
-                uint result;
-                fixed (byte* pKey = Key, pBuffer = buffer)
-                    result = UCBioAPI_SC_ReadSector(m_hUCBioBSP, (byte)nAuthMode, SectorNum, pKey, pBuffer, &tamanho, (ushort)nLED);
-                ResultBuff = Recortar(buffer, result == Error.NONE ? tamanho : (ushort)0);
-                return result;
+                return Ler(TAM_SETOR, Key, out ResultBuff, (k, b, t) => UCBioAPI_SC_ReadSector(m_hUCBioBSP, (byte)nAuthMode, SectorNum, k, b, t, (ushort)nLED));
             }
 
             public unsafe uint WriteSector(byte SectorNum, byte[] DataBuff, byte[] Key, AUTH_MODE nAuthMode, LED_MODE nLED)
@@ -67,13 +57,7 @@ namespace RALTATRA.SDK.UCBioBSP
 
             public unsafe uint ReadSectorFieldContent(byte StartSectorNum, byte EndSectorNum, out byte[] ResultBuff, byte[] Key, AUTH_MODE nAuthMode, LED_MODE nLED)
             {
-                byte[] buffer = new byte[TAM_SETOR * Math.Max(1, EndSectorNum - StartSectorNum + 1)];
-                ushort tamanho = (ushort)buffer.Length;
-                uint result;
-                fixed (byte* pKey = Key, pBuffer = buffer)
-                    result = UCBioAPI_SC_ReadSectorFieldContent(m_hUCBioBSP, (byte)nAuthMode, StartSectorNum, EndSectorNum, pKey, pBuffer, &tamanho, (ushort)nLED);
-                ResultBuff = Recortar(buffer, result == Error.NONE ? tamanho : (ushort)0);
-                return result;
+                return Ler(TAM_SETOR * Math.Max(1, EndSectorNum - StartSectorNum + 1), Key, out ResultBuff, (k, b, t) => UCBioAPI_SC_ReadSectorFieldContent(m_hUCBioBSP, (byte)nAuthMode, StartSectorNum, EndSectorNum, k, b, t, (ushort)nLED));
             }
 
             public unsafe uint WriteSectorFieldContent(byte StartSectorNum, byte EndSectorNum, byte[] DataBuff, byte[] Key, AUTH_MODE nAuthMode, LED_MODE nLED)
@@ -90,13 +74,7 @@ namespace RALTATRA.SDK.UCBioBSP
 
             public unsafe uint ReadValue(byte SectorNum, byte BlockNum, out byte[] ResultBuff, byte[] Key, AUTH_MODE nAuthMode, LED_MODE nLED)
             {
-                byte[] buffer = new byte[TAM_VALOR];
-                ushort tamanho = (ushort)buffer.Length;
-                uint result;
-                fixed (byte* pKey = Key, pBuffer = buffer)
-                    result = UCBioAPI_SC_ReadValue(m_hUCBioBSP, (byte)nAuthMode, SectorNum, BlockNum, pKey, pBuffer, &tamanho, (ushort)nLED);
-                ResultBuff = Recortar(buffer, result == Error.NONE ? tamanho : (ushort)0);
-                return result;
+                return Ler(TAM_VALOR, Key, out ResultBuff, (k, b, t) => UCBioAPI_SC_ReadValue(m_hUCBioBSP, (byte)nAuthMode, SectorNum, BlockNum, k, b, t, (ushort)nLED));
             }
 
             public unsafe uint IncrementValue(byte SectorNum, byte BlockNum, byte[] DataBuff, byte[] Key, AUTH_MODE nAuthMode, LED_MODE nLED)
@@ -120,90 +98,42 @@ namespace RALTATRA.SDK.UCBioBSP
 
             public unsafe uint ReqA(out byte[] ResultBuff, LED_MODE nLED)
             {
-                byte[] buffer = new byte[TAM_RESPOSTA];
-                ushort tamanho = (ushort)buffer.Length;
-                uint result;
-                fixed (byte* pBuffer = buffer)
-                    result = UCBioAPI_SC_ReqA(m_hUCBioBSP, pBuffer, &tamanho, (ushort)nLED);
-                ResultBuff = Recortar(buffer, result == Error.NONE ? tamanho : (ushort)0);
-                return result;
+                return Ler(TAM_RESPOSTA, null, out ResultBuff, (k, b, t) => UCBioAPI_SC_ReqA(m_hUCBioBSP, b, t, (ushort)nLED));
             }
 
             public unsafe uint WupA(out byte[] ResultBuff, LED_MODE nLED)
             {
-                byte[] buffer = new byte[TAM_RESPOSTA];
-                ushort tamanho = (ushort)buffer.Length;
-                uint result;
-                fixed (byte* pBuffer = buffer)
-                    result = UCBioAPI_SC_WupA(m_hUCBioBSP, pBuffer, &tamanho, (ushort)nLED);
-                ResultBuff = Recortar(buffer, result == Error.NONE ? tamanho : (ushort)0);
-                return result;
+                return Ler(TAM_RESPOSTA, null, out ResultBuff, (k, b, t) => UCBioAPI_SC_WupA(m_hUCBioBSP, b, t, (ushort)nLED));
             }
 
             public unsafe uint Select(out byte[] ResultBuff, LED_MODE nLED)
             {
-                byte[] buffer = new byte[TAM_RESPOSTA];
-                ushort tamanho = (ushort)buffer.Length;
-                uint result;
-                fixed (byte* pBuffer = buffer)
-                    result = UCBioAPI_SC_Select(m_hUCBioBSP, pBuffer, &tamanho, (ushort)nLED);
-                ResultBuff = Recortar(buffer, result == Error.NONE ? tamanho : (ushort)0);
-                return result;
+                return Ler(TAM_RESPOSTA, null, out ResultBuff, (k, b, t) => UCBioAPI_SC_Select(m_hUCBioBSP, b, t, (ushort)nLED));
             }
 
             public unsafe uint Rats(byte fsdi, byte cid, out byte[] ResultBuff, LED_MODE nLED)
             {
-                byte[] buffer = new byte[TAM_RESPOSTA];
-                ushort tamanho = (ushort)buffer.Length;
-                uint result;
-                fixed (byte* pBuffer = buffer)
-                    result = UCBioAPI_SC_Rats(m_hUCBioBSP, fsdi, cid, pBuffer, &tamanho, (ushort)nLED);
-                ResultBuff = Recortar(buffer, result == Error.NONE ? tamanho : (ushort)0);
-                return result;
+                return Ler(TAM_RESPOSTA, null, out ResultBuff, (k, b, t) => UCBioAPI_SC_Rats(m_hUCBioBSP, fsdi, cid, b, t, (ushort)nLED));
             }
 
             public unsafe uint PpsRequest(byte cid, byte pps0, byte pps1, out byte[] ResultBuff, LED_MODE nLED)
             {
-                byte[] buffer = new byte[TAM_RESPOSTA];
-                ushort tamanho = (ushort)buffer.Length;
-                uint result;
-                fixed (byte* pBuffer = buffer)
-                    result = UCBioAPI_SC_PpsRequest(m_hUCBioBSP, cid, pps0, pps1, pBuffer, &tamanho, (ushort)nLED);
-                ResultBuff = Recortar(buffer, result == Error.NONE ? tamanho : (ushort)0);
-                return result;
+                return Ler(TAM_RESPOSTA, null, out ResultBuff, (k, b, t) => UCBioAPI_SC_PpsRequest(m_hUCBioBSP, cid, pps0, pps1, b, t, (ushort)nLED));
             }
 
             public unsafe uint BlockFormat(byte pcb, byte CidOrNad, byte[] inf, out byte[] ResultBuff, LED_MODE nLED)
             {
-                byte[] buffer = new byte[TAM_RESPOSTA];
-                ushort tamanho = (ushort)buffer.Length;
-                uint result;
-                fixed (byte* pInf = inf, pBuffer = buffer)
-                    result = UCBioAPI_SC_BlockFormat(m_hUCBioBSP, pcb, CidOrNad, pInf, (byte)(inf == null ? 0 : inf.Length), pBuffer, &tamanho, (ushort)nLED);
-                ResultBuff = Recortar(buffer, result == Error.NONE ? tamanho : (ushort)0);
-                return result;
+                return Ler(TAM_RESPOSTA, null, out ResultBuff, (k, b, t) => { fixed (byte* pInf = inf) return UCBioAPI_SC_BlockFormat(m_hUCBioBSP, pcb, CidOrNad, pInf, (byte)(inf == null ? 0 : inf.Length), b, t, (ushort)nLED); });
             }
 
             public unsafe uint Deselect(byte CidOrNad, out byte[] ResultBuff, LED_MODE nLED)
             {
-                byte[] buffer = new byte[TAM_RESPOSTA];
-                ushort tamanho = (ushort)buffer.Length;
-                uint result;
-                fixed (byte* pBuffer = buffer)
-                    result = UCBioAPI_SC_Deselect(m_hUCBioBSP, CidOrNad, pBuffer, &tamanho, (ushort)nLED);
-                ResultBuff = Recortar(buffer, result == Error.NONE ? tamanho : (ushort)0);
-                return result;
+                return Ler(TAM_RESPOSTA, null, out ResultBuff, (k, b, t) => UCBioAPI_SC_Deselect(m_hUCBioBSP, CidOrNad, b, t, (ushort)nLED));
             }
 
             public unsafe uint TypeA_ActiveState(out byte[] ResultBuff, LED_MODE nLED)
             {
-                byte[] buffer = new byte[TAM_RESPOSTA];
-                ushort tamanho = (ushort)buffer.Length;
-                uint result;
-                fixed (byte* pBuffer = buffer)
-                    result = UCBioAPI_SC_TypeA_ActiveState(m_hUCBioBSP, pBuffer, &tamanho, (ushort)nLED);
-                ResultBuff = Recortar(buffer, result == Error.NONE ? tamanho : (ushort)0);
-                return result;
+                return Ler(TAM_RESPOSTA, null, out ResultBuff, (k, b, t) => UCBioAPI_SC_TypeA_ActiveState(m_hUCBioBSP, b, t, (ushort)nLED));
             }
         }
     }

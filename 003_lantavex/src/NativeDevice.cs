@@ -14,7 +14,6 @@ namespace lantavex
 
         /// <summary>Nível de log: só saem as linhas de nível menor ou igual (0 = nenhuma).</summary>
         public static int verbosity = ERROR;
-        private static bool semBiblioteca = false;
 
         protected JObject config;
         public string ip;
@@ -50,33 +49,20 @@ namespace lantavex
             }
         }
 
+        /// <summary>Entrega a linha de log ao siin4j (verbose_base) se o nível dela passa no de verbosity.</summary>
         private void verbose(int level, string tag, string msg)
         {
             if (level > verbosity)
                 return;
-            string line = tag + " " + GetType().Name + ": " + msg;
-            if (!semBiblioteca)
+            IntPtr p = Marshal.StringToHGlobalAnsi(tag + " " + GetType().Name + ": " + msg);
+            try
             {
-                IntPtr p = Marshal.StringToHGlobalAnsi(line);
-                try
-                {
-                    NativeLibrary.verbose_base(p);
-                    return;
-                }
-                catch (DllNotFoundException)
-                {
-                    semBiblioteca = true;
-                }
-                catch (EntryPointNotFoundException)
-                {
-                    semBiblioteca = true;
-                }
-                finally
-                {
-                    Marshal.FreeHGlobal(p);
-                }
+                NativeLibrary.verbose_base(p);
             }
-            Console.Error.WriteLine(line);
+            finally
+            {
+                Marshal.FreeHGlobal(p);
+            }
         }
 
         public void verboseDEBUG(string msg) { verbose(DEBUG, "DEBUG", msg); }

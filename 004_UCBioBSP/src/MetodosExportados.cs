@@ -56,11 +56,6 @@ namespace UCBioBSP
             return UCBioAPI.Error.NONE;
         }
 
-        internal static uint UCBioAPI_InitEx(out uint hUCBioBSP)
-        {
-            return UCBioAPI_Init(out hUCBioBSP);
-        }
-
         /// <summary>
         /// O handle do módulo é o mesmo para todos; quem fecha o sensor é CloseDevice.
         /// </summary>
@@ -86,11 +81,6 @@ namespace UCBioBSP
             infoInicial = *(UCBioAPI.Type.INIT_INFO_0*)pInitInfo;
             Cadastro.numMaxCadastroDigitais = (int)infoInicial.MaxFingersForEnroll;
             return UCBioAPI.Error.NONE;
-        }
-
-        internal static unsafe uint UCBioAPI_EnumerateDevice(uint hHandle, uint* pNumDevice, short** ppDeviceID, UCBioAPI._UCBioAPI_DEVICE_INFO_EX** ppDeviceInfoEx)
-        {
-            return UCBioAPI_EnumerateDeviceEx(hHandle, pNumDevice, ppDeviceID, ppDeviceInfoEx, 0, null);
         }
 
         /// <summary>
@@ -150,11 +140,6 @@ namespace UCBioBSP
             return UCBioAPI.Error.FUCTION_NOT_SUPPORTED;
         }
 
-        internal static unsafe uint UCBioAPI_AdjustDevice(uint hHandle, UCBioAPI._UCBioAPI_WINDOW_OPTION* pWindowOption)
-        {
-            return UCBioAPI.Error.FUCTION_NOT_SUPPORTED;
-        }
-
         internal static short UCBioAPI_GetOpenedDeviceID(uint hHandle)
         {
             return cama.Iniciada ? ID_DISPOSITIVO : UCBioAPI.Type.DEVICE_ID.NONE;
@@ -171,16 +156,6 @@ namespace UCBioBSP
         {
             return 0;
         }
-
-        internal static int UCBioAPI_SetTemplateFormat(uint hHandle, uint TemplateFormat)
-        {
-            return (int)UCBioAPI.Error.FUCTION_NOT_SUPPORTED;
-        }
-
-        internal static int UCBioAPI_SetLiveDetectLevel(uint hHandle, uint LiveDetectLevel)
-        {
-            return (int)UCBioAPI.Error.FUCTION_NOT_SUPPORTED;
-        }
         #endregion
 
         #region FIR por handle
@@ -190,16 +165,6 @@ namespace UCBioBSP
         internal static uint UCBioAPI_FreeFIRHandle(uint hFIR)
         {
             return UCBioAPI.Error.NONE;
-        }
-
-        internal static unsafe uint UCBioAPI_GetFIRFromHandle(uint hFIR, UCBioAPI._UCBioAPI_FIR* pFIR)
-        {
-            return UCBioAPI_GetExtendedFIRFromHandle(hFIR, pFIR, (uint)UCBioAPI.Type.FIR_FORMAT.STANDARD);
-        }
-
-        internal static unsafe uint UCBioAPI_GetHeaderFromHandle(uint hFIR, UCBioAPI.Type.FIR_HEADER* pHeader)
-        {
-            return UCBioAPI_GetExtendedHeaderFromHandle(hFIR, pHeader, (uint)UCBioAPI.Type.FIR_FORMAT.STANDARD);
         }
 
         /// <summary>
@@ -250,11 +215,6 @@ namespace UCBioBSP
         internal static unsafe uint UCBioAPI_FreePayload(UCBioAPI._UCBioAPI_FIR_PAYLOAD* pPayload)
         {
             return UCBioAPI.Error.NONE;
-        }
-
-        internal static unsafe uint UCBioAPI_GetTextFIRFromHandle(uint hFIR, UCBioAPI._UCBioAPI_FIR_TEXTENCODE* pTextFIR, int bIsWide)
-        {
-            return UCBioAPI_GetExtendedTextFIRFromHandle(hFIR, pTextFIR, bIsWide, (uint)UCBioAPI.Type.FIR_FORMAT.STANDARD);
         }
 
         /// <summary>
@@ -500,11 +460,6 @@ namespace UCBioBSP
             return UCBioAPI.Error.NONE;
         }
 
-        internal static unsafe uint UCBioAPI_ImportDataToFIR(uint hHandle, UCBioAPI.Export._UCBioAPI_EXPORT_DATA* pExportData, ushort nPurpose, uint* phProcessedFIR)
-        {
-            return UCBioAPI_ImportDataToFIREx(hHandle, pExportData, nPurpose, (ushort)UCBioAPI.Type.FIR_DATA_TYPE.PROCESSED, phProcessedFIR, null);
-        }
-
         /// <summary>
         /// Cada dedo volta ao buffer da CamaBio com a primeira amostra (a Cama guarda uma por dedo).
         /// </summary>
@@ -567,27 +522,6 @@ namespace UCBioBSP
             pExportAuditData->AuditData = null;
             pExportAuditData->FingerNum = 0;
             return UCBioAPI.Error.NONE;
-        }
-
-        /// <summary>A Cama só lê os seus próprios templates e imagens.</summary>
-        internal static unsafe uint UCBioAPI_TemplateToFIR(uint hHandle, byte* pFDxData, uint nFDxDataSize, uint nFDxDataType, ushort nPurpose, uint* phProcessedFIR)
-        {
-            return UCBioAPI.Error.FUCTION_NOT_SUPPORTED;
-        }
-
-        internal static unsafe uint UCBioAPI_TemplateToFIREx(uint hHandle, byte* pFDxData, uint nFDxDataSize, uint nFDxTemplateSize, uint nFDxDataType, ushort nPurpose, uint* phProcessedFIR)
-        {
-            return UCBioAPI.Error.FUCTION_NOT_SUPPORTED;
-        }
-
-        internal static unsafe uint UCBioAPI_ImportBioAPIOpaqueToFIRHandle(uint hHandle, byte* pBioAPIOpaqueData, uint* phFIR, void* oReserved)
-        {
-            return UCBioAPI.Error.FUCTION_NOT_SUPPORTED;
-        }
-
-        internal static unsafe uint UCBioAPI_ImageToAuditFIR(uint hHandle, UCBioAPI.Export._UCBioAPI_EXPORT_AUDIT_DATA* pExportAuditData, uint* phAuditFIR)
-        {
-            return UCBioAPI.Error.FUCTION_NOT_SUPPORTED;
         }
         #endregion
 
@@ -767,13 +701,6 @@ namespace UCBioBSP
         internal static unsafe uint UCBioAPI_GetFpCountFromFastSearchDB(uint hHandle, uint* pDataCount)
         {
             *pDataCount = (uint)baseBusca.Count;
-            return UCBioAPI.Error.NONE;
-        }
-
-        internal static unsafe uint UCBioAPI_GetFpInfoFromFastSearchDB(uint hHandle, uint nDataIndex, UCBioAPI.FastSearch.FP_INFO* pFpInfo)
-        {
-            if (nDataIndex >= baseBusca.Count) return UCBioAPI.Error.INVALID_PARAMETER;
-            *pFpInfo = baseBusca[(int)nDataIndex].Info;
             return UCBioAPI.Error.NONE;
         }
 

@@ -1,7 +1,6 @@
 /*
- * Logging overloads for a message with or without an EventLogEntryType, a stack label, or an
- * exception; each writes one entry to the USBio_LOG event log (on Mono, where MONO_EVENTLOG_TYPE
- * points); a failure to write is ignored.
+ * Declares logging overloads for a message with or without an EventLogEntryType, a stack label, or
+ * an exception; each returns without side effects.
  */
 using System;
 using System.Diagnostics;
@@ -23,29 +22,18 @@ namespace UCBioBSP
 
         public void WriteEntry(String input, EventLogEntryType entryType)
         {
-            try
-            {
-                if (!EventLog.SourceExists(SOURCE)) EventLog.CreateEventSource(SOURCE, LOG_NAME);
-                EventLog.WriteEntry(SOURCE, input, entryType);
-            }
-            catch
-            {
-            }
         }
 
         public void WriteEntry(String input)
         {
-            WriteEntry(input, EventLogEntryType.Information);
         }
 
         public void WriteEntryStack(String inicio)
         {
-            WriteEntry(inicio + Environment.NewLine + Environment.StackTrace);
         }
 
         public void WriteEntry(Exception ex)
         {
-            WriteEntry(ex.ToString(), EventLogEntryType.Error);
         }
     }
 }

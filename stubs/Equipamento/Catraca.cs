@@ -346,7 +346,6 @@ namespace EquipamentoStandIn
                     case 0x0E: resposta = FinalizarColeta(); break;
                     case 0x12:
                         memoria.Formatar();
-                        if (Leitor != null) Leitor.Formatar();
                         Escrever("Memória formatada.");
                         resposta = new byte[] { 0x12 };
                         break;

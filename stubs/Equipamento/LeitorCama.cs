@@ -13,7 +13,7 @@ namespace EquipamentoStandIn
     /// <summary>
     /// Leitor biométrico Cama simulado (stand-in).
     /// </summary>
-    public class LeitorCama : LeitorSerial
+    public class LeitorCama : Leitor
     {
         /// <summary>
         /// Quantidade de posições (33 crachás por página, 91 páginas).
@@ -25,8 +25,6 @@ namespace EquipamentoStandIn
 
         private readonly byte[][] crachas = new byte[POSICOES][];
         private readonly byte[][] registros = new byte[POSICOES][];
-
-        public LeitorCama() { }
 
         public override char Tipo
         {
@@ -82,9 +80,7 @@ namespace EquipamentoStandIn
                 switch (cmd)
                 {
                     case 0x00: // informações: cadastradas, livres e firmware (Int16 LE)
-                        int ocupadas = 0;
-                        foreach (byte[] c in crachas)
-                            if (c != null) ocupadas++;
+                        int ocupadas = Ocupadas;
                         resposta[1] = 1;
                         resposta.AddRange(BitConverter.GetBytes((short)ocupadas));
                         resposta.AddRange(BitConverter.GetBytes((short)(POSICOES - ocupadas)));

@@ -15,7 +15,7 @@ namespace EquipamentoStandIn
     /// <summary>
     /// Leitor biométrico Suprema simulado (stand-in).
     /// </summary>
-    public class LeitorSuprema : LeitorSerial
+    public class LeitorSuprema : Leitor
     {
         // Comandos
         private const byte SET_PARAM = 0x01, GET_PARAM = 0x02, SAVE_PARAM = 0x03, GET_TEMPLATE = 0x04,

@@ -19,9 +19,9 @@ namespace EquipamentoStandIn
     /// <summary>
     /// Leitor biométrico Virdi simulado (stand-in).
     /// </summary>
-    public class LeitorVirdi : LeitorSerial
+    public class LeitorVirdi : Leitor
     {
-        public const int FIRMWARE_ANTIGO = 0x263110, FIRMWARE_PEDE_ATUALIZACAO = 0x263206, FIRMWARE_NOVO = 0x263207;
+        public const int FIRMWARE_ANTIGO = 0x263110, FIRMWARE_NOVO = 0x263207;
 
         // Comandos
         private const byte TEMPLATE_SEND = 0x01, TEMPLATE_RSP = 0x02, ENQ = 0x03, SYNC = 0x04, LFD_CONTROL = 0x05,

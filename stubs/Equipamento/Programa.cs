@@ -43,7 +43,7 @@ namespace EquipamentoStandIn
             char tipo = opcoes.TryGetValue("leitor", out v) ? char.ToUpperInvariant(v[0]) : 'N';
             if (tipo != 'N')
             {
-                catraca.Leitor = Leitores.Criar(tipo, opcoes);
+                catraca.Leitor = Leitor.Criar(tipo, opcoes);
                 if (catraca.Leitor == null) { Console.Error.WriteLine("leitor desconhecido: " + tipo); return 2; }
             }
             catraca.Saida = Console.Out;

@@ -62,15 +62,19 @@ namespace Sdk_Inner_Rep
         public void LerResultado(int i) { atual = i >= 0 && i < resultados.Count ? resultados[i] : new Empregado { Status = Codigo(Situacao.NaoRealizada) }; }
         public int LerStatus() { return atual.Status; }
 
+        /// <summary>A lista enviada passa a ser a dos resultados; sem conexão, todas as entradas ficam não realizadas.</summary>
+        bool Receber(List<Empregado> lista)
+        {
+            resultados = new List<Empregado>(lista);
+            if (Conectar() != null) return true;
+            foreach (Empregado r in resultados) r.Status = Codigo(Situacao.NaoRealizada);
+            return false;
+        }
+
         /// <summary>Envia a lista de inclusão/alteração: 0 se o relógio a recebeu, 1 se não há conexão.</summary>
         protected int EnviarEmpregados(bool validarCpf)
         {
-            resultados = new List<Empregado>(listaEmpregados);
-            if (Conectar() == null)
-            {
-                foreach (Empregado r in resultados) r.Status = Codigo(Situacao.NaoRealizada);
-                return 1;
-            }
+            if (!Receber(listaEmpregados)) return 1;
             foreach (Empregado r in resultados)
             {
                 Empregado emp = Achar(estado, r);
@@ -99,12 +103,7 @@ namespace Sdk_Inner_Rep
         /// <summary>Envia a lista de exclusão: 0 se o relógio a recebeu, 1 se não há conexão.</summary>
         protected int EnviarExclusao()
         {
-            resultados = new List<Empregado>(listaExclusao);
-            if (Conectar() == null)
-            {
-                foreach (Empregado r in resultados) r.Status = Codigo(Situacao.NaoRealizada);
-                return 1;
-            }
+            if (!Receber(listaExclusao)) return 1;
             foreach (Empregado r in resultados)
             {
                 Empregado emp = Achar(estado, r);

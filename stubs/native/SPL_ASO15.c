@@ -13,7 +13,6 @@
 #include <unistd.h>
 
 #define TAM_TEMPLATE 498
-#define MAX_BD 1000
 
 static int iniciado = 0;
 static int levantado = 0;            /* o dedo saiu do sensor depois do último template */
@@ -21,9 +20,6 @@ static int imagem_ok = 0;            /* há uma imagem capturada desde o último
 static char dedo_imagem[128];        /* o dedo da imagem capturada */
 static unsigned int leituras = 0;    /* conta as leituras, semente do ruído */
 static unsigned char brilho = 100;
-static char caminho_bd[1024];
-static struct { unsigned int usuario; unsigned char dedo; } bd[MAX_BD];
-static int quant_bd = 0;
 
 /* O dedo é o valor de SPL_ASO15_DEDO ou, se ele nomeia um arquivo, a primeira linha do arquivo (lida a cada vez). */
 static const char *dedo_atual(void)
@@ -68,15 +64,15 @@ int SFEP_Uninitialize(void)
     return 0;
 }
 
+/* A base interna do sensor fica vazia: nada do que a 004 chama grava nela (os templates ficam na CamaBio). */
 int SFEP_SetDatabasePath(const char *caminho)
 {
-    snprintf(caminho_bd, sizeof caminho_bd, "%s", caminho ? caminho : "");
+    (void)caminho;
     return 0;
 }
 
 int SFEP_RemoveAll(void)
 {
-    quant_bd = 0;
     return 0;
 }
 
@@ -89,7 +85,7 @@ int SFEP_GetBrightness(unsigned char *b)
 
 int SFEP_GetEnrollCount(void)
 {
-    return quant_bd;
+    return 0;
 }
 
 int SFEP_SetConfig(void *hwnd)
@@ -206,14 +202,9 @@ int SFEP_GetTemplateForRegister(unsigned char *tres, unsigned char *res)
     return 0;
 }
 
+/* -1: a base vazia não tem o dedo. */
 int SFEP_RemoveTemplate(unsigned int usuario, unsigned char dedo)
 {
-    int i;
-    for (i = 0; i < quant_bd; i++)
-        if (bd[i].usuario == usuario && bd[i].dedo == dedo)
-        {
-            bd[i] = bd[--quant_bd];
-            return 0;
-        }
+    (void)usuario; (void)dedo;
     return -1;
 }

@@ -18,17 +18,16 @@ namespace Brarerix.Comunicador
     {
         private List<LinhaArquivo> linhas = new List<LinhaArquivo>();
         private int capacidade;
-        private int tamanhoChave;
+        private const int TAMANHO_CHAVE = 16;
 
         /// <summary>
         /// Construtor da classe.
         /// </summary>
         /// <param name="capacidade">Quantidade máxima de linhas</param>
-        /// <param name="tamanhoLinha">Tamanho dos dados da linha</param>
+        /// <param name="tamanhoLinha">Tamanho dos dados da linha (não usado: a linha é guardada inteira)</param>
         public LinhasArquivo(int capacidade, int tamanhoLinha)
         {
             this.capacidade = capacidade;
-            this.tamanhoChave = 16;
         }
 
         /// <summary>
@@ -62,7 +61,7 @@ namespace Brarerix.Comunicador
         {
             linhas.Sort(delegate(LinhaArquivo a, LinhaArquivo b)
             {
-                return string.CompareOrdinal(a.ValorLidoArquivo.Substring(0, tamanhoChave), b.ValorLidoArquivo.Substring(0, tamanhoChave));
+                return string.CompareOrdinal(a.ValorLidoArquivo.Substring(0, TAMANHO_CHAVE), b.ValorLidoArquivo.Substring(0, TAMANHO_CHAVE));
             });
         }
 

@@ -10,7 +10,7 @@ namespace Brarerix.LogEventos
     public class Log
     {
         private string caminhoNomeLog;
-        private long tamanhoMaximo = 5 * 1024 * 1024;
+        private long tamanhoMaximo;
         private bool debugAtivo;
         private object trava = new object();
 

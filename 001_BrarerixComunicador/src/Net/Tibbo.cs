@@ -74,7 +74,7 @@ namespace Brarerix.Net
         {
             List<string> respostas = new List<string>();
 
-            foreach (TibboInfo modulo in Buscar(ComunicadorDefs.Config.EnderecoBusca, COMANDO_BUSCA, tempoBusca, false))
+            foreach (TibboInfo modulo in Buscar(ComunicadorDefs.Config.EnderecoBusca, tempoBusca, false))
             {
                 string chave = modulo.NumeroEquipamento + ";" + modulo.IP + ";" + modulo.Porta;
                 if (respostas.Contains(chave))
@@ -106,7 +106,7 @@ namespace Brarerix.Net
         public StatusIOPortaTibbo BuscaModulo(string ip, int timeout, out TibboInfo info)
         {
             info = null;
-            List<TibboInfo> modulos = Buscar(ip, COMANDO_BUSCA, timeout, true);
+            List<TibboInfo> modulos = Buscar(ip, timeout, true);
             if (modulos.Count == 0)
                 return StatusIOPortaTibbo.NoData;
 
@@ -122,14 +122,8 @@ namespace Brarerix.Net
         /// <returns>O IP do cliente conectado, ou vazio</returns>
         public string ObterIPModuloConectado(string ip, int timeout)
         {
-            byte[] resposta = Consultar(ip, COMANDO_CONECTADO, timeout);
-            return resposta == null ? "" : Encoding.ASCII.GetString(resposta).Trim();
-        }
-
-        private byte[] Consultar(string endereco, string comando, int timeout)
-        {
-            List<byte[]> respostas = Receber(endereco, comando, timeout, true);
-            return respostas.Count == 0 ? null : respostas[0];
+            List<byte[]> respostas = Receber(ip, COMANDO_CONECTADO, timeout, true);
+            return respostas.Count == 0 ? "" : Encoding.ASCII.GetString(respostas[0]).Trim();
         }
 
         /// <summary>
@@ -165,11 +159,11 @@ namespace Brarerix.Net
         /// <summary>
         /// Busca os módulos: cada resposta é "serie;ip;porta;statusConexao;statusIP".
         /// </summary>
-        private List<TibboInfo> Buscar(string endereco, string comando, int tempo, bool primeiro)
+        private List<TibboInfo> Buscar(string endereco, int tempo, bool primeiro)
         {
             List<TibboInfo> modulos = new List<TibboInfo>();
 
-            foreach (byte[] resposta in Receber(endereco, comando, tempo, primeiro))
+            foreach (byte[] resposta in Receber(endereco, COMANDO_BUSCA, tempo, primeiro))
             {
                 string[] campos = Encoding.ASCII.GetString(resposta).Trim().Split(';');
                 int porta;

@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 
 namespace Brarerix.Util
 {
@@ -71,17 +70,7 @@ namespace Brarerix.Util
         /// <returns>Texto hexadecimal</returns>
         public static string ByteArrayToHexStr(byte[] dados)
         {
-            if (dados == null)
-                return "";
-
-            StringBuilder texto = new StringBuilder(dados.Length * 3);
-            for (int i = 0; i < dados.Length; i++)
-            {
-                if (i > 0)
-                    texto.Append(' ');
-                texto.Append(dados[i].ToString("X2"));
-            }
-            return texto.ToString();
+            return dados == null ? "" : BitConverter.ToString(dados).Replace('-', ' ');
         }
     }
 }

@@ -422,10 +422,10 @@ namespace UCBioBSP.Cama
             qualidade = 0;
             byte[] template = new byte[498];
 
-            // The timeout is in seconds; zero or a negative value falls back to 10. The same value
-            // is both passed to the native call and compared against elapsed milliseconds / 1000.
+            // Zero or a negative value falls back to 10000. The same value is both passed to the
+            // native call and compared against elapsed milliseconds multiplied by 1000.
             if (timeOut <= 0)
-                timeOut = 10;
+                timeOut = 10000;
 
             if (handle != IntPtr.Zero)
             { MetodosExportados.escrevenoLOG("antes SFEP_SetConfig"); ASO15_DEF.SFEP_SetConfig(handle); }

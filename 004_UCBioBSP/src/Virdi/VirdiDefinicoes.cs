@@ -9,7 +9,7 @@ namespace UCBioBSP.Virdi
     public class VirdiDefinicoes : UCBioAPI
     {
         /// <summary>
-        /// Versão nas quatro partes da versão do arquivo (ex.: "4,1,0,2"); ocupa os mesmos 8 bytes de
+        /// Versão nas quatro partes da versão do arquivo (ex.: 4.1.0.2); ocupa os mesmos 8 bytes de
         /// Type.VERSION (Major = Major1 | Major2 &lt;&lt; 16, Minor = Minor1 | Minor2 &lt;&lt; 16).
         /// </summary>
         public struct ucbioapi_version

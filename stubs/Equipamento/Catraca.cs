@@ -1,6 +1,7 @@
 // Stand-in: o equipamento que o Comunicador (001) controla, uma catraca com seu módulo de rede e o leitor biométrico
-// no canal 1, simulado para testes e exemplos. Escuta só em 127.0.0.1: TCP (quadros de shared/PROTOCOLO.md, porta
-// 5151 por padrão) e UDP (busca de módulos, porta 32767 por padrão). Guarda estado real: relógio com deslocamento,
+// no canal 1, simulado para testes e exemplos. Escuta só em 127.0.0.1: TCP (quadros de
+// 001_BrarerixComunicador/src/Net/Protocolo/ProtocoloPacotes.cs, porta 5151 por padrão) e UDP (busca de módulos de
+// 001_BrarerixComunicador/src/Net/Tibbo.cs, porta 32767 por padrão). Guarda estado real: relógio com deslocamento,
 // memória de 4096 x 264 bytes (configuração, usuários, registros), sessão e acesso em andamento.
 // Os comandos digitados (Executar) fazem o papel de uma pessoa na catraca; veja Programa.cs.
 using System;

@@ -7,13 +7,8 @@ using Xunit;
 
 namespace Comunicador.Tests
 {
-    public class AcessoTests
+    public class AcessoTests : IClassFixture<Ambiente>
     {
-        public AcessoTests()
-        {
-            Ambiente.Preparar();
-        }
-
         [Fact]
         public void SolicitacaoRespostaEStatus()
         {

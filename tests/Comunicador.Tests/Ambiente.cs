@@ -12,8 +12,9 @@ namespace Comunicador.Tests
     /// <summary>
     /// Ambiente dos testes: Comunicador.ini ao lado da dll com a busca em 127.0.0.1 numa porta UDP própria desta execução,
     /// uma pasta temporária própria, e o stand-in do equipamento iniciado no mesmo processo em portas livres.
+    /// Cada classe de testes o tem como fixture (IClassFixture), que o xunit cria antes dela e de seus Comunicadores.
     /// </summary>
-    static class Ambiente
+    public class Ambiente
     {
         public static readonly string Pasta;
         public static readonly int PortaBusca;
@@ -42,13 +43,6 @@ namespace Comunicador.Tests
         private static int PortaBuscaLida()
         {
             return ComunicadorDefs.Config.PortaBusca;
-        }
-
-        /// <summary>
-        /// Prepara o ambiente. Cada classe de testes o chama no seu construtor, antes de criar um Comunicador.
-        /// </summary>
-        public static void Preparar()
-        {
         }
 
         /// <summary>Nova pasta vazia dentro da pasta dos testes.</summary>

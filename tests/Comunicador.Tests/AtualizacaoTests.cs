@@ -9,13 +9,8 @@ using Xunit;
 
 namespace Comunicador.Tests
 {
-    public class AtualizacaoTests
+    public class AtualizacaoTests : IClassFixture<Ambiente>
     {
-        public AtualizacaoTests()
-        {
-            Ambiente.Preparar();
-        }
-
         private static string Usuario(string cracha, string nome, string bio, string responsavel, int tipo)
         {
             return string.Format("{0};{1,-16};{2};{3};{4}", cracha, nome, bio, responsavel, tipo);

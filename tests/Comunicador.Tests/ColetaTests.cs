@@ -6,13 +6,8 @@ using Xunit;
 
 namespace Comunicador.Tests
 {
-    public class ColetaTests
+    public class ColetaTests : IClassFixture<Ambiente>
     {
-        public ColetaTests()
-        {
-            Ambiente.Preparar();
-        }
-
         private static Equipamento Conectar(Catraca catraca, params string[] registros)
         {
             foreach (string registro in registros)

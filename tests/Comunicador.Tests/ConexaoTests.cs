@@ -10,13 +10,8 @@ using Xunit;
 
 namespace Comunicador.Tests
 {
-    public class ConexaoTests
+    public class ConexaoTests : IClassFixture<Ambiente>
     {
-        public ConexaoTests()
-        {
-            Ambiente.Preparar();
-        }
-
         [Fact]
         public void LocalizarEquipamentos()
         {

@@ -4,13 +4,8 @@ using Xunit;
 
 namespace Comunicador.Tests
 {
-    public class InicializacaoTests
+    public class InicializacaoTests : IClassFixture<Ambiente>
     {
-        public InicializacaoTests()
-        {
-            Ambiente.Preparar();
-        }
-
         [Fact]
         public void InicializarEscreveOLogNaPastaDoIniERepetidoResponde4()
         {

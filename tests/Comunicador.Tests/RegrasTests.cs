@@ -6,13 +6,8 @@ using Xunit;
 
 namespace Comunicador.Tests
 {
-    public class RegrasTests
+    public class RegrasTests : IClassFixture<Ambiente>
     {
-        public RegrasTests()
-        {
-            Ambiente.Preparar();
-        }
-
         [Fact]
         public void BcdDeCrachasEDatas()
         {

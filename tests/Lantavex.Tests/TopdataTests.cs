@@ -36,8 +36,8 @@ namespace Lantavex.Tests
         static DateTime Hora(JObject r) { return DateTime.ParseExact((string)r["time"], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture); }
 
         public static IEnumerable<object[]> Drivers = new[] {
-            new object[] { "Topdata1510", "pis", "12345678919", "98765432109", "99999999999" },
-            new object[] { "Topdata671", "cpf", "52998224725", "93541134780", "98765432100" } };
+            new object[] { "Topdata1510", "pis", "12345678919" },
+            new object[] { "Topdata671", "cpf", "52998224725" } };
 
         [Theory, InlineData("Topdata1510"), InlineData("Topdata671")]
         public void GetInfo_le_o_relogio(string d)
@@ -64,16 +64,7 @@ namespace Lantavex.Tests
         }
 
         [Theory, MemberData(nameof(Drivers))]
-        public void SendUsers_inclui_e_conta_os_enviados(string d, string k, string a, string b, string c)
-        {
-            JObject r = Lantavex.Json(Novo(d), "SendUsers", "[" + U(k, a, "Ana", "11") + "," + U(k, b, "Bruno", "12") + "]");
-            Assert.Equal(2, (int)r["result"]);
-            Assert.Equal(0, (int)De(r, k, a)["code"]);
-            Assert.Equal(0, (int)De(r, k, b)["code"]);
-        }
-
-        [Theory, MemberData(nameof(Drivers))]
-        public void GetUsers_devolve_o_que_foi_enviado(string d, string k, string a, string b, string c)
+        public void GetUsers_devolve_o_que_foi_enviado(string d, string k, string a)
         {
             string p = Novo(d);
             Lantavex.Json(p, "SendUsers", "[" + U(k, a, "Ana Maria de Souza Lima", "11", ",\"senha\":\"4321\"") + "]");
@@ -85,11 +76,12 @@ namespace Lantavex.Tests
             Assert.Equal("11", (string)u["nro_cartao"][0]["nro"]);
         }
 
-        [Theory, MemberData(nameof(Drivers))]
+        [Theory, InlineData("Topdata1510", "pis", "12345678919", "98765432109", "99999999999")]
+        [InlineData("Topdata671", "cpf", "52998224725", "93541134780", "98765432100")]
         public void SendUsers_altera_e_exclui_com_o_resultado_do_relogio_para_cada_usuario(string d, string k, string a, string b, string c)
         {
             string p = Novo(d);
-            Lantavex.Json(p, "SendUsers", "[" + U(k, a, "Ana", "11") + "," + U(k, b, "Bruno", "12") + "]");
+            Assert.Equal(2, (int)Lantavex.Json(p, "SendUsers", "[" + U(k, a, "Ana", "11") + "," + U(k, b, "Bruno", "12") + "]")["result"]);
             JObject r = Lantavex.Json(p, "SendUsers", "[" + U(k, a, "Ana", "21") + "," + U(k, b, "Bruno", "12", ",\"tipo_operacao\":\"3\"")
                                                       + "," + U(k, c, "Caio", "13", ",\"tipo\":\"excluir\"") + "]");
             Assert.Equal(3, r["results"].Count());
@@ -143,7 +135,7 @@ namespace Lantavex.Tests
         }
 
         [Theory, MemberData(nameof(Drivers))]
-        public void GetEvents_le_do_nsr_atual_e_devolve_o_proximo(string d, string k, string a, string b, string c)
+        public void GetEvents_le_do_nsr_atual_e_devolve_o_proximo(string d, string k, string a)
         {
             string p = Novo(d);
             Lantavex.Json(p, "SendUsers", "[" + U(k, a, "Ana", "11") + "]");
@@ -164,7 +156,7 @@ namespace Lantavex.Tests
         }
 
         [Theory, MemberData(nameof(Drivers))]
-        public void Chave_errada_ou_relogio_inexistente_falham(string d, string k, string a, string b, string c)
+        public void Chave_errada_ou_relogio_inexistente_falham(string d, string k, string a)
         {
             string errada = Novo(d, "", "k2");
             Assert.Equal("0001-01-01 00:00:00", (string)Lantavex.Json(errada, "GetTime")["time"]);

@@ -1,34 +1,87 @@
 namespace Brarerix.Comunicador
 {
     /// <summary>
-    /// Pacote do protocolo do leitor Suprema: comando, parâmetro, tamanho, flag e dados estendidos.
+    /// Representa o pacote de dados utilizado no protocolo suprema.
     /// </summary>
-    class PacoteSuprema
+    internal class PacoteSuprema
     {
-        private byte comando;
-        private int parametro;
-        private int tamanho;
-        private byte flag;
-        private byte[] dados;
+        #region Atributos
 
-        internal byte Comando { get { return comando; } set { comando = value; } }
-        internal int Parametro { get { return parametro; } set { parametro = value; } }
-        internal int Tamanho { get { return tamanho; } set { tamanho = value; } }
-        internal byte Flag { get { return flag; } set { flag = value; } }
-        internal byte[] Dados { get { return dados; } set { dados = value; } }
+        byte comando;
+        int parametro;
+        int tamanho;
+        byte flag;
+        byte[] dados;
 
+        #endregion
+
+        #region Propriedades
+
+        /// <summary>
+        /// Obtém ou atribui o comando.
+        /// </summary>
+        internal byte Comando
+        {
+            get { return this.comando; }
+            set { this.comando = value; }
+        }
+
+        /// <summary>
+        /// Obtém ou atribui o parâmetro.
+        /// </summary>
+        internal int Parametro
+        {
+            get { return this.parametro; }
+            set { this.parametro = value; }
+        }
+
+        /// <summary>
+        /// Obtém ou atribui o tamanho dos dados.
+        /// </summary>
+        internal int Tamanho
+        {
+            get { return this.tamanho; }
+            set { this.tamanho = value; }
+        }
+
+        /// <summary>
+        /// Obtém ou atribui a flag.
+        /// </summary>
+        internal byte Flag
+        {
+            get { return this.flag; }
+            set { this.flag = value; }
+        }
+
+        /// <summary>
+        /// Obtém ou atribui os dados estendidos.
+        /// </summary>
+        internal byte[] Dados
+        {
+            get { return this.dados; }
+            set { this.dados = value; }
+        }
+
+        #endregion
+
+        #region Construtor
+        /// <summary>
+        /// Construtor da classe.
+        /// </summary>
         public PacoteSuprema()
         {
-            Limpar();
+            this.Limpar();
         }
+
+        #endregion
 
         internal void Limpar()
         {
-            comando = 0;
-            parametro = 0;
-            tamanho = 0;
-            flag = 0;
-            dados = null;
+            this.comando = 0;
+            this.parametro = 0;
+            this.tamanho = 0;
+            this.flag = 0;
+            this.dados = null;
         }
     }
 }

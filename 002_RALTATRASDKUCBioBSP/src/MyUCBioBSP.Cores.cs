@@ -3,14 +3,14 @@ using System.Runtime.InteropServices;
 
 namespace RALTATRA.SDK.UCBioBSP
 {
-    // Núcleos das sobrecargas públicas: convertem os tipos gerenciados nas estruturas nativas
-    // da SwitchCV, chamam a função nativa e trazem o resultado de volta.
+    // Cores of the public overloads: they convert the managed types into the native structures
+    // of SwitchCV, call the native function and bring the result back.
     public partial class UCBioAPI
     {
         #region Marshalling
 
-        // INPUT_FIR -> _UCBioAPI_INPUT_FIR em memória nativa; null quando não há FIR.
-        private static unsafe _UCBioAPI_INPUT_FIR* AlocarInputFIR(Type.INPUT_FIR InputFIR)
+        // INPUT_FIR -> _UCBioAPI_INPUT_FIR in native memory; null when there is no FIR.
+        private static unsafe _UCBioAPI_INPUT_FIR* AllocInputFIR(Type.INPUT_FIR InputFIR)
         {
             if (InputFIR == null) return null;
 
@@ -31,7 +31,7 @@ namespace RALTATRA.SDK.UCBioBSP
                     _UCBioAPI_FIR* pFIR = (_UCBioAPI_FIR*)Marshal.AllocHGlobal(sizeof(_UCBioAPI_FIR));
                     pFIR->Format = fir.Format;
                     pFIR->Header = fir.Header;
-                    pFIR->Data = (byte*)AlocarBytes(fir.Data);
+                    pFIR->Data = (byte*)AllocBytes(fir.Data);
                     pInput->InputFIR.FIR = pFIR;
                     break;
                 case Type.INPUT_FIR_FORM.TEXTENCODE:
@@ -52,7 +52,7 @@ namespace RALTATRA.SDK.UCBioBSP
             return pInput;
         }
 
-        private static unsafe void LiberarInputFIR(_UCBioAPI_INPUT_FIR* pInput)
+        private static unsafe void FreeInputFIR(_UCBioAPI_INPUT_FIR* pInput)
         {
             if (pInput == null) return;
 
@@ -65,35 +65,35 @@ namespace RALTATRA.SDK.UCBioBSP
             Marshal.FreeHGlobal((IntPtr)pInput);
         }
 
-        private static IntPtr AlocarBytes(byte[] Dados)
+        private static IntPtr AllocBytes(byte[] Data)
         {
-            if (Dados == null) return IntPtr.Zero;
-            IntPtr p = Marshal.AllocHGlobal(Math.Max(Dados.Length, 1));
-            Marshal.Copy(Dados, 0, p, Dados.Length);
+            if (Data == null) return IntPtr.Zero;
+            IntPtr p = Marshal.AllocHGlobal(Math.Max(Data.Length, 1));
+            Marshal.Copy(Data, 0, p, Data.Length);
             return p;
         }
 
-        private static unsafe byte[] CopiarBytes(byte* Dados, uint Tamanho)
+        private static unsafe byte[] CopyBytes(byte* Data, uint Length)
         {
-            byte[] retorno = new byte[Tamanho];
-            if (Dados != null && Tamanho > 0) Marshal.Copy((IntPtr)Dados, retorno, 0, (int)Tamanho);
-            return retorno;
+            byte[] buffer = new byte[Length];
+            if (Data != null && Length > 0) Marshal.Copy((IntPtr)Data, buffer, 0, (int)Length);
+            return buffer;
         }
 
-        // Payload de entrada (texto ANSI) para o novo template.
-        private static unsafe void AlocarPayload(Type.FIR_PAYLOAD Payload, _UCBioAPI_FIR_PAYLOAD* pPayload)
+        // Input payload (ANSI text) for the new template.
+        private static unsafe void AllocPayload(Type.FIR_PAYLOAD Payload, _UCBioAPI_FIR_PAYLOAD* pPayload)
         {
             pPayload->Length = 0;
             pPayload->Data = null;
             if (Payload == null || Payload.Data == null) return;
 
-            byte[] dados = System.Text.Encoding.Default.GetBytes(Payload.Data + "\0");
-            pPayload->Data = (byte*)AlocarBytes(dados);
-            pPayload->Length = (uint)dados.Length - 1;
+            byte[] data = System.Text.Encoding.Default.GetBytes(Payload.Data + "\0");
+            pPayload->Data = (byte*)AllocBytes(data);
+            pPayload->Length = (uint)data.Length - 1;
         }
 
-        // Payload devolvido pela SwitchCV quando o template confere; a memória é dela.
-        private static unsafe void LerPayload(bool Result, Type.FIR_PAYLOAD Payload, _UCBioAPI_FIR_PAYLOAD* pPayload)
+        // Payload returned by SwitchCV when the template matches; the memory belongs to it.
+        private static unsafe void ReadPayload(bool Result, Type.FIR_PAYLOAD Payload, _UCBioAPI_FIR_PAYLOAD* pPayload)
         {
             if (Result && Payload != null && pPayload->Data != null)
                 Payload.Data = Marshal.PtrToStringAnsi((IntPtr)pPayload->Data, (int)pPayload->Length);
@@ -102,7 +102,7 @@ namespace RALTATRA.SDK.UCBioBSP
                 UCBioAPI_FreePayload(pPayload);
         }
 
-        private static unsafe void AlocarWindowOption(Type.WINDOW_OPTION WindowOption, _UCBioAPI_WINDOW_OPTION* pInfo)
+        private static unsafe void AllocWindowOption(Type.WINDOW_OPTION WindowOption, _UCBioAPI_WINDOW_OPTION* pInfo)
         {
             pInfo->Length = (uint)sizeof(_UCBioAPI_WINDOW_OPTION);
             pInfo->WindowStyle = WindowOption.WindowStyle;
@@ -139,30 +139,33 @@ namespace RALTATRA.SDK.UCBioBSP
             if (op2 != null)
             {
                 pInfo->Option2 = (_UCBioAPI_WINDOW_OPTION_2*)Marshal.AllocHGlobal(sizeof(_UCBioAPI_WINDOW_OPTION_2));
-                byte* cores = &pInfo->Option2->FPForeColorR;
+                byte* colors = &pInfo->Option2->FPForeColorR;
                 for (int i = 0; i < 3; i++)
                 {
-                    cores[i] = op2.FPForeColor[i];
-                    cores[3 + i] = op2.FPBackColor[i];
+                    colors[i] = op2.FPForeColor[i];
+                    colors[3 + i] = op2.FPBackColor[i];
                 }
-                byte* dedos = &pInfo->Option2->DisableFingerForEnrollRT;
+                byte* fingers = &pInfo->Option2->DisableFingerForEnrollRT;
                 for (int i = 0; i < 10; i++)
-                    dedos[i] = op2.DisableFingerForEnroll[i];
+                    fingers[i] = op2.DisableFingerForEnroll[i];
                 pInfo->Option2->Reserved1 = op2.Reserved1;
                 pInfo->Option2->Reserved2 = (void*)op2.Reserved2;
             }
         }
 
-        private static unsafe string TextoAnsi(sbyte* Texto, int Maximo)
+        private static unsafe string AnsiText(sbyte* Text, int MaxLength)
         {
             int n = 0;
-            while (n < Maximo && Texto[n] != 0) n++;
-            return new string(Texto, 0, n);
+            while (n < MaxLength && Text[n] != 0) n++;
+            return new string(Text, 0, n);
         }
 
         #endregion
 
         #region Cores
+        /// <summary>
+        /// Enumerate the connected devices and retrieves information about available devices.
+        /// </summary>
         public unsafe uint EnumerateDeviceEx(
             out uint NumDevice,
             out short[] DeviceID,
@@ -182,7 +185,7 @@ namespace RALTATRA.SDK.UCBioBSP
             DeviceInfoEx = new Type.DEVICE_INFO_EX[0];
             if (result != Error.NONE) return result;
 
-            // Os vetores pertencem à SwitchCV (liberados no Terminate ou na próxima enumeração).
+            // The arrays belong to SwitchCV (freed on Terminate or on the next enumeration).
             NumDevice = tmpNumDevice;
             DeviceID = new short[tmpNumDevice];
             DeviceInfoEx = new Type.DEVICE_INFO_EX[tmpNumDevice];
@@ -192,10 +195,10 @@ namespace RALTATRA.SDK.UCBioBSP
                 _UCBioAPI_DEVICE_INFO_EX* p = &pDeviceInfoEx[i];
                 DeviceInfoEx[i].NameID = p->NameID;
                 DeviceInfoEx[i].Instance = p->Instance;
-                DeviceInfoEx[i].Name = TextoAnsi(&p->Name01, 64);
-                DeviceInfoEx[i].Description = TextoAnsi(&p->Description001, 256);
-                DeviceInfoEx[i].Dll = TextoAnsi(&p->Dll01, 64);
-                DeviceInfoEx[i].Sys = TextoAnsi(&p->Sys01, 64);
+                DeviceInfoEx[i].Name = AnsiText(&p->Name01, 64);
+                DeviceInfoEx[i].Description = AnsiText(&p->Description001, 256);
+                DeviceInfoEx[i].Dll = AnsiText(&p->Dll01, 64);
+                DeviceInfoEx[i].Sys = AnsiText(&p->Sys01, 64);
                 DeviceInfoEx[i].Brightness = p->Brightness;
                 DeviceInfoEx[i].Contrast = p->Contrast;
                 DeviceInfoEx[i].Gain = p->Gain;
@@ -212,6 +215,9 @@ namespace RALTATRA.SDK.UCBioBSP
             return result;
         }
 
+        /// <summary>
+        /// Retrieves the FIR associated with a Handle.
+        /// </summary>
         public unsafe uint GetFIRFromHandle(
             Type.HFIR hFIR,
             out Type.FIR FIR,
@@ -229,7 +235,7 @@ namespace RALTATRA.SDK.UCBioBSP
             {
                 FIR.Format = tmpFIR.Format;
                 FIR.Header = tmpFIR.Header;
-                FIR.Data = CopiarBytes(tmpFIR.Data, tmpFIR.Header.DataLength);
+                FIR.Data = CopyBytes(tmpFIR.Data, tmpFIR.Header.DataLength);
 
                 UCBioAPI_FreeFIR(&tmpFIR);
             }
@@ -237,6 +243,9 @@ namespace RALTATRA.SDK.UCBioBSP
             return result;
         }
 
+        /// <summary>
+        /// Converts an input FIR that contains a RAW image into a Processed FIR.
+        /// </summary>
         public unsafe uint Process(
             Type.INPUT_FIR CapturedFIR,
             out Type.HFIR ProcessedFIR
@@ -246,9 +255,9 @@ namespace RALTATRA.SDK.UCBioBSP
             ProcessedFIR = null;
 
             uint tmpProcessedFIR = 0;
-            _UCBioAPI_INPUT_FIR* piCapturedFIR = AlocarInputFIR(CapturedFIR);
+            _UCBioAPI_INPUT_FIR* piCapturedFIR = AllocInputFIR(CapturedFIR);
             result = UCBioAPI_Process(m_hUCBioBSP, piCapturedFIR, &tmpProcessedFIR);
-            LiberarInputFIR(piCapturedFIR);
+            FreeInputFIR(piCapturedFIR);
 
             if (result == Error.NONE)
                 ProcessedFIR = new Type.HFIR(tmpProcessedFIR);
@@ -256,6 +265,9 @@ namespace RALTATRA.SDK.UCBioBSP
             return result;
         }
 
+        /// <summary>
+        /// Creates an updated fingerprint template.
+        /// </summary>
         public unsafe uint CreateTemplate(
             Type.INPUT_FIR CapturedFIR,
             Type.INPUT_FIR StoredTemplate,
@@ -268,15 +280,15 @@ namespace RALTATRA.SDK.UCBioBSP
 
             uint tmpNewTemplate = 0;
             _UCBioAPI_FIR_PAYLOAD tmpPayload;
-            AlocarPayload(Payload, &tmpPayload);
-            _UCBioAPI_INPUT_FIR* piCapturedFIR = AlocarInputFIR(CapturedFIR);
-            _UCBioAPI_INPUT_FIR* piStoredTemplate = AlocarInputFIR(StoredTemplate);
+            AllocPayload(Payload, &tmpPayload);
+            _UCBioAPI_INPUT_FIR* piCapturedFIR = AllocInputFIR(CapturedFIR);
+            _UCBioAPI_INPUT_FIR* piStoredTemplate = AllocInputFIR(StoredTemplate);
 
             result = UCBioAPI_CreateTemplate(m_hUCBioBSP, piCapturedFIR, piStoredTemplate, &tmpNewTemplate,
                 tmpPayload.Data != null ? &tmpPayload : null);
 
-            LiberarInputFIR(piCapturedFIR);
-            LiberarInputFIR(piStoredTemplate);
+            FreeInputFIR(piCapturedFIR);
+            FreeInputFIR(piStoredTemplate);
             Marshal.FreeHGlobal((IntPtr)tmpPayload.Data);
 
             if (result == Error.NONE)
@@ -285,6 +297,9 @@ namespace RALTATRA.SDK.UCBioBSP
             return result;
         }
 
+        /// <summary>
+        /// Verifies whether or not the processed sample matches with the specified template.
+        /// </summary>
         public unsafe uint VerifyMatch(
             Type.INPUT_FIR CapturedFIR,
             Type.INPUT_FIR StoredTemplate,
@@ -295,6 +310,9 @@ namespace RALTATRA.SDK.UCBioBSP
             return VerifyMatchEx(CapturedFIR, StoredTemplate, out Result, Payload, null);
         }
 
+        /// <summary>
+        /// Verifies whether or not the processed sample matches with the specified template, in extended ways.
+        /// </summary>
         public unsafe uint VerifyMatchEx(
             Type.INPUT_FIR CapturedFIR,
             Type.INPUT_FIR StoredTemplate,
@@ -307,8 +325,8 @@ namespace RALTATRA.SDK.UCBioBSP
 
             int tmpResult = 0;
             _UCBioAPI_FIR_PAYLOAD tmpPayload = new _UCBioAPI_FIR_PAYLOAD();
-            _UCBioAPI_INPUT_FIR* piCapturedFIR = AlocarInputFIR(CapturedFIR);
-            _UCBioAPI_INPUT_FIR* piStoredTemplate = AlocarInputFIR(StoredTemplate);
+            _UCBioAPI_INPUT_FIR* piCapturedFIR = AllocInputFIR(CapturedFIR);
+            _UCBioAPI_INPUT_FIR* piStoredTemplate = AllocInputFIR(StoredTemplate);
 
             if (MatchOption0 == null)
             {
@@ -318,9 +336,9 @@ namespace RALTATRA.SDK.UCBioBSP
             {
                 _UCBioAPI_MATCH_OPTION_0 tmpOption = new _UCBioAPI_MATCH_OPTION_0();
                 tmpOption.StructureType = MatchOption0.StructureType;
-                byte* dedos = &tmpOption.NoMatchFinger_Unknown;
+                byte* fingers = &tmpOption.NoMatchFinger_Unknown;
                 for (int i = 0; i < 11; i++)
-                    dedos[i] = MatchOption0.NoMatchFinger[i];
+                    fingers[i] = MatchOption0.NoMatchFinger[i];
                 tmpOption.Reserved1 = MatchOption0.Reserved1;
                 tmpOption.Reserved2 = MatchOption0.Reserved2;
                 tmpOption.Reserved3 = MatchOption0.Reserved3;
@@ -333,11 +351,11 @@ namespace RALTATRA.SDK.UCBioBSP
                 result = UCBioAPI_VerifyMatchEx(m_hUCBioBSP, piCapturedFIR, piStoredTemplate, &tmpResult, &tmpPayload, &tmpOption);
             }
 
-            LiberarInputFIR(piCapturedFIR);
-            LiberarInputFIR(piStoredTemplate);
+            FreeInputFIR(piCapturedFIR);
+            FreeInputFIR(piStoredTemplate);
 
             Result = tmpResult != 0;
-            LerPayload(result == Error.NONE && Result, Payload, &tmpPayload);
+            ReadPayload(result == Error.NONE && Result, Payload, &tmpPayload);
 
             return result;
         }
@@ -357,10 +375,10 @@ namespace RALTATRA.SDK.UCBioBSP
             uint tmpNewTemplate = 0;
             uint tmpAuditData = 0;
             _UCBioAPI_FIR_PAYLOAD tmpPayload;
-            AlocarPayload(Payload, &tmpPayload);
+            AllocPayload(Payload, &tmpPayload);
             _UCBioAPI_WINDOW_OPTION tmpWindowOption = new _UCBioAPI_WINDOW_OPTION();
-            if (WindowOption != null) AlocarWindowOption(WindowOption, &tmpWindowOption);
-            _UCBioAPI_INPUT_FIR* piStoredTemplate = AlocarInputFIR(StoredTemplate);
+            if (WindowOption != null) AllocWindowOption(WindowOption, &tmpWindowOption);
+            _UCBioAPI_INPUT_FIR* piStoredTemplate = AllocInputFIR(StoredTemplate);
 
             result = UCBioAPI_Enroll(
                 m_hUCBioBSP,
@@ -372,7 +390,7 @@ namespace RALTATRA.SDK.UCBioBSP
                 WindowOption != null ? &tmpWindowOption : null
             );
 
-            LiberarInputFIR(piStoredTemplate);
+            FreeInputFIR(piStoredTemplate);
             Marshal.FreeHGlobal((IntPtr)tmpPayload.Data);
             if (WindowOption != null) ClearWindowOption(ref tmpWindowOption);
             GC.KeepAlive(WindowOption);
@@ -401,8 +419,8 @@ namespace RALTATRA.SDK.UCBioBSP
             uint tmpAuditData = 0;
             _UCBioAPI_FIR_PAYLOAD tmpPayload = new _UCBioAPI_FIR_PAYLOAD();
             _UCBioAPI_WINDOW_OPTION tmpWindowOption = new _UCBioAPI_WINDOW_OPTION();
-            if (WindowOption != null) AlocarWindowOption(WindowOption, &tmpWindowOption);
-            _UCBioAPI_INPUT_FIR* piStoredTemplate = AlocarInputFIR(StoredTemplate);
+            if (WindowOption != null) AllocWindowOption(WindowOption, &tmpWindowOption);
+            _UCBioAPI_INPUT_FIR* piStoredTemplate = AllocInputFIR(StoredTemplate);
 
             result = UCBioAPI_Verify(
                 m_hUCBioBSP,
@@ -414,12 +432,12 @@ namespace RALTATRA.SDK.UCBioBSP
                 WindowOption != null ? &tmpWindowOption : null
             );
 
-            LiberarInputFIR(piStoredTemplate);
+            FreeInputFIR(piStoredTemplate);
             if (WindowOption != null) ClearWindowOption(ref tmpWindowOption);
             GC.KeepAlive(WindowOption);
 
             Result = tmpResult != 0;
-            LerPayload(result == Error.NONE && Result, Payload, &tmpPayload);
+            ReadPayload(result == Error.NONE && Result, Payload, &tmpPayload);
             if (result == Error.NONE && AuditData != null) AuditData.hFIR = tmpAuditData;
 
             return result;
@@ -428,6 +446,9 @@ namespace RALTATRA.SDK.UCBioBSP
 
         public partial class Export
         {
+            /// <summary>
+            /// Extracts a fingerprint ANSI-FIR377 / ISO-FIR378 / INCITS-FIR378 template from the RAW-FIR / Intermediate-FIR / Encrypted-FIR.
+            /// </summary>
             public unsafe uint FIRToTemplate(
                 Type.INPUT_FIR CapturedFIR,
                 out EXPORT_DATA ExportData,
@@ -438,9 +459,9 @@ namespace RALTATRA.SDK.UCBioBSP
                 ExportData = new EXPORT_DATA();
 
                 _UCBioAPI_EXPORT_DATA tmpExportData = new _UCBioAPI_EXPORT_DATA();
-                _UCBioAPI_INPUT_FIR* piFIR = AlocarInputFIR(CapturedFIR);
+                _UCBioAPI_INPUT_FIR* piFIR = AllocInputFIR(CapturedFIR);
                 result = UCBioAPI_FIRToTemplate(m_hUCBioBSP, piFIR, &tmpExportData, ExportType);
-                LiberarInputFIR(piFIR);
+                FreeInputFIR(piFIR);
 
                 if (result != Error.NONE) return result;
 
@@ -456,7 +477,7 @@ namespace RALTATRA.SDK.UCBioBSP
                     ExportData.FingerInfo[i].FingerID = pFinger->FingerID;
                     ExportData.FingerInfo[i].Template = new TEMPLATE_BLOCK[tmpExportData.SamplesPerFinger];
                     for (int j = 0; j < tmpExportData.SamplesPerFinger; j++)
-                        ExportData.FingerInfo[i].Template[j].Data = CopiarBytes(pFinger->Template[j].Data, pFinger->Template[j].Length);
+                        ExportData.FingerInfo[i].Template[j].Data = CopyBytes(pFinger->Template[j].Data, pFinger->Template[j].Length);
                 }
 
                 UCBioAPI_FreeExportData(&tmpExportData);
@@ -464,6 +485,9 @@ namespace RALTATRA.SDK.UCBioBSP
                 return result;
             }
 
+            /// <summary>
+            /// Create a Processed FIR from the specified ExportData.
+            /// </summary>
             public unsafe uint ImportDataToFIREx(
                 EXPORT_DATA ExportData,
                 Type.FIR_PURPOSE Purpose,
@@ -490,9 +514,9 @@ namespace RALTATRA.SDK.UCBioBSP
                     pFinger->Template = (_UCBioAPI_TEMPLATE_BLOCK*)Marshal.AllocHGlobal(Math.Max(1, (int)ExportData.SamplesPerFinger) * sizeof(_UCBioAPI_TEMPLATE_BLOCK));
                     for (int j = 0; j < ExportData.SamplesPerFinger; j++)
                     {
-                        byte[] dados = ExportData.FingerInfo[i].Template[j].Data;
-                        pFinger->Template[j].Length = dados == null ? 0 : (uint)dados.Length;
-                        pFinger->Template[j].Data = (byte*)AlocarBytes(dados);
+                        byte[] data = ExportData.FingerInfo[i].Template[j].Data;
+                        pFinger->Template[j].Length = data == null ? 0 : (uint)data.Length;
+                        pFinger->Template[j].Data = (byte*)AllocBytes(data);
                     }
                 }
 
@@ -513,6 +537,9 @@ namespace RALTATRA.SDK.UCBioBSP
                 return result;
             }
 
+            /// <summary>
+            /// Retrieves ExportAuditData (image data) from the RAW-FIR, or Intermediate-FIR, or Encrypted-FIR.
+            /// </summary>
             public unsafe uint AuditFIRToImage(
                 Type.INPUT_FIR AuditFIR,
                 out EXPORT_AUDIT_DATA ExportAuditData
@@ -522,9 +549,9 @@ namespace RALTATRA.SDK.UCBioBSP
                 ExportAuditData = new EXPORT_AUDIT_DATA();
 
                 _UCBioAPI_EXPORT_AUDIT_DATA tmpAuditData = new _UCBioAPI_EXPORT_AUDIT_DATA();
-                _UCBioAPI_INPUT_FIR* piAuditFIR = AlocarInputFIR(AuditFIR);
+                _UCBioAPI_INPUT_FIR* piAuditFIR = AllocInputFIR(AuditFIR);
                 result = UCBioAPI_AuditFIRToImage(m_hUCBioBSP, piAuditFIR, &tmpAuditData);
-                LiberarInputFIR(piAuditFIR);
+                FreeInputFIR(piAuditFIR);
 
                 if (result != Error.NONE) return result;
 
@@ -540,7 +567,7 @@ namespace RALTATRA.SDK.UCBioBSP
                     ExportAuditData.AuditData[i].FingerID = pAudit->FingerID;
                     ExportAuditData.AuditData[i].Image = new IMAGE_DATA[tmpAuditData.SamplesPerFinger];
                     for (int j = 0; j < tmpAuditData.SamplesPerFinger; j++)
-                        ExportAuditData.AuditData[i].Image[j].Data = CopiarBytes(pAudit->Image[j].Data, pAudit->Image[j].Length);
+                        ExportAuditData.AuditData[i].Image[j].Data = CopyBytes(pAudit->Image[j].Data, pAudit->Image[j].Length);
                 }
 
                 UCBioAPI_FreeExportAuditData(&tmpAuditData);
@@ -551,6 +578,9 @@ namespace RALTATRA.SDK.UCBioBSP
 
         public partial class FastSearch
         {
+            /// <summary>
+            /// Adds a fingerprint (PROCESSED-FIR format) to a fast search DB.
+            /// </summary>
             public unsafe uint AddFIR(
                 Type.INPUT_FIR CapturedFIR,
                 uint UserID,
@@ -561,26 +591,26 @@ namespace RALTATRA.SDK.UCBioBSP
                 SampleInfo = new FP_INFO[0];
 
                 SAMPLE_INFO tmpSampleInfo = new SAMPLE_INFO();
-                _UCBioAPI_INPUT_FIR* piCapturedFIR = AlocarInputFIR(CapturedFIR);
+                _UCBioAPI_INPUT_FIR* piCapturedFIR = AllocInputFIR(CapturedFIR);
                 result = UCBioAPI_AddFIRToFastSearchDB(m_hUCBioBSP, piCapturedFIR, UserID, &tmpSampleInfo);
-                LiberarInputFIR(piCapturedFIR);
+                FreeInputFIR(piCapturedFIR);
 
                 if (result != Error.NONE) return result;
 
-                // Uma entrada por amostra: SampleCount traz a contagem de cada dedo (Unknown, RT ... LL).
-                byte* contagem = &tmpSampleInfo.SampleCount.Unknown;
+                // One entry per sample: SampleCount holds the count of each finger (Unknown, RT ... LL).
+                byte* counts = &tmpSampleInfo.SampleCount.Unknown;
                 int total = 0;
-                for (int dedo = 0; dedo < 11; dedo++) total += contagem[dedo];
+                for (int finger = 0; finger < 11; finger++) total += counts[finger];
 
                 SampleInfo = new FP_INFO[total];
                 int n = 0;
-                for (int dedo = 0; dedo < 11; dedo++)
+                for (int finger = 0; finger < 11; finger++)
                 {
-                    for (int amostra = 0; amostra < contagem[dedo]; amostra++)
+                    for (int sample = 0; sample < counts[finger]; sample++)
                     {
                         SampleInfo[n].ID = UserID;
-                        SampleInfo[n].FingerID = (byte)dedo;
-                        SampleInfo[n].SampleNumber = (byte)amostra;
+                        SampleInfo[n].FingerID = (byte)finger;
+                        SampleInfo[n].SampleNumber = (byte)sample;
                         n++;
                     }
                 }
@@ -588,6 +618,9 @@ namespace RALTATRA.SDK.UCBioBSP
                 return result;
             }
 
+            /// <summary>
+            /// Verifies whether or not the PROCESSED-FIR matches with fingerprints in a fast search DB.
+            /// </summary>
             public unsafe uint Identify(
                 Type.INPUT_FIR CapturedFIR,
                 uint SecuLevel,
@@ -607,10 +640,10 @@ namespace RALTATRA.SDK.UCBioBSP
                     tmpCallbackInfo.UserCallBackParam = (void*)CallbackInfo.UserCallBackParam;
                 }
 
-                _UCBioAPI_INPUT_FIR* piCapturedFIR = AlocarInputFIR(CapturedFIR);
+                _UCBioAPI_INPUT_FIR* piCapturedFIR = AllocInputFIR(CapturedFIR);
                 result = UCBioAPI_IdentifyFIRFromFastSearchDB(m_hUCBioBSP, piCapturedFIR, SecuLevel, &tmpFpInfo,
                     CallbackInfo != null ? &tmpCallbackInfo : null);
-                LiberarInputFIR(piCapturedFIR);
+                FreeInputFIR(piCapturedFIR);
                 GC.KeepAlive(CallbackInfo);
 
                 FpInfo = tmpFpInfo;

@@ -112,7 +112,7 @@ namespace Brarerix.Comunicador
                 caminhoArquivo = Path.GetDirectoryName(
                     Assembly.GetExecutingAssembly().Location);
             else
-                Directory.Exists(caminhoArquivo);
+                Directory.CreateDirectory(caminhoArquivo);
 
             if (String.IsNullOrEmpty(nomeArquivo))
                 nomeArquivo = String.Format("{0}.bcm", numeroSerie);
@@ -158,6 +158,8 @@ namespace Brarerix.Comunicador
                 //Abrindo o arquivo para leitura
                 sr = new BinaryReader(File.Open(nomeArquivo, FileMode.Open, FileAccess.Read), Encoding.GetEncoding(1252));
             }
+            else
+                throw new FileNotFoundException(string.Format("O arquivo {0} não existe.", nomeArquivo), nomeArquivo);
 
             qtdResponsaveis = 0;
             qtdDigitais = 0;

@@ -203,9 +203,13 @@ namespace Brarerix.Comunicador
                     }
                     else
                     {
-                        //enquanto nao pode efetuar a confirmação do comando
-                        while (retornoComandoCama.aguardandoRespostaComando == 0)
+                        //enquanto nao pode efetuar a confirmação do comando (no máximo o tempo de espera da resposta)
+                        for (int espera = 0; retornoComandoCama.aguardandoRespostaComando == 0 && espera < ESPERA_RESPOSTA; espera++)
                             Thread.Sleep(1);
+
+                        //Ninguém espera por este pacote: descartar
+                        if (retornoComandoCama.aguardandoRespostaComando == 0)
+                            return;
 
                         // Se pacote é nulo, aconteceu algo muito errado. Log.
                         if (pacote == null)
@@ -241,12 +245,10 @@ namespace Brarerix.Comunicador
         private int EnviaPacoteEquipamento(byte[] pacote, bool aguardaACK)
         {
             //verificar se possui algum comando de biometria sendo enviado, caso contrario sinalizar o inicio do envio do comando
-            if (enviandoPacote == 1)
+            //Iniciar o processo de envio do comando para o equipamento -> valor default no equipamento eh 0 e o valor 1 indica que o envio eh de um comando biométrico
+            if (Interlocked.CompareExchange(ref enviandoPacote, 1, 0) == 1)
                 //Equipamento ocupado enviando outro comando codigo do retorno eh baseado no esquema de retorno em modo online mas equipamento ocupado
                 return EQUIPAMENTO_OCUPADO;
-
-            //Iniciar o processo de envio do comando para o equipamento -> valor default no equipamento eh 0 e o valor 1 indica que o envio eh de um comando biométrico
-            Interlocked.CompareExchange(ref enviandoPacote, 1, 0);
 
             try
             {
@@ -668,7 +670,7 @@ namespace Brarerix.Comunicador
         internal bool GravarArquivoUsuariosExportados(FileStream arquivoDestino, UsuariosBio usuariosBio)
         {
             int size, templateSize, count2, pos;
-            byte[] buffer = null;
+            byte[] buffer = new byte[0];
             try
             {
                 if (usuariosBio.QuantidadeTemplatesListaUsr > 0 && usuariosBio.TamanhoTemplate > 0)
@@ -737,7 +739,7 @@ namespace Brarerix.Comunicador
         public bool GravarArquivoUsuarios(FileStream arquivoDestino, UsuariosBio usuariosBio)
         {
             int size, count2;
-            byte[] buffer = null;
+            byte[] buffer = new byte[0];
 
             try
             {

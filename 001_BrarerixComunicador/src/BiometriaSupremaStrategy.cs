@@ -184,7 +184,7 @@ namespace Brarerix.Comunicador {
                 return Constantes.ERRO_SUCESSO;
 
             logEventos.AdicionarErro(String.Format("Erro ao tentar escrever no parâmetro 0x{0:x2} do leitor biométrico o valor 0x{1:x2}. Cod. Erro: 0x{2:x2}", parametro, valor, protocoloBio.Pacote.Flag));
-            return res;
+            return Constantes.ERRO_ENVIAR_COMANDO;
         }
 
         //Retorna o valor no campo tamanho do pacote
@@ -265,8 +265,8 @@ namespace Brarerix.Comunicador {
             if (strValorParametro.IndexOf("$") != -1) {
                 strValorParametro = strValorParametro.Replace("$", "");
                 auxValor = Convert.ToInt32(strValorParametro, 16);
-            } else if (strValorParametro.IndexOf("0x") != -1) {
-                strValorParametro = strValorParametro.Replace("0x", "");
+            } else if (strValorParametro.ToLower().IndexOf("0x") != -1) {
+                strValorParametro = strValorParametro.ToLower().Replace("0x", "");
                 auxValor = Convert.ToInt32(strValorParametro, 16);
             } else
                 auxValor = Convert.ToInt32(strValorParametro);
@@ -306,9 +306,11 @@ namespace Brarerix.Comunicador {
             try {
                 if (protocolo == 1) {
                     if (pacote[1] != (int)ComandosSuprema.rspSYNC) {
-                        while (retornoComandoSuprema.aguardandoRespostaComando == 0) {
+                        for (int espera = 0; retornoComandoSuprema.aguardandoRespostaComando == 0 && espera < ESPERA_RESPOSTA; espera++) {
                             Thread.Sleep(1);
                         }
+                        if (retornoComandoSuprema.aguardandoRespostaComando == 0)
+                            return; // Ninguém espera por este pacote: descarta
                         retornoComandoSuprema.dadosRecebidos = pacote;
                         Interlocked.CompareExchange(ref retornoComandoSuprema.aguardandoRespostaComando, 0, 1);
                     } else {
@@ -612,12 +614,12 @@ namespace Brarerix.Comunicador {
         
         public int ListarUsuarios() {
             int res;
-            int responseDelay = 0x31;
+            int responseDelay = 0x3A;
             int numFalhasSeguidas = 0;
             int numSucessos = 0;
             int iNumPacotes = 0;
             int tentativasTotal = 10;
-            int totalPacotes = 0;
+            int totalPacotes = -1;
             DadosUsuarios dadosUsuarios = new DadosUsuarios();
             byte[] buf4Bytes = new byte[4];
 
@@ -627,9 +629,9 @@ namespace Brarerix.Comunicador {
                 return res;
 
             while ((numFalhasSeguidas <= tentativasTotal) && 
-                   ((iNumPacotes < totalPacotes) || (totalPacotes == 0))) { //Se totalPacote=0, é porque o pacote não havia sido recebido
+                   ((iNumPacotes < totalPacotes) || (totalPacotes == -1))) { //Se totalPacote=-1, é porque o pacote não havia sido recebido
                 iNumPacotes = 0;
-                totalPacotes = 0;
+                totalPacotes = -1;
                 logEventos.AdicionarInformacao("Enviando o comando de listar usuários");
                 res = EnviarComandoBiometria((byte)ComandosSuprema.cmdLIST_USER, 0, 384, 0, null, true);
                 if (res != Constantes.ERRO_SUCESSO) {
@@ -731,7 +733,7 @@ namespace Brarerix.Comunicador {
         }
 
         public bool GravarArquivoUsuarios(FileStream arquivoDestino, UsuariosBio usuariosBio) {
-            Byte[] buffer = null;
+            Byte[] buffer = new Byte[0];
             try {
 
                 if (usuariosBio.QuantidadeTemplatesListaUsr > 0 && usuariosBio.TamanhoTemplate > 0) {
@@ -1081,7 +1083,7 @@ namespace Brarerix.Comunicador {
                         numErros = 0;
                         templatesSuporte++;
                         iUsuario++;
-                        SetProgress(1, String.Format("Lendo digital {0}/{1}", (iUsuario + 1), usuariosBioBackup.QuantidadeUsuarios));
+                        SetProgress(1, String.Format("Lendo digital {0}/{1}", iUsuario, usuariosBioBackup.QuantidadeUsuarios));
 
                         // Ajusta response delay 
                         if (templatesSuporte > reduzirResDelay && responseDelay > normalResDelay) {

@@ -74,7 +74,8 @@ namespace Brarerix.Comunicador
                     }
                     else
                     {
-                        while (retornoComandoVirdi.aguardandoRespostaComando == 0) Thread.Sleep(1);
+                        for (int espera = 0; retornoComandoVirdi.aguardandoRespostaComando == 0 && espera < ESPERA_RESPOSTA; espera++) Thread.Sleep(1);
+                        if (retornoComandoVirdi.aguardandoRespostaComando == 0) return; // Ninguém espera por este pacote: descarta
                         if (pacote == null) logEventos.AdicionarErro("Pacote NULL.");
                         retornoComandoVirdi.dadosRecebidos = pacote;
                         Interlocked.CompareExchange(ref retornoComandoVirdi.aguardandoRespostaComando, 0, 1);
@@ -111,11 +112,10 @@ namespace Brarerix.Comunicador
         #endregion
         private int EnviaPacoteEquipamento(byte[] pacote, bool aguardaACK)
         {
-            if (enviandoPacote == 1)
+            if (Interlocked.CompareExchange(ref this.enviandoPacote, 1, 0) == 1)
             {
                 return ERR_RESPOSTA_OCUPADO;
             }
-            Interlocked.CompareExchange(ref this.enviandoPacote, 1, 0);
             try
             {
                 if (protocoloPac != null)
@@ -358,9 +358,9 @@ namespace Brarerix.Comunicador
                 strValorParametro = strValorParametro.Replace("$", "");
                 return Convert.ToInt32(strValorParametro, 16);
             }
-            else if (strValorParametro.IndexOf("0x") != -1)
+            else if (strValorParametro.ToLower().IndexOf("0x") != -1)
             {
-                strValorParametro = strValorParametro.Replace("0x", "");            
+                strValorParametro = strValorParametro.ToLower().Replace("0x", "");            
                 return Convert.ToInt32(strValorParametro, 16);
             }
             return Convert.ToInt32(strValorParametro);
@@ -1284,7 +1284,7 @@ namespace Brarerix.Comunicador
                     return ERR_DESCONHECIDO;
                 }
             }
-            return SUCESSO;
+            return retorno;
         }
 
         private int GravarTemplatesPacotesDigital(int idUsuario, ref TUserRecordVirdi userRecord, ref TFPRecordVirdi fpRecordVirdi)
@@ -1439,6 +1439,11 @@ namespace Brarerix.Comunicador
                         logEventos.AdicionarErro(String.Format("Ocorreu um erro ao executar o comando 0x{0:x2}. Erro: 0x{1:x2}. Usuário: {2}", comandoResposta, protocoloBio.Pacote.ErroCode, idUsuario));
                         return ERR_DESCONHECIDO;
                     }
+                }
+                else
+                {
+                    logEventos.AdicionarErro(String.Format("Não foi possível restaurar a(s) digital(is) do usuário: {0}", idUsuario));
+                    return retorno;
                 }
             }
             return SUCESSO;

@@ -54,6 +54,8 @@ namespace Brarerix.Comunicador
             }
             catch(Exception ex)
             {
+                if (stream != null)
+                    stream.Close();
                 stream = null;
                 logEventos.AdicionarExcecao(string.Format("Erro ao criar\u0007brir o arquivo {0} do equipamento {1}.", nomeArquivo, numEquipamento), ex);
                 throw ex;
@@ -358,25 +360,25 @@ namespace Brarerix.Comunicador
                 }
                 if (nomeCampo.Equals("DataRegistro", StringComparison.CurrentCultureIgnoreCase) == true)
                 {
-                    stringValor = string.Format("{0:" + formatoCampo + "}", registro.DataHora);
+                    stringValor = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:" + formatoCampo + "}", registro.DataHora);
                     stringValor = stringValor.Replace('/', row["Valor_Separador"].ToString()[0]);
                 }
 
                 if (nomeCampo.Equals("HorarioRegistro", StringComparison.CurrentCultureIgnoreCase) == true)
                 {
-                    stringValor = string.Format("{0:" + formatoCampo + "}", registro.DataHora);
+                    stringValor = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:" + formatoCampo + "}", registro.DataHora);
                     stringValor = stringValor.Replace(':', row["Valor_Separador"].ToString()[0]);
                 }
 
                 if (nomeCampo.Equals("DataColeta", StringComparison.CurrentCultureIgnoreCase) == true)
                 {
-                    stringValor = string.Format("{0:" + formatoCampo + "}", DateTime.Now);
+                    stringValor = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:" + formatoCampo + "}", DateTime.Now);
                     stringValor = stringValor.Replace('/', row["Valor_Separador"].ToString()[0]);
                 }
 
                 if (nomeCampo.Equals("HorarioColeta", StringComparison.CurrentCultureIgnoreCase) == true)
                 {
-                    stringValor = string.Format("{0:" + formatoCampo + "}", DateTime.Now);
+                    stringValor = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:" + formatoCampo + "}", DateTime.Now);
                     stringValor = stringValor.Replace(':', row["Valor_Separador"].ToString()[0]);
                 }
             }

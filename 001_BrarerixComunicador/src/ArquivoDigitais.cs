@@ -69,7 +69,10 @@ namespace Brarerix.Comunicador
                 {
                     pw.Write((byte)1);
                     pw.Write(cabecalhoAt.tamDigital);
-                    pw.Write(fr.ReadBytes( cabecalhoAt.tamDigital));
+                    byte[] digital = fr.ReadBytes( cabecalhoAt.tamDigital);
+                    if (digital.Length < cabecalhoAt.tamDigital)
+                        throw new EndOfStreamException();
+                    pw.Write(digital);
                 }
                 
                 return 0;

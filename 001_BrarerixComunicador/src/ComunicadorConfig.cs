@@ -122,8 +122,8 @@ namespace Brarerix.Comunicador
             else
             {
                 debugAtivo = false;
-                tamMaximoLog = 5;
-                pastaLog = "";
+                int.TryParse(arqConfiguracao.IniReadValue(LOG_SECAO, LOG_CHAVE_TAMMAXIMO, "5"), out tamMaximoLog);
+                pastaLog = arqConfiguracao.IniReadValue(LOG_SECAO, LOG_CHAVE_PASTA, pastaLog);
             }
 
             enderecoBusca = arqConfiguracao.IniReadValue(REDE_SECAO, REDE_CHAVE_ENDERECOBUSCA, enderecoBusca);

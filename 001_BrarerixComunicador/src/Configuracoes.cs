@@ -386,6 +386,13 @@ namespace Brarerix.Comunicador
                 posicaoFinalDados = arquivoCriptografia[posicaoInicialDados];
             }
 
+            if (posicaoInicialDados + 48 >= arquivoCriptografia.Length)
+            {
+                comunicadorObjetos.LogEventos.AdicionarErro(String.Format("Erro do arquivo {0}. Motivo: {1}", valorParametro,
+                                                                          "Tamanho do arquivo insuficiente para fornecer os dados necessários."));
+                return false;
+            }
+
             //20 posições da criptografia
             for (x = posicaoInicialDados + 25; x <= posicaoInicialDados + 44; x++)
             {
@@ -430,11 +437,11 @@ namespace Brarerix.Comunicador
             //Valida o digito vefificador.
             int h1, h2;
 
-            h1 = int.Parse(hexa1, System.Globalization.NumberStyles.AllowHexSpecifier);
-            h2 = int.Parse(hexa2, System.Globalization.NumberStyles.AllowHexSpecifier);
-
             try
             {
+                h1 = int.Parse(hexa1, System.Globalization.NumberStyles.AllowHexSpecifier);
+                h2 = int.Parse(hexa2, System.Globalization.NumberStyles.AllowHexSpecifier);
+
                 if (h1 == 0 || h2 == 0 || h1 == 0x0F || h2 == 0x0F)
                 {
                     comunicadorObjetos.LogEventos.AdicionarErro(String.Format("Erro do arquivo {0}. Motivo: {1}", valorParametro,
@@ -483,7 +490,7 @@ namespace Brarerix.Comunicador
             parametro.AddValor("001", 0x01);
             parametros.Add(parametro);
 
-            parametro = ParametrosConfiguracoes.AddParametro("DataGravacaoConfiguracao", 8, System.DateTime.Now.ToString("dd/MM/yy"),
+            parametro = ParametrosConfiguracoes.AddParametro("DataGravacaoConfiguracao", 8, System.DateTime.Now.ToString("dd/MM/yy", System.Globalization.CultureInfo.InvariantCulture),
                                                              TipoParametro.Data, 0x03, 0x0001, "ParametrosGerais");
             parametros.Add(parametro);
 
@@ -699,6 +706,7 @@ namespace Brarerix.Comunicador
                 iniFile = new Brarerix.Util.IniFile(arquivo);
             }
 
+            parametros.Clear();
             ConfigurarParametros();
 
             for (int x = 0; x < parametros.Count; x++)
@@ -909,7 +917,7 @@ namespace Brarerix.Comunicador
                                     return false;
                                 }
 
-                                if ((Convert.ToInt64(valueConfig.Substring(3, 2)) < 0) || (Convert.ToInt64(valueConfig.Substring(3, 2)) > 2060))
+                                if ((Convert.ToInt64(valueConfig.Substring(6, 2)) < 0) || (Convert.ToInt64(valueConfig.Substring(6, 2)) > 2060))
                                 {
                                     comunicadorObjetos.LogEventos.AdicionarErro(String.Format("O arquivo de atualização {0} esta inválido. " +
                                                                                               "Campo: {1} Motivo: {2}",

@@ -46,7 +46,7 @@ namespace Brarerix.Comunicador
             }
             else
             {
-                comunicadorObjetos.LogEventos.AdicionarInformacao(string.Format("O arquivo de digitais não foi localizado no caminho {0}. ", arquivo));
+                comunicadorObjetos.LogEventos.AdicionarInformacao(string.Format("O arquivo de digitais não foi localizado no caminho {0}. ", caminhoArquivo));
                 return 103;
             }
             paginas.ComandoDados=0xFF;    

@@ -28,6 +28,7 @@ namespace Brarerix.Comunicador
             string linhaAtual="";
             string valorAtual="";
             int linhaArquivo=0;
+            linhasArquivo= new LinhasArquivo(TOTAL_USR_PORPAGINA*(TOTAL_PAGINASPERMITIDAS-1)+1,TAMANHO_MAXIMO_LINHA-5);
             // Abre o arquivo
             leitorArquivo=new StreamReader(arquivo, Encoding.Default);
             try
@@ -195,7 +196,7 @@ namespace Brarerix.Comunicador
             }
             else
             {
-                comunicadorObjetos.LogEventos.AdicionarInformacao(string.Format("O arquivo de usuários não foi localizado no caminho {0}. ", arquivo));
+                comunicadorObjetos.LogEventos.AdicionarInformacao(string.Format("O arquivo de usuários não foi localizado no caminho {0}. ", caminhoArquivo));
                 return 103;
             }
             if(!this.ValidarArquivo(arquivo))

@@ -61,7 +61,7 @@ namespace Brarerix.Comunicador
                 return System.Convert.ToChar("e");
             if (caracter >= System.Convert.ToChar("ì") && caracter <= System.Convert.ToChar("ï"))
                 return System.Convert.ToChar("i");
-            if (caracter >= System.Convert.ToChar("ð") && caracter <= System.Convert.ToChar("ö"))
+            if (caracter >= System.Convert.ToChar("ò") && caracter <= System.Convert.ToChar("ö"))
                 return System.Convert.ToChar("o");
             if (caracter >= System.Convert.ToChar("ù") && caracter <= System.Convert.ToChar("ü"))
                 return System.Convert.ToChar("u");

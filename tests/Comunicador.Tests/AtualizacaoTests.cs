@@ -25,14 +25,26 @@ namespace Comunicador.Tests
             return pasta;
         }
 
-        private static byte[] Pagina(string configuracao)
+        private static byte[] Pagina(string configuracao, byte[] criptografia = null)
         {
             string pasta = Arquivos(configuracao);
+            if (criptografia != null)
+                File.WriteAllBytes(Path.Combine(pasta, "Cliente.cfg"), criptografia);
             Configuracoes configuracoes = new Configuracoes();
             configuracoes.SetcomunicadorObjetos(new ComunicadorObjetos(new Brarerix.Comunicador.Comunicador()));
             Paginas paginas = new Paginas();
             int retorno = configuracoes.AtualizarArquivo(pasta, "Configuracao.ini", paginas);
             return retorno == 0 ? paginas[0].DadosPagina : null;
+        }
+
+        /// <summary>Arquivo de criptografia: o marcador '0', 24 bytes e os caracteres dados, com XOR 0x69.</summary>
+        private static byte[] Criptografia(string digitos)
+        {
+            byte[] arquivo = new byte[25 + digitos.Length];
+            arquivo[0] = (byte)'0';
+            for (int i = 0; i < digitos.Length; i++)
+                arquivo[25 + i] = (byte)(digitos[i] ^ 0x69);
+            return arquivo;
         }
 
         [Fact]
@@ -105,11 +117,34 @@ namespace Comunicador.Tests
             Assert.Null(Pagina("[Cracha]\nTipoLeitor=PROXIMIDADE\nDigitoVerificador=MODULO10\n"));
             Assert.Null(Pagina("[Cracha]\nMascaraCracha=D17D02D03D04D05D06D07D08D09D10D11D12D13D14D15D16\n"));
             Assert.Null(Pagina("[Cracha]\nMascaraCracha=F10D02D03D04D05D06D07D08D09D10D11D12D13D14D15D16\n"));
+
+            byte[] vetor = Pagina("[Cracha]\nTipoCodigoCracha=25C\n", Criptografia("001122334455667788991A2B"));
+            Assert.Equal(new byte[] { 0, 11, 22, 33, 44, 55, 66, 77, 88, 99, 0x1A, 0x2B }, new ArraySegment<byte>(vetor, 0x29, 12));
+            Assert.Null(Pagina("[Cracha]\nTipoCodigoCracha=25C\n", Criptografia("00112233445566778899ZZ2B")));
         }
 
         private static byte Conversor(int valor)
         {
             return Brarerix.Util.Conversor.InttoBcd(valor, 1)[0];
+        }
+
+        [Fact]
+        public void ConfiguracaoEUsuariosLidosDeNovoPelaMesmaInstancia()
+        {
+            ComunicadorObjetos objetos = new ComunicadorObjetos(new Brarerix.Comunicador.Comunicador());
+            Configuracoes configuracoes = new Configuracoes();
+            configuracoes.SetcomunicadorObjetos(objetos);
+            Usuarios usuarios = new Usuarios();
+            usuarios.SetcomunicadorObjetos(objetos);
+            string pasta = Arquivos("[Cracha]\nMascaraCracha=F01D02D03D04D05D06D07D08D09D10D11D12D13D14D15D16\n", Usuario("0000000000001111", "Ana", "SIM", "NAO", 1));
+            for (int i = 0; i < 2; i++)
+            {
+                Paginas paginas = new Paginas();
+                Assert.Equal(0, configuracoes.AtualizarArquivo(pasta, "Configuracao.ini", paginas));
+                Assert.Equal(new byte[] { 0xF1, 0xD1 }, new ArraySegment<byte>(paginas[0].DadosPagina, 0x19, 2));
+                Assert.Equal(0, usuarios.AtualizarArquivo(pasta, "Usuarios.prv", paginas));
+                Assert.Equal(26, paginas[0].DadosPagina.Length);
+            }
         }
 
         [Fact]

@@ -29,7 +29,8 @@ namespace Brarerix.Comunicador
             {
                 if (OnDesconecta != null)
                 {
-                    OnDesconecta.BeginInvoke(numeroEquipamento, indiceEquipamento, null, null);
+                    foreach (DesconectaDelegate evento in OnDesconecta.GetInvocationList())
+                        evento.BeginInvoke(numeroEquipamento, indiceEquipamento, null, null);
                 }
             }
             finally
@@ -73,7 +74,8 @@ namespace Brarerix.Comunicador
                             string.Format("Solicitação de acesso. Indice\\Equipamento: {0} , Número do crachá: {1}, DataHora: {2} .", indiceEquipamento + ": " + numeroEquipamento, numeroCracha, dataHora));
                     }
 
-                    OnSolicitarAcesso.BeginInvoke(numeroEquipamento, indiceEquipamento, numeroCracha, periferico, operacao, dataHora, crachaMestre, ref template, null, null);
+                    foreach (SolicitarAcessoDelegate evento in OnSolicitarAcesso.GetInvocationList())
+                        evento.BeginInvoke(numeroEquipamento, indiceEquipamento, numeroCracha, periferico, operacao, dataHora, crachaMestre, ref template, null, null);
                     return true;
                 }
             }
@@ -94,7 +96,8 @@ namespace Brarerix.Comunicador
             {
                 if (OnStatusAcesso != null)
                 {
-                    OnStatusAcesso.BeginInvoke(numeroEquipamento, indiceEquipamento, status, null, null);
+                    foreach (StatusAcessoDelegate evento in OnStatusAcesso.GetInvocationList())
+                        evento.BeginInvoke(numeroEquipamento, indiceEquipamento, status, null, null);
                 }
             }
             finally
@@ -302,6 +305,7 @@ namespace Brarerix.Comunicador
 
             try
             {
+                comunicadorObjetos.LogEventos.OnExcecao -= new Brarerix.ExcecaoDelegate(DispararExcecao);
                 comunicadorObjetos.LogEventos.OnExcecao += new Brarerix.ExcecaoDelegate(DispararExcecao);
 
                 if (string.IsNullOrEmpty(caminhoNomeLog))

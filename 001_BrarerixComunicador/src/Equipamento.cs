@@ -317,7 +317,7 @@ namespace Brarerix.Comunicador
                     numero[i - 1] += dados[i];
                 }
                 numeroCracha = Convert.ToString(Conversor.BcdToInt(numero));
-                numeroCracha.PadLeft(16);
+                numeroCracha = numeroCracha.PadLeft(16, '0');
 
                 crachaAux1 = Convert.ToInt16(dados[9]);
                 crachaAux2 = Convert.ToInt16(dados[10]);
@@ -692,7 +692,7 @@ namespace Brarerix.Comunicador
                         }
                         else
                         {
-                            return (int)StatusIOPortaTibbo.Sucess;
+                            return (int)StatusIOPortaTibbo.Failure;
                         }
                     }
                     tmp.Inicializar();
@@ -1264,7 +1264,7 @@ namespace Brarerix.Comunicador
             string[] ListblackList = formatBlackList.Split(';');
             foreach (string tmpblackList in ListblackList)
             {
-                if (this.numeroEquipamento.IndexOf(tmpblackList) >= 0)
+                if (this.numeroEquipamento == tmpblackList)
                 {
                     parAuxiliar = true;
                     break;
@@ -1282,8 +1282,7 @@ namespace Brarerix.Comunicador
             }
 
             //remove da blackList
-            ComunicadorDefs.Config.EquipamentoEspelho = ComunicadorDefs.Config.EquipamentoEspelho.Replace(this.NumeroEquipamento + ";", "");
-            ComunicadorDefs.Config.EquipamentoEspelho = ComunicadorDefs.Config.EquipamentoEspelho.Replace(this.NumeroEquipamento , "");
+            ComunicadorDefs.Config.EquipamentoEspelho = string.Join(";", Array.FindAll(ListblackList, item => item != this.NumeroEquipamento));
 
             //Ponto Auxiliar.
             GerarEspelhoMT(ComunicadorDefs.Config.PastaLog,false);
@@ -1634,7 +1633,7 @@ namespace Brarerix.Comunicador
 
                     return (int)StatusIOPortaTibbo.Sucess;
                 }
-                else if (retornoComandoRequisicao.dadosRecebidos[0] == (int)StatusSaida.PasswordIO)
+                else if (retornoComandoRequisicao.dadosRecebidos[1] == (int)StatusSaida.PasswordIO)
                 {
                     comunicadorObjetos.LogEventos.AdicionarErro(string.Format("A senha para login no equipamento {0} esta inválida.", NumeroEquipamento));
                     Protocolo.Desconectar();
@@ -1662,12 +1661,10 @@ namespace Brarerix.Comunicador
             int retorno;
 
             //Desconecta ativamente
-            if (processandoComando == 1)
+            if (Interlocked.CompareExchange(ref processandoComando, 1, 0) == 1)
             {
                 return (int)StatusIOPortaTibbo.EquipamentoOcupado;
             }
-
-            Interlocked.CompareExchange(ref processandoComando, 1, 0);
 
             try
             {
@@ -1708,12 +1705,10 @@ namespace Brarerix.Comunicador
         /// <returns></returns>
         public int AtualizarEquipamento(string caminhoArquivo, bool mostraTelaProgresso = true)
         {
-            if (processandoComando == 1)
+            if (Interlocked.CompareExchange(ref processandoComando, 1, 0) == 1)
             {
                 return (int)StatusIOPortaTibbo.EquipamentoOcupado;
             }
-
-            Interlocked.CompareExchange(ref processandoComando, 1, 0);
 
             try
             {
@@ -1788,12 +1783,10 @@ namespace Brarerix.Comunicador
         /// <returns></returns>
         public int GerenciadorBiometrico()
         {
-            if (processandoComando == 1)
+            if (Interlocked.CompareExchange(ref processandoComando, 1, 0) == 1)
             {
                 return (int)StatusIOPortaTibbo.EquipamentoOcupado;
             }
-
-            Interlocked.CompareExchange(ref processandoComando, 1, 0);
 
             try
             {
@@ -1825,12 +1818,10 @@ namespace Brarerix.Comunicador
         /// <returns></returns>
         public int AtivarGerencimentoBiometrico()
         {
-            if (processandoComando == 1)
+            if (Interlocked.CompareExchange(ref processandoComando, 1, 0) == 1)
             {
                 return (int)StatusIOPortaTibbo.EquipamentoOcupado;
             }
-
-            Interlocked.CompareExchange(ref processandoComando, 1, 0);
 
             try
             {
@@ -1905,13 +1896,11 @@ namespace Brarerix.Comunicador
         /// <returns></returns>
         public int DesativarGerencimentoBiometrico()
         {
-            if (processandoComando == 1)
+            if (Interlocked.CompareExchange(ref processandoComando, 1, 0) == 1)
             {
                 return (int)StatusIOPortaTibbo.EquipamentoOcupado;
             }
 
-            Interlocked.CompareExchange(ref processandoComando, 1, 0);
-            
             try
             {
                 if (gerenciadorBiometrico != null)
@@ -1949,12 +1938,10 @@ namespace Brarerix.Comunicador
         public int ListarUsuariosBiometria(out KeyValuePair<string, string>[] Lista_Cracha_QuantBiometrias)
         {
             Lista_Cracha_QuantBiometrias = null;
-            if (processandoComando == 1)
+            if (Interlocked.CompareExchange(ref processandoComando, 1, 0) == 1)
             {
                 return (int)StatusIOPortaTibbo.EquipamentoOcupado;
             }
-
-            Interlocked.CompareExchange(ref processandoComando, 1, 0);
 
             try
             {
@@ -1994,12 +1981,10 @@ namespace Brarerix.Comunicador
         {
             templatesIndividuais = null;
 
-            if (processandoComando == 1)
+            if (Interlocked.CompareExchange(ref processandoComando, 1, 0) == 1)
             {
                 return (int)StatusIOPortaTibbo.EquipamentoOcupado;
             }
-
-            Interlocked.CompareExchange(ref processandoComando, 1, 0);
 
             try
             {
@@ -2044,12 +2029,10 @@ namespace Brarerix.Comunicador
             templatesConcatenados = "";
             quantDigitaisTemplate = 0;
 
-            if (processandoComando == 1)
+            if (Interlocked.CompareExchange(ref processandoComando, 1, 0) == 1)
             {
                 return (int)StatusIOPortaTibbo.EquipamentoOcupado;
             }
-
-            Interlocked.CompareExchange(ref processandoComando, 1, 0);
 
             try
             {
@@ -2088,12 +2071,10 @@ namespace Brarerix.Comunicador
         /// <returns></returns>
         public int ExcluirTemplatesUsuario(string crachaUsuario)
         {
-            if (processandoComando == 1)
+            if (Interlocked.CompareExchange(ref processandoComando, 1, 0) == 1)
             {
                 return (int)StatusIOPortaTibbo.EquipamentoOcupado;
             }
-
-            Interlocked.CompareExchange(ref processandoComando, 1, 0);
             try
             {
                 //Verificar se o comunicador esta em modo gerenciamento de digital, caso esteja,executar a rotina, caso contrario, retonar erro informando o mesmo.
@@ -2131,12 +2112,10 @@ namespace Brarerix.Comunicador
         /// <returns></returns>
         public int GravarTemplatesUsuario(string crachaUsuario, ref string[] templatesIndividuais)
         {
-            if (processandoComando == 1)
+            if (Interlocked.CompareExchange(ref processandoComando, 1, 0) == 1)
             {
                 return (int)StatusIOPortaTibbo.EquipamentoOcupado;
             }
-
-            Interlocked.CompareExchange(ref processandoComando, 1, 0);
 
             try
             {
@@ -2178,12 +2157,10 @@ namespace Brarerix.Comunicador
         /// <returns></returns>
         public int GravarTemplatesUsuario(string crachaUsuario, string templatesConcatenadas)
         {
-            if (processandoComando == 1)
+            if (Interlocked.CompareExchange(ref processandoComando, 1, 0) == 1)
             {
                 return (int)StatusIOPortaTibbo.EquipamentoOcupado;
             }
-
-            Interlocked.CompareExchange(ref processandoComando, 1, 0);
             try
             {
                 //Verificar se o comunicador esta em modo gerenciamento de digital, caso esteja,executar a rotina, caso contrario, retonar erro informando o mesmo.
@@ -2224,12 +2201,10 @@ namespace Brarerix.Comunicador
         /// <returns></returns>
         public int ExportarDigitais(bool mostraTelaProgresso = true)
         {
-            if (processandoComando == 1)
+            if (Interlocked.CompareExchange(ref processandoComando, 1, 0) == 1)
             {
                 return (int)StatusIOPortaTibbo.EquipamentoOcupado;
             }
-
-            Interlocked.CompareExchange(ref processandoComando, 1, 0);
 
             try
             {
@@ -2265,12 +2240,10 @@ namespace Brarerix.Comunicador
         /// <returns></returns>
         public int AjustarDataHora(int dia, int mes, int ano, int hora, int minuto, int segundo)
         {
-            if (processandoComando == 1)
+            if (Interlocked.CompareExchange(ref processandoComando, 1, 0) == 1)
             {
                 return (int)StatusIOPortaTibbo.EquipamentoOcupado;
             }
-
-            Interlocked.CompareExchange(ref processandoComando, 1, 0);
 
             byte[] dados = new byte[7];
             try
@@ -2334,12 +2307,10 @@ namespace Brarerix.Comunicador
             minuto = 0;
             segundo = 0;
 
-            if (processandoComando == 1)
+            if (Interlocked.CompareExchange(ref processandoComando, 1, 0) == 1)
             {
                 return (int)StatusIOPortaTibbo.EquipamentoOcupado;
             }
-
-            Interlocked.CompareExchange(ref processandoComando, 1, 0);
 
             byte[] dados = new byte[1];
             try
@@ -2397,12 +2368,10 @@ namespace Brarerix.Comunicador
                 return (int)StatusIOPortaTibbo.UserCancel;
             }
 
-            if (processandoComando == 1)
+            if (Interlocked.CompareExchange(ref processandoComando, 1, 0) == 1)
             {
                 return (int)StatusIOPortaTibbo.EquipamentoOcupado;
             }
-
-            Interlocked.CompareExchange(ref processandoComando, 1, 0);
 
             // Fazer comandos ao equipamento
             byte[] dados = new byte[1];
@@ -2601,12 +2570,10 @@ namespace Brarerix.Comunicador
         /// <returns>Retorno int (zero) caso operação seja um sucesso, caso contrário retorna um código de erro</returns>
         public int ColetarRegistros(string localArmazenamentoArquivo, string nomeArquivo, bool exibeFormulario = true)
         {
-            if (processandoComando == 1)
+            if (Interlocked.CompareExchange(ref processandoComando, 1, 0) == 1)
             {
                 return (int)StatusIOPortaTibbo.EquipamentoOcupado;
             }
-
-            Interlocked.CompareExchange(ref processandoComando, 1, 0);
 
             try
             {
@@ -2646,12 +2613,10 @@ namespace Brarerix.Comunicador
         /// <returns>Retorno int (zero) caso operação seja um sucesso, caso contrário retorna um código de erro</returns>
         public int RecuperarRegistros(string localArmazenamentoArquivo, string nomeArquivo, int anoInicial, int mesInicial, int diaInicial, int anoFinal, int mesFinal, int diaFinal, bool exibeFormulario = true)
         {
-            if (processandoComando == 1)
+            if (Interlocked.CompareExchange(ref processandoComando, 1, 0) == 1)
             {
                 return (int)StatusIOPortaTibbo.EquipamentoOcupado;
             }
-
-            Interlocked.CompareExchange(ref processandoComando, 1, 0);
 
             try
             {
@@ -2730,12 +2695,10 @@ namespace Brarerix.Comunicador
                 return (int)StatusIOPortaTibbo.Disconnected;
             }
 
-            if (processandoComando == 1)
+            if (Interlocked.CompareExchange(ref processandoComando, 1, 0) == 1)
             {
                 return (int)StatusIOPortaTibbo.EquipamentoOcupado;
             }
-
-            Interlocked.CompareExchange(ref processandoComando, 1, 0);
 
             try
             {

@@ -75,6 +75,9 @@ namespace Brarerix.Comunicador
         /// <returns>Returns true the message is handled else false</returns>
         public bool PreFilterMessage(ref Message m)
         {
+            if (!enabled)
+                return false;
+
             if (m.Msg == WM_WINDOWPOSCHANGING)
             {
                 recebeuEventoDelegate(string.Format("w: {0}", m.WParam.ToInt32()));

@@ -137,7 +137,15 @@ namespace Brarerix.Comunicador
             {
                 item = new Equipamento(numeroEquipamento, comunicadorObjetos, equipamentos);
                 item.ConfigurarIPPortaEquipamento(ip, porta);
-                equipamentos.Add(item);
+                mtx.WaitOne();
+                try
+                {
+                    equipamentos.Add(item);
+                }
+                finally
+                {
+                    mtx.ReleaseMutex();
+                }
                 indice = equipamentos.LastIndexOf(item);
                 indice = item.Indice;
 
@@ -176,7 +184,15 @@ namespace Brarerix.Comunicador
 
                 this[indice].Protocolo.Monitor = null;
 
-                equipamentos.RemoveAt(indice);
+                mtx.WaitOne();
+                try
+                {
+                    equipamentos.RemoveAt(indice);
+                }
+                finally
+                {
+                    mtx.ReleaseMutex();
+                }
                 return (int)ResultadoOperacao.Sucesso;
             }
             catch (Exception ex)
@@ -224,7 +240,7 @@ namespace Brarerix.Comunicador
             mtx.WaitOne();
             try
             {
-                if (equipamentos.Count < indiceEquipamento)
+                if (indiceEquipamento < 0 || equipamentos.Count <= indiceEquipamento)
                 {
                     comunicadorObjetos.LogEventos.AdicionarErro(String.Format("O indice {0} do equipamento informado não foi encontrado na lista de equipamentos", indiceEquipamento));                  
                     return;
@@ -257,7 +273,7 @@ namespace Brarerix.Comunicador
 
             try
             {
-                if (this.equipamentos.Count < indiceEquipamento)
+                if (indiceEquipamento < 0 || this.equipamentos.Count <= indiceEquipamento)
                 {
                     comunicadorObjetos.LogEventos.AdicionarErro(String.Format("O indice {0} do equipamento informado não foi encontrado na lista de equipamentos", indiceEquipamento));
                     return;

@@ -22,14 +22,18 @@ namespace Comunicador.Tests
                     comunicador.ListaEquipamentos[indice].ResponderSolicitacaoAcesso(1, 0, "Bem-vindo", "Entrada", 5);
                 };
                 comunicador.OnStatusAcesso += (numero, indice, status) => { lock (eventos) eventos.Add("status " + status); };
+                int outrosAssinantes = 0;
+                comunicador.OnSolicitarAcesso += delegate(string numero, int indice, string cracha, int periferico, int operacao, string dataHora, string mestre, ref byte[] template) { Interlocked.Increment(ref outrosAssinantes); };
+                comunicador.OnStatusAcesso += (numero, indice, status) => Interlocked.Increment(ref outrosAssinantes);
                 Equipamento equipamento;
                 Assert.Equal(0, Ambiente.Conectar(comunicador, catraca, out equipamento, "100001s"));
 
                 Assert.Null(catraca.Executar("cracha 1234 3 2 12345678901"));
                 Assert.True(Ambiente.Esperar(() => catraca.Executar("passa") == null));
                 Assert.True(Ambiente.Esperar(() => eventos.Count == 2));
-                Assert.Equal("0001|0|1234|3|2|17|0000012345678901", eventos[0]);
+                Assert.Equal("0001|0|0000000000001234|3|2|17|0000012345678901", eventos[0]);
                 Assert.Equal("status 1", eventos[1]);
+                Assert.True(Ambiente.Esperar(() => outrosAssinantes == 2));
 
                 int dia, mes, ano, hora, minuto, segundo;
                 Assert.Equal(0, equipamento.ObterDataHora(out dia, out mes, out ano, out hora, out minuto, out segundo));
@@ -59,6 +63,21 @@ namespace Comunicador.Tests
                 int dia, mes, ano, hora, minuto, segundo;
                 Assert.Equal(0, equipamento.ObterDataHora(out dia, out mes, out ano, out hora, out minuto, out segundo));
             }
+        }
+
+        [Fact]
+        public void PedidoEStatusDeIndiceForaDaListaSoRegistramErro()
+        {
+            Brarerix.Comunicador.Comunicador comunicador = Ambiente.NovoComunicador();
+            string excecao = null;
+            comunicador.OnExcecao += (classe, mensagem) => excecao = classe;
+            int indice;
+            comunicador.ListaEquipamentos.AdicionarEquipamento("0001", "127.0.0.1", 5151, out indice);
+
+            comunicador.ListaEquipamentos.TratarSolicitarAcessoItem(new byte[24], StatusPacote.OK, 1);
+            comunicador.ListaEquipamentos.TratarStatusAcessoItem(new byte[] { 7, 1 }, StatusPacote.OK, 1);
+            comunicador.ListaEquipamentos.TratarSolicitarAcessoItem(new byte[24], StatusPacote.OK, -1);
+            Assert.Null(excecao);
         }
     }
 }

@@ -194,6 +194,7 @@ namespace lantavex
             Utils.JSONPerformElement callback = new Utils.JSONPerformElement(insertUserIter);
             object[] pars = new object[] { this, results };
             int count = 0;
+            int antes = results.Count;
             Utils.jsonIter(users, callback, pars, ref count);
             try
             {
@@ -221,6 +222,9 @@ namespace lantavex
             catch (Exception exception)
             {
                 this.verboseERROR(Result.GetMsg(600) + ": " + exception.Message);
+                // a lista nao chegou ao relogio: quem estava nela nao foi incluido
+                for (int i = antes; i < results.Count; i++)
+                    if ((int)results[i]["code"] == 0) { results[i]["code"] = 600; results[i]["msg"] = Result.GetMsg(600); }
             }
             finally {
                 if (this._watchComm != null)
@@ -274,6 +278,7 @@ namespace lantavex
             Utils.JSONPerformElement callback = new Utils.JSONPerformElement(deleteUsersIter);
             object[] pars = new object[] { this, results };
             int count = 0;
+            int antes = results.Count;
             Utils.jsonIter(users, callback, pars, ref count);
             if (count < 1)
                 return 0;
@@ -289,6 +294,9 @@ namespace lantavex
             catch (Exception exception)
             { 
                 this.verboseERROR(Result.GetMsg(700) + ": " + exception.Message);
+                // a lista nao chegou ao relogio: quem estava nela nao foi excluido
+                for (int i = antes; i < results.Count; i++)
+                    if ((int)results[i]["code"] == 0) { results[i]["code"] = 700; results[i]["msg"] = Result.GetMsg(700); }
             }
             finally
             {

@@ -179,6 +179,8 @@ namespace lantavex
             bool err = false;
             foreach (JObject user in users) {
                 err = false;
+                // quem vai ser excluido fica para a lista de exclusao (DeleteUsers)
+                if (user.ContainsKey("pis") && ((string)user["tipo_operacao"] == "3" || (string)user["tipo"] == "excluir")) continue;
                 for (int i=0 ; i+1 < default_fields.Length ; i+=2) {
                     if (!user.ContainsKey(default_fields[i])) {
                         if (default_fields[i+1] == null) {
@@ -325,6 +327,7 @@ namespace lantavex
                     ret = innerRep.SolicitarRegistroNsr(nsr);
                     if (ret != 0) {
                         verboseERROR("Falha ao solicitar NSR: " + nsr.ToString());
+                        innerRep.FinalizarLeitura();
                         return -3;
                     }
                     nsr++;

@@ -102,6 +102,10 @@ namespace lantavex
 			{
 				notify = false;
 
+				/* This contacts are supposed to be on delete list. */
+				if (user.ContainsKey("cpf") && ((string)user["tipo_operacao"] == "3" || (string)user["tipo"] == "excluir"))
+					continue;
+
 				for (int i = 0; i + 1 < DefaultValues.Length; i += 2)
 				{
 					if (!user.ContainsKey(DefaultValues[i]))
@@ -362,6 +366,7 @@ namespace lantavex
 					if (ret != 0)
 					{
 						verboseERROR("Falha ao solicitar NSR: " + i);
+						innerRep.FinalizarLeitura();
 						return -3;
 					}
 

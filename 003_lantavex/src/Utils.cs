@@ -50,7 +50,7 @@ namespace lantavex
                 string[] parts = line.ToString().Split(new char[] { '=' }, 2);
                 if (parts.Length < 2)
                     continue;
-                admData.Add(parts[0], parts[1]);
+                admData[parts[0]] = parts[1];
             }
 
             return admData;

@@ -124,6 +124,14 @@ namespace Lantavex.Tests
         }
 
         [Fact]
+        public void Sem_relogio_no_endereco_SendUsers_da_falha_para_cada_usuario()
+        {
+            File.Delete("127.0.0.1_3001.json");
+            JObject r = Rodar("SendUsers", "[{\"nome\":\"Ana\",\"pis\":\"12345678901\"},{\"pis\":\"10987654321\",\"tipo_operacao\":\"3\"}]");
+            Assert.Equal(new[] { 600, 700 }, ((JArray)r["results"]).Select(x => (int)x["code"]));
+        }
+
+        [Fact]
         public void Modo_servico_chama_onStart_e_no_sinal_onStop()
         {
             string p = Lantavex.Arquivo(pasta, "dummy.txt", "driver=Dummy\nnsr=1\n");

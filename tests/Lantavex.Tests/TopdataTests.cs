@@ -91,6 +91,16 @@ namespace Lantavex.Tests
             Assert.Equal(new[] { "21" }, Lantavex.Json(p, "GetUsers")["users"].Select(u => (string)u["nro_cartao"][0]["nro"]));
         }
 
+        [Theory, MemberData(nameof(Drivers))]
+        public void SendUsers_exclusao_so_com_o_identificador_nao_da_falha_de_inclusao(string d, string k, string a)
+        {
+            string p = Novo(d);
+            Lantavex.Json(p, "SendUsers", "[" + U(k, a, "Ana", "11") + "]");
+            JObject r = Lantavex.Json(p, "SendUsers", "[{\"" + k + "\":\"" + a + "\",\"tipo_operacao\":\"3\"}]");
+            Assert.Equal(new[] { 0 }, r["results"].Select(x => (int)x["code"]));
+            Assert.Empty(Lantavex.Json(p, "GetUsers")["users"]);
+        }
+
         [Fact]
         public void Topdata1510_usuario_recusado_na_lista_nao_desloca_o_resultado_dos_outros()
         {

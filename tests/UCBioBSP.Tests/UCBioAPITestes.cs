@@ -71,6 +71,27 @@ namespace UCBioBSP.Tests
         }
 
         [Fact]
+        public void Captura_sem_dedo_esgota_o_tempo()
+        {
+            UCBioAPI.Type.INIT_INFO_0 info;
+            Ok(Api.GetInitInfo(out info));
+            uint original = info.DefaultTimeout;
+            info.DefaultTimeout = 1000;
+            Ok(Api.SetInitInfo(info));
+            try
+            {
+                UCBioAPI.Type.HFIR hFIR;
+                Dedo("");
+                Assert.Equal((uint)UCBioAPI.Error.CAPTURE_TIMEOUT, Api.Capture(out hFIR));
+            }
+            finally
+            {
+                info.DefaultTimeout = original;
+                Ok(Api.SetInitInfo(info));
+            }
+        }
+
+        [Fact]
         public void Captura_da_um_registro_de_499_bytes_com_o_cabecalho_e_o_texto()
         {
             UCBioAPI.Type.HFIR hFIR = Capturar("polegar");
@@ -97,6 +118,23 @@ namespace UCBioBSP.Tests
             UCBioAPI.Type.HFIR processado;
             Ok(Api.Process(texto, out processado));
             Assert.Equal(Convert.FromBase64String(texto.TextFIR), Dados(processado));
+        }
+
+        /// <summary>O buffer circular dá a volta: o cadastro na posição reusada não traz os dedos da pessoa que estava nela.</summary>
+        [Fact]
+        public void Posicao_reusada_do_buffer_traz_so_o_novo_template()
+        {
+            UCBioAPI.Type.FIR_TEXTENCODE guardado = Texto("polegar");
+            UCBioAPI.Type.HFIR pessoa, processado, novo;
+            Ok(Api.CreateTemplate(Capturar("indicador"), guardado, out pessoa, null));
+            UCBioAPI.Type.FIR_TEXTENCODE medio = Texto("medio");
+            do Ok(Api.Process(medio, out processado)); while ((processado.hFIR + 1) % 100 != pessoa.hFIR);
+
+            Dedo("anelar");
+            UCBioAPI.Type.WINDOW_OPTION invisivel = new UCBioAPI.Type.WINDOW_OPTION { WindowStyle = UCBioAPI.Type.WINDOW_STYLE.INVISIBLE };
+            Ok(Api.Enroll((UCBioAPI.Type.INPUT_FIR)null, out novo, null, UCBioAPI.Type.TIMEOUT.DEFAULT, null, invisivel));
+            Assert.Equal(pessoa.hFIR, novo.hFIR);
+            Assert.Equal(499, Dados(novo).Length);
         }
 
         [Fact]
@@ -140,6 +178,20 @@ namespace UCBioBSP.Tests
             bool confere;
             uint retorno = Api.VerifyMatch(new UCBioAPI.Type.HFIR(5000), Texto("polegar"), out confere, null);
             Assert.Equal((uint)UCBioAPI.Error.INVALID_HANDLE, retorno);
+            Assert.False(confere);
+        }
+
+        [Fact]
+        public void VerifyMatch_com_texto_vazio_devolve_erro()
+        {
+            UCBioAPI.Type.FIR_TEXTENCODE polegar = Texto("polegar");
+            UCBioAPI.Type.FIR_TEXTENCODE vazio = new UCBioAPI.Type.FIR_TEXTENCODE { IsWideChar = true, TextFIR = "" };
+            bool confere;
+            Ok(Api.VerifyMatch(polegar, polegar, out confere, null));
+            Assert.True(confere);
+            Assert.Equal((uint)UCBioAPI.Error.INVALID_HANDLE, Api.VerifyMatch(polegar, vazio, out confere, null));
+            Assert.False(confere);
+            Assert.Equal((uint)UCBioAPI.Error.INVALID_HANDLE, Api.VerifyMatch(vazio, polegar, out confere, null));
             Assert.False(confere);
         }
 
@@ -199,6 +251,25 @@ namespace UCBioBSP.Tests
             byte[] dados = Dados(novo);
             Assert.Equal(499, dados.Length);
             Assert.Equal(3, dados[0]);
+        }
+
+        /// <summary>A captura falha (sensor fechado) até acabarem as tentativas: a mensagem fica com o código.</summary>
+        [Fact]
+        public void Enroll_mostra_o_codigo_da_falha_de_captura()
+        {
+            string mensagem = null;
+            UCBioAPI.Type.HFIR novo;
+            uint retorno = Cadastrar(tela =>
+            {
+                Dedo("");
+                Ok(Api.CloseDevice(Api.GetOpenedDeviceID()));
+                try { Clicar(tela, "bt_d1"); }
+                finally { Ok(Api.OpenDevice(UCBioAPI.Type.DEVICE_ID.AUTO)); }
+                mensagem = Comum.Texto(tela, "TextoMensagem");
+                Clicar(tela, "btClose");
+            }, out novo);
+            Assert.Equal((uint)UCBioAPI.Error.USER_CANCEL, retorno);
+            Assert.Contains("Código:" + UCBioAPI.Error.DEVICE_NOT_OPENED, mensagem);
         }
 
         [Fact]

@@ -241,8 +241,8 @@ namespace UCBioBSP.Cama
         private Bitmap CropImage(Bitmap source, Rectangle section)
         {
             var bitmap = new Bitmap(section.Width, section.Height);
-            var g = Graphics.FromImage(bitmap);
-            g.DrawImage(source, 0, 0, section, GraphicsUnit.Pixel);
+            using (var g = Graphics.FromImage(bitmap))
+                g.DrawImage(source, 0, 0, section, GraphicsUnit.Pixel);
             return bitmap;
         }
 
@@ -267,7 +267,9 @@ namespace UCBioBSP.Cama
                     }
                 }
 
+                Bitmap original = bitmap;
                 bitmap = CropImage(bitmap, new Rectangle(x - 5, 5, 400, 390));
+                original.Dispose();
             }
             catch
             {
@@ -333,11 +335,13 @@ namespace UCBioBSP.Cama
         private bool addTemplateBuffer(byte[] template, Bitmap imagem, out uint posicaoTemp)
         {           
             // Writes at the current position and then advances it. For example, a write at 99
-            // returns id 99 and moves the position to 0. numDedo is reset to -1 until
-            // setTemplateBuffer assigns a finger.
+            // returns id 99 and moves the position to 0. numDedo is reset to -1 and idsPessoa to
+            // null until setTemplateBuffer assigns a finger; a reused slot keeps nothing of its
+            // previous template, not even its image.
             bufferDigital[posicaoTemplate].Template = template;
-            if (imagem != null) bufferDigital[posicaoTemplate].Imagem = imagem;
+            bufferDigital[posicaoTemplate].Imagem = imagem;
             bufferDigital[posicaoTemplate].numDedo = -1;
+            bufferDigital[posicaoTemplate].idsPessoa = null;
             posicaoTemp = posicaoTemplate;
             posicaoTemplate++;
             if (posicaoTemplate >= CamaBio.TAM_BUFER_CIRCULA_AND_ID_TEMP)
@@ -442,8 +446,8 @@ namespace UCBioBSP.Cama
             ASO15_DEF.SFEP_CaptureFingerImage(Convert.ToUInt32(timeOut)); //peça pra por o dedo
             do
             {
-                // If no finger is on the sensor at this point, the method returns "sensor not
-                // connected" at once rather than waiting.
+                // If no finger is on the sensor at this point (not yet placed, or lifted before a
+                // quality retry), one capture waits for it for the time that remains.
                 if (haDedoLeitor())
                 {
                     int vtentCapture = 0;
@@ -462,7 +466,11 @@ namespace UCBioBSP.Cama
                     } while ((retorno == -22 && vtentCapture <= 4 || retorno == -10) && (vsw.ElapsedMilliseconds < timeOut * 1000 || timeOut == 0));  // tentar até o timeout
                 }
 
-                else return (uint)CodigosErro.ASO01_ERRO_SENSOR_NAO_CONECTADO;
+                else
+                {
+                    retorno = ASO15_DEF.SFEP_CaptureFingerImage(Convert.ToUInt32(Math.Max(1, timeOut - vsw.ElapsedMilliseconds / 1000)));
+                    taytativaQualD1++;
+                }
 
                 // Maps native capture results to this layer's codes: -10 means the sensor is not
                 // connected, -21 means the timeout expired, and any other nonzero result is a read
@@ -682,7 +690,9 @@ namespace UCBioBSP.Cama
                     Array.Resize(ref temp1, 498);
                     Array.Copy(data, 1, temp1, 0, 498);
                 }
+                else retorno = (uint)CodigosErro.ASO01_DADOS_INVALIDOS;
             }
+            else retorno = (uint)CodigosErro.ASO01_DADOS_INVALIDOS;
 
             if (retorno == 0 && (VirdiDefinicoes.Type.INPUT_FIR_FORM)FIR2->Form == VirdiDefinicoes.Type.INPUT_FIR_FORM.HANDLE) retorno = getTemplatesData(*FIR2->InputFIR.FIRinBSP, out temp2, out quanth3);
             else if ((VirdiDefinicoes.Type.INPUT_FIR_FORM)FIR2->Form == VirdiDefinicoes.Type.INPUT_FIR_FORM.FULLFIR)
@@ -710,10 +720,12 @@ namespace UCBioBSP.Cama
                     Array.Resize(ref temp2, 498);
                     Array.Copy(data, 1, temp2, 0, 498);
                 }
+                else retorno = (uint)CodigosErro.ASO01_DADOS_INVALIDOS;
             }
+            else if (retorno == 0) retorno = (uint)CodigosErro.ASO01_DADOS_INVALIDOS;
 
-            // A match score of 0 counts as compatible. A handle to an empty slot returns invalid
-            // data without matching.
+            // A match score of 0 counts as compatible. A handle to an empty slot, an empty text or
+            // another form returns invalid data without matching.
             if (retorno != 0) return retorno;
             Byte tentativa = 3;
             Thread.Sleep(50);

@@ -97,9 +97,9 @@ namespace UCBioBSP.Telas
             setTexto(TextoDigital1, textoDigital.Aguardando);
             setTexto(TextoDigital2, textoDigital.Aguardando);
             setTexto(TextoDigital3, textoDigital.Aguardando);
-            picImage1.Image = new Bitmap(600, 400);
-            picImage2.Image = new Bitmap(600, 400);
-            picImage3.Image = new Bitmap(600, 400);
+            picImage1.Image?.Dispose(); picImage1.Image = new Bitmap(600, 400);
+            picImage2.Image?.Dispose(); picImage2.Image = new Bitmap(600, 400);
+            picImage3.Image?.Dispose(); picImage3.Image = new Bitmap(600, 400);
             TextoQuali1.Text = "00%";
             TextoQuali2.Text = "00%";
             TextoQuali3.Text = "00%";
@@ -162,9 +162,9 @@ namespace UCBioBSP.Telas
                     campo.Text = "Leitura ruim";
                     // A bad reading blanks all three images, not just the one whose label is
                     // campo.
-                    picImage1.Image = new Bitmap(600, 400);
-                    picImage2.Image = new Bitmap(600, 400);
-                    picImage3.Image = new Bitmap(600, 400);
+                    picImage1.Image?.Dispose(); picImage1.Image = new Bitmap(600, 400);
+                    picImage2.Image?.Dispose(); picImage2.Image = new Bitmap(600, 400);
+                    picImage3.Image?.Dispose(); picImage3.Image = new Bitmap(600, 400);
                     campo.ForeColor = Color.DarkRed;
                     break;
                 case textoDigital.DigitaisDiferente:
@@ -342,15 +342,15 @@ namespace UCBioBSP.Telas
                     }
                     else 
                     {
-                        setTexto(TextoMensagem, textoDigital.Erro, 0, (int)resultado);
                         limparTela();
+                        setTexto(TextoMensagem, textoDigital.Erro, 0, (int)resultado);
                     }
                     
                     return resultado;
                 }
 
 
-                    pics[i].Image = cama.getImagem(hfir);
+                    pics[i].Image?.Dispose(); pics[i].Image = new Bitmap(cama.getImagem(hfir));
                     cama.getTemplatesData(hfir, out templ, out templSize, false);
                     // The copy skips byte 0 of templ and puts 498 bytes at offset 498*i; for
                     // example, reading i=2 fills bytes 996–1493. templ must therefore hold at

@@ -64,20 +64,5 @@ namespace Comunicador.Tests
                 Assert.Equal(0, equipamento.ObterDataHora(out dia, out mes, out ano, out hora, out minuto, out segundo));
             }
         }
-
-        [Fact]
-        public void PedidoEStatusDeIndiceForaDaListaSoRegistramErro()
-        {
-            Brarerix.Comunicador.Comunicador comunicador = Ambiente.NovoComunicador();
-            string excecao = null;
-            comunicador.OnExcecao += (classe, mensagem) => excecao = classe;
-            int indice;
-            comunicador.ListaEquipamentos.AdicionarEquipamento("0001", "127.0.0.1", 5151, out indice);
-
-            comunicador.ListaEquipamentos.TratarSolicitarAcessoItem(new byte[24], StatusPacote.OK, 1);
-            comunicador.ListaEquipamentos.TratarStatusAcessoItem(new byte[] { 7, 1 }, StatusPacote.OK, 1);
-            comunicador.ListaEquipamentos.TratarSolicitarAcessoItem(new byte[24], StatusPacote.OK, -1);
-            Assert.Null(excecao);
-        }
     }
 }

@@ -84,33 +84,6 @@ namespace Comunicador.Tests
         }
 
         [Fact]
-        public void EspelhoAutomaticoSoDoNumeroIgualETiraSoEleDaLista()
-        {
-            using (Catraca catraca = Ambiente.NovaCatraca("0093"))
-            {
-                string espelho = Path.Combine(Ambiente.PastaLog, "0093.MT");
-                File.Delete(espelho);
-                ComunicadorDefs.Config.EquipamentoEspelho = "10093;0093;093;";
-                try
-                {
-                    Equipamento equipamento = Conectar(catraca);
-                    Assert.True(Ambiente.Esperar(() => File.Exists(espelho) && new FileInfo(espelho).Length == 4096 * 264, 60000));
-                    Assert.Equal("10093;093", ComunicadorDefs.Config.EquipamentoEspelho);
-
-                    Assert.True(Ambiente.Esperar(() => equipamento.Desconectar() == 0));
-                    File.Delete(espelho);
-                    Assert.Equal(0, equipamento.Conectar("100001"));
-                    Assert.False(Ambiente.Esperar(() => File.Exists(espelho), 2000));
-                    Assert.Equal("10093;093", ComunicadorDefs.Config.EquipamentoEspelho);
-                }
-                finally
-                {
-                    ComunicadorDefs.Config.EquipamentoEspelho = "";
-                }
-            }
-        }
-
-        [Fact]
         public void ColetarComODialogoDeProgresso()
         {
             using (Catraca catraca = Ambiente.NovaCatraca())

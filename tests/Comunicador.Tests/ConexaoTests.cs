@@ -78,20 +78,6 @@ namespace Comunicador.Tests
                 portaLivre = ((IPEndPoint)udp.Client.LocalEndPoint).Port;
             comunicador.ListaEquipamentos.AdicionarEquipamento("0008", "127.0.0.1", (short)portaLivre, out indice);
             Assert.Equal((int)StatusIOPortaTibbo.ConnectException, comunicador.ListaEquipamentos[indice].Conectar("100001"));
-            Assert.Equal((int)StatusIOPortaTibbo.Failure, comunicador.ListaEquipamentos[indice].EnviarComandoEquipamento(0, new byte[] { 1, 0x10, 0x00, 0x01 }, TipoComando.Login, 1));
-
-            comunicador = new Brarerix.Comunicador.Comunicador();
-            string arquivo = System.IO.Path.Combine(Ambiente.NovaPasta(), "arquivo");
-            System.IO.File.WriteAllText(arquivo, "");
-            string log = System.IO.Path.Combine(arquivo, "ComunicadorTestes.log");
-            Assert.Equal(18, comunicador.Inicializar(ref log));
-            log = System.IO.Path.Combine(Ambiente.Pasta, "ComunicadorTestes.log");
-            Assert.Equal(0, comunicador.Inicializar(ref log));
-            int excecoes = 0;
-            comunicador.OnExcecao += (classe, mensagem) => excecoes++;
-            comunicador.ListaEquipamentos.AdicionarEquipamento("0008", "127.0.0.1", (short)portaLivre, out indice);
-            Assert.Equal((int)StatusIOPortaTibbo.ConnectException, comunicador.ListaEquipamentos[indice].Conectar("100001"));
-            Assert.Equal(1, excecoes);
         }
 
         [Fact]

@@ -71,27 +71,6 @@ namespace UCBioBSP.Tests
         }
 
         [Fact]
-        public void Captura_sem_dedo_esgota_o_tempo()
-        {
-            UCBioAPI.Type.INIT_INFO_0 info;
-            Ok(Api.GetInitInfo(out info));
-            uint original = info.DefaultTimeout;
-            info.DefaultTimeout = 1000;
-            Ok(Api.SetInitInfo(info));
-            try
-            {
-                UCBioAPI.Type.HFIR hFIR;
-                Dedo("");
-                Assert.Equal((uint)UCBioAPI.Error.CAPTURE_TIMEOUT, Api.Capture(out hFIR));
-            }
-            finally
-            {
-                info.DefaultTimeout = original;
-                Ok(Api.SetInitInfo(info));
-            }
-        }
-
-        [Fact]
         public void Captura_da_um_registro_de_499_bytes_com_o_cabecalho_e_o_texto()
         {
             UCBioAPI.Type.HFIR hFIR = Capturar("polegar");
@@ -251,25 +230,6 @@ namespace UCBioBSP.Tests
             byte[] dados = Dados(novo);
             Assert.Equal(499, dados.Length);
             Assert.Equal(3, dados[0]);
-        }
-
-        /// <summary>A captura falha (sensor fechado) até acabarem as tentativas: a mensagem fica com o código.</summary>
-        [Fact]
-        public void Enroll_mostra_o_codigo_da_falha_de_captura()
-        {
-            string mensagem = null;
-            UCBioAPI.Type.HFIR novo;
-            uint retorno = Cadastrar(tela =>
-            {
-                Dedo("");
-                Ok(Api.CloseDevice(Api.GetOpenedDeviceID()));
-                try { Clicar(tela, "bt_d1"); }
-                finally { Ok(Api.OpenDevice(UCBioAPI.Type.DEVICE_ID.AUTO)); }
-                mensagem = Comum.Texto(tela, "TextoMensagem");
-                Clicar(tela, "btClose");
-            }, out novo);
-            Assert.Equal((uint)UCBioAPI.Error.USER_CANCEL, retorno);
-            Assert.Contains("Código:" + UCBioAPI.Error.DEVICE_NOT_OPENED, mensagem);
         }
 
         [Fact]

@@ -82,7 +82,8 @@ namespace Brarerix.Comunicador
             {
                 int size = 0;
                 for (int i = 0; i < usuario.Count; i++)
-                    size += usuario[i].TemplatesData.Length;
+                    if (usuario[i].TemplatesData != null)
+                        size += usuario[i].TemplatesData.Length;
                 if (size > 0)
                     return size / tamanhoTemplate;
                 else

@@ -171,7 +171,8 @@ namespace Brarerix.Comunicador
             }
             catch (Exception ex) {
                 // Without setting acabou here, an exception would leave the UI thread waiting in
-                // its DoEvents loop forever.
+                // its DoEvents loop forever. res is cleared so an earlier success is not reported.
+                res = false;
                 this.acabou = true;
                 MessageBox.Show(ex.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }

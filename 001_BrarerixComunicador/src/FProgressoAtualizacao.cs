@@ -30,7 +30,7 @@ namespace Brarerix.Comunicador
         Coleta coleta = null;
         /// <summary>
         /// Result code of the task, returned by the Show methods. 0 means success, and the
-        /// biometric branches set 2 or 134 on failure.
+        /// biometric branches set 2 or 134 on failure, as does a task that throws (2).
         /// </summary>
         int retorno;
         /// <summary>
@@ -308,13 +308,13 @@ namespace Brarerix.Comunicador
         internal void SetInfoAtualizacao(string mensagemProgresso)
         {
             // Keeps the bar where it is and changes only the text.
-            SetInfoAtualizacao(pgbProgresso.Value, mensagemProgresso);
+            this.lblProgresso.BeginInvoke(new ComunicadorDefs.SetaTextoDelegate(SetaTexto), new object[] { lblProgresso, mensagemProgresso });
         }
 
         internal void SetInfoAtualizacao(int itemAtual)
         {
             // Keeps the current text and moves only the bar.
-            SetInfoAtualizacao(itemAtual, lblProgresso.Text);
+            this.pgbProgresso.BeginInvoke(new SetaPropriedadeProgressoDelegate(SetaProgresso), new object[] { pgbProgresso, "value", itemAtual });
         }
 
         internal int GetCurrentPosition()
@@ -461,6 +461,13 @@ namespace Brarerix.Comunicador
                         ativaFechaTela = true;
                     }
                 }
+            }
+            catch (Exception e)
+            {
+                // A task that throws ends as a failure, with its message, instead of taking the
+                // process down from this thread.
+                mensagem = e.Message;
+                retorno = 2;
             }
             finally
             {

@@ -166,7 +166,8 @@ namespace Brarerix.Comunicador
 
         /// <summary>
         /// Rewrites every user's template block in place for a backup-file conversion.
-        /// High-resolution conversion halves NumOfTemplates and keeps only even-index templates.
+        /// High-resolution conversion halves NumOfTemplates, rounding up, and keeps only even-index
+        /// templates.
         /// The other direction doubles NumOfTemplates and writes each template twice. Example with
         /// TamanhoTemplate T: a user holding 4 templates (4T bytes) becomes 2 templates [t0, t2] of
         /// 2T bytes. A user holding 2 templates [t0, t1] becomes 4 templates [t0, t0, t1, t1] of 4T
@@ -186,7 +187,7 @@ namespace Brarerix.Comunicador
                 // count.
                 quantidadaTemplates = usuariosConversao[i].NumOfTemplates;
                 if (tipoConversao == TTipoConversao.tcAltaResolucao)
-                    usuariosConversao[i].NumOfTemplates = usuariosConversao[i].NumOfTemplates / 2;
+                    usuariosConversao[i].NumOfTemplates = (usuariosConversao[i].NumOfTemplates + 1) / 2;
                 else
                     usuariosConversao[i].NumOfTemplates = usuariosConversao[i].NumOfTemplates * 2;
 
@@ -199,8 +200,8 @@ namespace Brarerix.Comunicador
                 int j = 0;
                 int k = 0;
                 // The destination buffer is sized from the new count, so its length is exactly
-                // what the branches below fill: half or double the original count, times
-                // TamanhoTemplate.
+                // what the branches below fill: half (rounded up) or double the original count,
+                // times TamanhoTemplate.
                 templateData = new byte[usuariosConversao[i].NumOfTemplates * usuariosConversao.TamanhoTemplate];
                 // Scratch buffer for the high-resolution branch; its length is also the step used
                 // to advance k in both branches.
@@ -882,7 +883,11 @@ namespace Brarerix.Comunicador
                     int oldMode = biometric.OnOffBiometricReader(false);
                     // Any nonzero result from switching the reader off aborts before erasing, and
                     // no message is shown.
-                    if (oldMode != 0) return false;
+                    if (oldMode != 0)
+                    {
+                        modoManutencaoBiometrica = false;
+                        return false;
+                    }
                 }
 
                 try
@@ -917,6 +922,8 @@ namespace Brarerix.Comunicador
             }
             catch (Exception e)
             {
+                if (entrarModoManutencaoBiometrica)
+                    modoManutencaoBiometrica = false;
                 comunicadorObjetos.LogEventos.AdicionarExcecao("Ocorreram erros ao tentar apagar as digitais.", e);
                 return false;
             }
@@ -1287,6 +1294,7 @@ namespace Brarerix.Comunicador
                 int emModoManutencao = biometric.OnOffBiometricReader(false);
                 if (emModoManutencao != 0)
                 {
+                    modoManutencaoBiometrica = false;
                     return false;
                 }
 
@@ -1449,6 +1457,7 @@ namespace Brarerix.Comunicador
             }
             catch (Exception e)
             {
+                modoManutencaoBiometrica = false;
                 comunicadorObjetos.LogEventos.AdicionarExcecao(String.Format("Erro ao ler o arquivo de backup {0}",
                           pathArquivo), e);
 
@@ -1465,7 +1474,7 @@ namespace Brarerix.Comunicador
         /// </summary>
         internal bool AtualizaFirmwareLeitor(String firmwareFileNamePath)
         {
-            String pathArquivo = "";
+            String pathArquivo = firmwareFileNamePath;
             try
             {
                 modoManutencaoBiometrica = true;
@@ -1476,6 +1485,7 @@ namespace Brarerix.Comunicador
                 int emModoManutencao = biometric.OnOffBiometricReader(false);
                 if (emModoManutencao != 0)
                 {
+                    modoManutencaoBiometrica = false;
                     return false;
                 }
 
@@ -1514,6 +1524,7 @@ namespace Brarerix.Comunicador
             }
             catch (Exception e)
             {
+                modoManutencaoBiometrica = false;
                 comunicadorObjetos.LogEventos.AdicionarExcecao(String.Format("Ocorreram erros ao tentar atualizar o leitor biométrico. Arquivo: {0}",
                           pathArquivo), e);
                 fProgressoAtualizacao.SetInfoAtualizacao("Erro ao atualizar o firmware do leitor biométrico.");
@@ -1535,8 +1546,8 @@ namespace Brarerix.Comunicador
 
         /// <summary>
         /// Only the disposing path does cleanup. The handler is removed before protocolo is set to
-        /// null, and Finalizar is called on the strategy before it is dropped. disposed is set in
-        /// both paths.
+        /// null, and Finalizar is called on the strategy, when there is one, before it is dropped.
+        /// disposed is set in both paths.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
@@ -1549,7 +1560,8 @@ namespace Brarerix.Comunicador
                     protocolo = null;
                     comunicadorObjetos = null;
                     usuariosBio = null;
-                    biometric.Finalizar();
+                    if (biometric != null)
+                        biometric.Finalizar();
                     biometric = null;
                 }
             }

@@ -420,26 +420,26 @@ namespace lantavex
         //fonte: watchcommprototype
         public static string morphoToSagem(byte[] template)
         {
-            int num = template.Length;
-            byte[] numArray = new byte[num + 1];
-            int index1 = 0;
-            int index2;
+            int tamanho = template.Length;
+            byte[] dados = new byte[tamanho + 1];
+            int i = 0;
+            int valor;
             int nibble1;
             int nibble2;
-            string str = "";
-            int num4 = 1;
-            numArray[0] = (byte)num;
-            foreach (byte num1 in template)
-                numArray[num4++] = num1;
-            for (index1 = 0; index1 < numArray.Length; ++index1)
+            string sagem = "";
+            int pos = 1;
+            dados[0] = (byte)tamanho;
+            foreach (byte b in template)
+                dados[pos++] = b;
+            for (i = 0; i < dados.Length; ++i)
             {
-                index2 = numArray[index1];
-                nibble1 = index2 / 16;
-                nibble2 = index2 % 16;
-                str = str + (char)(nibble1 | 48) + (char)(nibble2 | 48);
+                valor = dados[i];
+                nibble1 = valor / 16;
+                nibble2 = valor % 16;
+                sagem = sagem + (char)(nibble1 | 48) + (char)(nibble2 | 48);
             }
-            str += str;
-            return str;
+            sagem += sagem;
+            return sagem;
         }
 
         public static byte[] DecodeTemplate(string encode, string template)

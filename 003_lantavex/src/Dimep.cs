@@ -46,9 +46,7 @@ namespace lantavex
 
         public override int GetEvents(JArray offs)
         {
-            int numMRP = 0;
-            numMRP = this.getMRP(offs, false, false, true, false, false);
-            return numMRP;
+            return this.getMRP(offs, false, false, true, false, false);
         }
         public override void GetInfo(JObject info)
         {

@@ -309,9 +309,9 @@ namespace lantavex
             this.verboseERROR("Envia: " + users.ToString());
             if (!this.InstanciaWatchComm())
                 return 0;
-            int count1 = insertUsers(users, results);
-            int count2 = deleteUsers(users, results);
-            return count1 + count2;
+            int incluidos = insertUsers(users, results);
+            int excluidos = deleteUsers(users, results);
+            return incluidos + excluidos;
         }
 
         public static int getUsersIter(JObject juser, object[] pars, ref int count)
@@ -343,7 +343,7 @@ namespace lantavex
         {
             Utils.JSONPerformElement callback = new Utils.JSONPerformElement(getUsersIter);
             int count = 0;
-            int count1 = 0;
+            int countCred = 0;
             if (!this.InstanciaWatchComm())
                 return -1;
             try
@@ -354,9 +354,9 @@ namespace lantavex
                 {
                     foreach (PrintPointCredential cred in listCredentials)
                     {
-                        count1 = 0;
-                        Utils.jsonIter(jusers, callback, new object[] { cred }, ref count1);
-                        count += count1;
+                        countCred = 0;
+                        Utils.jsonIter(jusers, callback, new object[] { cred }, ref countCred);
+                        count += countCred;
                     }
                     listCredentials = _watchComm.ConfirmationReceiptCredentialsList();
                 }

@@ -128,15 +128,15 @@ namespace lantavex
         {
             JObject o = new JObject();
             string afd = line, pis = "", datahora;
-            int nsr, cod_idling = 0;
+            int nsr, cod_leitor = 0;
             string tipo_marcacao;
 
-            if (config.ContainsKey("codigo")) cod_idling = int.Parse(config.GetValue("codigo").ToString());
+            if (config.ContainsKey("codigo")) cod_leitor = int.Parse(config.GetValue("codigo").ToString());
 
             nsr = int.Parse(line.Substring(0, 9));
             tipo_marcacao = line.Substring(9, 1);
 
-            o.Add("cod_leitor", cod_idling);
+            o.Add("cod_leitor", cod_leitor);
             o.Add("afd", afd.Trim());
             o.Add("nsr", nsr);
 
@@ -202,13 +202,13 @@ namespace lantavex
                 string bio = user.GetValue("verificar_biometria").ToString();
                 if (user.ContainsKey("tipo_operacao")) oper = user.GetValue("tipo_operacao").ToString();
                 if (user.ContainsKey("tipo")) tipo = user.GetValue("tipo").ToString();
-                bool b = true;
+                bool atualizar_bio = true;
 
                 int len = pis.Length;
                 if (len > 11) pis = pis.Substring(len - 11);
                 else pis = pis.PadLeft(11, '0');
 
-                if (bio == "0") b = false;
+                if (bio == "0") atualizar_bio = false;
 
                 if (oper.Equals("3") || tipo.Equals("excluir")) continue;
                 if (nome.Length > 15) nome_exib = nome.Substring(0, 15);
@@ -221,7 +221,7 @@ namespace lantavex
                             cartao, // Num. cartão proximidade
                             nome_exib, // Nome de exibição
                             senha, // Senha
-                            b // Atualizar Bio ?
+                            atualizar_bio // Atualizar Bio ?
                 );
                 if (ret == 0) user.Add("index", index++);
                 else {

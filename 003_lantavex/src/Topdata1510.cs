@@ -85,7 +85,6 @@ namespace lantavex
 
                 error_code = default_error_code;
                 string index = user.GetValue("index").ToString();
-                string pis_required = user.GetValue("pis").ToString();
                 innerRep.LerResultado(int.Parse(index));
                 pis = innerRep.LerPis();
                 res = innerRep.LerStatus();

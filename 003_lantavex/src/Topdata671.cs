@@ -305,7 +305,6 @@ namespace lantavex
 					continue;
 
 				string index = user.GetValue("index").ToString();
-				string original_cpf = user.GetValue("cpf").ToString();
 
 				/* Update result. */
 				innerRep.LerResultado(int.Parse(index));

@@ -43,13 +43,13 @@ namespace lantavex
 		private void decodeAFD(Newtonsoft.Json.Linq.JArray offs, string line)
 		{
 			Newtonsoft.Json.Linq.JObject row = new Newtonsoft.Json.Linq.JObject();
-			string tag = line;
+			string afd = line;
 			string tipo, cpf;
 			int nsr = int.Parse(line.Substring(0, 9));
 			tipo = line.Substring(9, 1);
 
 			row.Add("tipo_registro", tipo);
-			row.Add("afd", tag);
+			row.Add("afd", afd);
 			row.Add("nsr", nsr);
 
 			if (tipo == "3")
@@ -289,10 +289,10 @@ namespace lantavex
 			int qtd = innerRep.LerQuantidade();
 
 			string msg;
-			string cpf_fail;
+			string cpf_lido;
 			string result_msg;
 
-			int pos, code;
+			int status, code;
 
 			if (operacao.Equals("inclusao"))
 				code = 600;
@@ -308,23 +308,23 @@ namespace lantavex
 
 				/* Update result. */
 				innerRep.LerResultado(int.Parse(index));
-				cpf_fail = innerRep.LerCPF();
-				pos = innerRep.LerStatus();
+				cpf_lido = innerRep.LerCPF();
+				status = innerRep.LerStatus();
 
 				/* Get result */
-				if (pos == 0)
+				if (status == 0)
 				{
-					msg = "CPF: " + cpf_fail + " " + operacao + " OK.";
+					msg = "CPF: " + cpf_lido + " " + operacao + " OK.";
 					code = 0;
 				}
-				else if (pos == 2)
+				else if (status == 2)
 				{
-					msg = "CPF: " + cpf_fail + " CPF invalido.";
+					msg = "CPF: " + cpf_lido + " CPF invalido.";
 					code = 104;
 				}
 				else
 				{
-					msg = "CPF: " + cpf_fail + " Falha cadastro.";
+					msg = "CPF: " + cpf_lido + " Falha cadastro.";
 					code = operacao.Equals("inclusao") ? 600 : 700;
 				}
 
@@ -342,7 +342,7 @@ namespace lantavex
 			int ret;
 			int status;
 			int total_read = 0;
-			int i = currentNSR;
+			int nsr = currentNSR;
 			string line;
 			bool done = false;
 
@@ -355,21 +355,21 @@ namespace lantavex
 			if (innerRep == null)
 				return -2;
 
-			verboseINFO("Consulta NSR: " + i);
+			verboseINFO("Consulta NSR: " + nsr);
 			while (!done && offs.Count <= 10)
 			{
 				try
 				{
-					ret = innerRep.SolicitarRegistroNsr(i);
+					ret = innerRep.SolicitarRegistroNsr(nsr);
 
 					if (ret != 0)
 					{
-						verboseERROR("Falha ao solicitar NSR: " + i);
+						verboseERROR("Falha ao solicitar NSR: " + nsr);
 						innerRep.FinalizarLeitura();
 						return -3;
 					}
 
-					i++;
+					nsr++;
 
 					status = innerRep.LerStatusColeta();
 					for (int j = 0; status <= 1 && j < 30; j++)
@@ -381,7 +381,7 @@ namespace lantavex
 					if (status == 5)
 					{
 						verboseERROR("Falha coleta (conexao)");
-						i = 0; // IMPOSSIBLE TO GET STATUS, CONNECTION ERR.
+						nsr = 0; // IMPOSSIBLE TO GET STATUS, CONNECTION ERR.
 						break;
 					}
 					else if (status == 4)
@@ -391,11 +391,11 @@ namespace lantavex
 						{
 							case 3:
 								verboseWARN("Registro inexistente.");
-								i--; // WITHOUT POINTS
+								nsr--; // WITHOUT POINTS
 								break;
 							case 4:
 								verboseERROR("Erro ao ler registro.");
-								i = 0; // IMPOSSIBLE TO GET STATUS, READ ERR.
+								nsr = 0; // IMPOSSIBLE TO GET STATUS, READ ERR.
 								break;
 						}
 						break;
@@ -426,7 +426,7 @@ namespace lantavex
 				catch (Exception)
 				{
 					verboseERROR("Falha coleta... (thread)");
-					i = 0;
+					nsr = 0;
 					break;
 				}
 
@@ -437,7 +437,7 @@ namespace lantavex
 			if (total_read > 0)
 				verboseDEBUG("offs: " + offs.ToString());
 
-			return i;
+			return nsr;
 		}
 
 		public override void GetInfo(Newtonsoft.Json.Linq.JObject info)

@@ -10,9 +10,9 @@ namespace lantavex
             verboseDEBUG("Init Dummy");
         }
 
-        public override void GetInfo(JObject jconfig)
+        public override void GetInfo(JObject info)
         {
-            jconfig.Add("teste", "1");
+            info.Add("teste", "1");
         }
 
         public override DateTime GetTime()

@@ -47,7 +47,7 @@ namespace lantavex
             foreach (var line in lineadms)
             {
 
-                string[] parts = line.ToString().Split(new char[] { '=' }, 2);
+                string[] parts = line.Split(new char[] { '=' }, 2);
                 if (parts.Length < 2)
                     continue;
                 admData[parts[0]] = parts[1];

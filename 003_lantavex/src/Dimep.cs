@@ -46,9 +46,7 @@ namespace lantavex
 
         public override int GetEvents(JArray offs)
         {
-            int numMRP = 0;
-            numMRP = this.getMRP(offs, false, false, true, false, false);
-            return numMRP;
+            return this.getMRP(offs, false, false, true, false, false);
         }
         public override void GetInfo(JObject info)
         {
@@ -311,9 +309,9 @@ namespace lantavex
             this.verboseERROR("Envia: " + users.ToString());
             if (!this.InstanciaWatchComm())
                 return 0;
-            int count1 = insertUsers(users, results);
-            int count2 = deleteUsers(users, results);
-            return count1 + count2;
+            int incluidos = insertUsers(users, results);
+            int excluidos = deleteUsers(users, results);
+            return incluidos + excluidos;
         }
 
         public static int getUsersIter(JObject juser, object[] pars, ref int count)
@@ -345,7 +343,7 @@ namespace lantavex
         {
             Utils.JSONPerformElement callback = new Utils.JSONPerformElement(getUsersIter);
             int count = 0;
-            int count1 = 0;
+            int countCred = 0;
             if (!this.InstanciaWatchComm())
                 return -1;
             try
@@ -356,9 +354,9 @@ namespace lantavex
                 {
                     foreach (PrintPointCredential cred in listCredentials)
                     {
-                        count1 = 0;
-                        Utils.jsonIter(jusers, callback, new object[] { cred }, ref count1);
-                        count += count1;
+                        countCred = 0;
+                        Utils.jsonIter(jusers, callback, new object[] { cred }, ref countCred);
+                        count += countCred;
                     }
                     listCredentials = _watchComm.ConfirmationReceiptCredentialsList();
                 }
@@ -420,26 +418,26 @@ namespace lantavex
         //fonte: watchcommprototype
         public static string morphoToSagem(byte[] template)
         {
-            int num = template.Length;
-            byte[] numArray = new byte[num + 1];
-            int index1 = 0;
-            int index2;
+            int tamanho = template.Length;
+            byte[] dados = new byte[tamanho + 1];
+            int i = 0;
+            int valor;
             int nibble1;
             int nibble2;
-            string str = "";
-            int num4 = 1;
-            numArray[0] = (byte)num;
-            foreach (byte num1 in template)
-                numArray[num4++] = num1;
-            for (index1 = 0; index1 < numArray.Length; ++index1)
+            string sagem = "";
+            int pos = 1;
+            dados[0] = (byte)tamanho;
+            foreach (byte b in template)
+                dados[pos++] = b;
+            for (i = 0; i < dados.Length; ++i)
             {
-                index2 = numArray[index1];
-                nibble1 = index2 / 16;
-                nibble2 = index2 % 16;
-                str = str + (char)(nibble1 | 48) + (char)(nibble2 | 48);
+                valor = dados[i];
+                nibble1 = valor / 16;
+                nibble2 = valor % 16;
+                sagem = sagem + (char)(nibble1 | 48) + (char)(nibble2 | 48);
             }
-            str += str;
-            return str;
+            sagem += sagem;
+            return sagem;
         }
 
         public static byte[] DecodeTemplate(string encode, string template)

@@ -88,7 +88,7 @@ namespace UCBioBSP.Cama
 
             // Passed to SFEP_Match2Template as its third argument, the same value ComparaTemplates
             // uses.
-            Byte a = 3;
+            Byte nivel = 3;
             // Assumes idsTemplates has at least 10 slots. Every filled slot, including the one at
             // numeroDedo, is compared against the new template. A score of 0, which
             // ComparaTemplates treats as a match, rejects the assignment and leaves the array
@@ -100,7 +100,7 @@ namespace UCBioBSP.Cama
                     Int32 quanttemp;                  
                     getTemplatesData(idTemplate, out CamaBio.temp1b, out quanttemp, true);
                     getTemplatesData(idsTemplates[i], out CamaBio.temp2b, out quanttemp, true);                   
-                    Int32 vnMatchScore = ASO15_DEF.SFEP_Match2Template(ref CamaBio.temp1b[0], ref CamaBio.temp2b[0], a);
+                    Int32 vnMatchScore = ASO15_DEF.SFEP_Match2Template(ref CamaBio.temp1b[0], ref CamaBio.temp2b[0], nivel);
                     if (vnMatchScore == 0) return false;
                 }
             }
@@ -439,7 +439,7 @@ namespace UCBioBSP.Cama
             int retorno;
             System.Diagnostics.Stopwatch vsw = new System.Diagnostics.Stopwatch();
             vsw.Start();
-            int taytativaQualD1 = 0;
+            int tentativasQualidade = 0;
             MetodosExportados.escrevenoLOG("antes SFEP_CaptureFingerImage");
             // This first call, with the full timeout, prompts for a finger. Its result is not
             // checked. The finger test below decides what happens next.
@@ -461,7 +461,7 @@ namespace UCBioBSP.Cama
                         if (retorno != 0) Thread.Sleep(50);
                         // This counter rises once per capture attempt, including retries, and the
                         // outer quality loop stops once it passes 3.
-                        taytativaQualD1++;
+                        tentativasQualidade++;
                         vtentCapture++;
                     } while ((retorno == -22 && vtentCapture <= 4 || retorno == -10) && (vsw.ElapsedMilliseconds < timeOut * 1000 || timeOut == 0));  // tentar até o timeout
                 }
@@ -469,7 +469,7 @@ namespace UCBioBSP.Cama
                 else
                 {
                     retorno = ASO15_DEF.SFEP_CaptureFingerImage(Convert.ToUInt32(Math.Max(1, timeOut - vsw.ElapsedMilliseconds / 1000)));
-                    taytativaQualD1++;
+                    tentativasQualidade++;
                 }
 
                 // Maps native capture results to this layer's codes: -10 means the sensor is not
@@ -521,7 +521,7 @@ namespace UCBioBSP.Cama
                 }
 
                 qualidade = calculaQualidade(template);
-            } while (qualidade < MetodosExportados.gMinQualidadeBioCad && taytativaQualD1 <= 3);
+            } while (qualidade < MetodosExportados.gMinQualidadeBioCad && tentativasQualidade <= 3);
 
             vsw.Stop();
 
@@ -595,8 +595,8 @@ namespace UCBioBSP.Cama
             {
                 if (bufferDigital[phCapturedFIR].idsPessoa != null && (!templateUnico))
                 {
-                    uint[] idstest = bufferDigital[phCapturedFIR].idsPessoa;
-                    quant = CountIdsTemplates(idstest);
+                    uint[] idsPessoa = bufferDigital[phCapturedFIR].idsPessoa;
+                    quant = CountIdsTemplates(idsPessoa);
                     // Each record is [finger index][498 template bytes]. For example, fingers in
                     // slots 1 and 6 give 998 bytes: byte 0 is 1, byte 499 is 6, and each is
                     // followed by the template stored at that finger's buffer id.
@@ -604,10 +604,10 @@ namespace UCBioBSP.Cama
 
                     for (int i = 0, j = 0; i < 10; i++)
                     {
-                        if (idstest[i] != VALOR_INVALIDO)
+                        if (idsPessoa[i] != VALOR_INVALIDO)
                         {
                             template[(j * 499)] = Convert.ToByte(i);
-                            Array.Copy(bufferDigital[idstest[i]].Template, 0, template, (j * 499) + 1, 498);
+                            Array.Copy(bufferDigital[idsPessoa[i]].Template, 0, template, (j * 499) + 1, 498);
                             j++;
                         }
                     }
@@ -660,18 +660,18 @@ namespace UCBioBSP.Cama
         {
             compativeis = false;
 
-            int quanth3 = 0;
+            int quant = 0;
             uint retorno = 0;
 
-            if ((VirdiDefinicoes.Type.INPUT_FIR_FORM)FIR1->Form == VirdiDefinicoes.Type.INPUT_FIR_FORM.HANDLE) retorno = getTemplatesData(*FIR1->InputFIR.FIRinBSP, out temp1, out quanth3);
+            if ((VirdiDefinicoes.Type.INPUT_FIR_FORM)FIR1->Form == VirdiDefinicoes.Type.INPUT_FIR_FORM.HANDLE) retorno = getTemplatesData(*FIR1->InputFIR.FIRinBSP, out temp1, out quant);
             else if ((VirdiDefinicoes.Type.INPUT_FIR_FORM)FIR1->Form == VirdiDefinicoes.Type.INPUT_FIR_FORM.FULLFIR)
             {
                 IntPtr pData = (IntPtr)FIR1->InputFIR.FIR;
                 VirdiDefinicoes._UCBioAPI_FIR mfir = (VirdiDefinicoes._UCBioAPI_FIR)System.Runtime.InteropServices.Marshal.PtrToStructure(pData, typeof(VirdiDefinicoes._UCBioAPI_FIR));
-                byte[] retorno2 = new byte[(Int32)mfir.Header.DataLength];
-                System.Runtime.InteropServices.Marshal.Copy((IntPtr)mfir.Data, retorno2, 0, System.Convert.ToInt32(mfir.Header.DataLength));
+                byte[] dados = new byte[(Int32)mfir.Header.DataLength];
+                System.Runtime.InteropServices.Marshal.Copy((IntPtr)mfir.Data, dados, 0, System.Convert.ToInt32(mfir.Header.DataLength));
                 Array.Resize(ref temp1, 498);
-                Array.Copy(retorno2, 1, temp1, 0, 498);
+                Array.Copy(dados, 1, temp1, 0, 498);
             }
 
             else if ((VirdiDefinicoes.Type.INPUT_FIR_FORM)FIR1->Form == VirdiDefinicoes.Type.INPUT_FIR_FORM.TEXTENCODE)
@@ -694,15 +694,15 @@ namespace UCBioBSP.Cama
             }
             else retorno = (uint)CodigosErro.ASO01_DADOS_INVALIDOS;
 
-            if (retorno == 0 && (VirdiDefinicoes.Type.INPUT_FIR_FORM)FIR2->Form == VirdiDefinicoes.Type.INPUT_FIR_FORM.HANDLE) retorno = getTemplatesData(*FIR2->InputFIR.FIRinBSP, out temp2, out quanth3);
+            if (retorno == 0 && (VirdiDefinicoes.Type.INPUT_FIR_FORM)FIR2->Form == VirdiDefinicoes.Type.INPUT_FIR_FORM.HANDLE) retorno = getTemplatesData(*FIR2->InputFIR.FIRinBSP, out temp2, out quant);
             else if ((VirdiDefinicoes.Type.INPUT_FIR_FORM)FIR2->Form == VirdiDefinicoes.Type.INPUT_FIR_FORM.FULLFIR)
             {
                 IntPtr pData = (IntPtr)FIR2->InputFIR.FIR;
                 VirdiDefinicoes._UCBioAPI_FIR mfir = (VirdiDefinicoes._UCBioAPI_FIR)System.Runtime.InteropServices.Marshal.PtrToStructure(pData, typeof(VirdiDefinicoes._UCBioAPI_FIR));
-                byte[] retorno2 = new byte[(Int32)mfir.Header.DataLength];
-                System.Runtime.InteropServices.Marshal.Copy((IntPtr)mfir.Data, retorno2, 0, System.Convert.ToInt32(mfir.Header.DataLength));
+                byte[] dados = new byte[(Int32)mfir.Header.DataLength];
+                System.Runtime.InteropServices.Marshal.Copy((IntPtr)mfir.Data, dados, 0, System.Convert.ToInt32(mfir.Header.DataLength));
                 Array.Resize(ref temp2, 498);
-                Array.Copy(retorno2, 1, temp2, 0, 498);
+                Array.Copy(dados, 1, temp2, 0, 498);
             }
 
             else if ((VirdiDefinicoes.Type.INPUT_FIR_FORM)FIR2->Form == VirdiDefinicoes.Type.INPUT_FIR_FORM.TEXTENCODE)
@@ -727,9 +727,9 @@ namespace UCBioBSP.Cama
             // A match score of 0 counts as compatible. A handle to an empty slot, an empty text or
             // another form returns invalid data without matching.
             if (retorno != 0) return retorno;
-            Byte tentativa = 3;
+            Byte nivel = 3;
             Thread.Sleep(50);
-            Int32 vnMatchScore = ASO15_DEF.SFEP_Match2Template(ref temp1[0], ref temp2[0], tentativa);
+            Int32 vnMatchScore = ASO15_DEF.SFEP_Match2Template(ref temp1[0], ref temp2[0], nivel);
 
             compativeis = vnMatchScore == 0;
 

@@ -48,7 +48,7 @@ namespace UCBioBSP.Cama
         /// </summary>
         public uint getHandle()
         {
-            return (uint)67;
+            return 67;
         }
 
         public Boolean Iniciada
@@ -231,7 +231,7 @@ namespace UCBioBSP.Cama
 
         public UInt32 getQuantDigitaisBD()
         {
-            return (UInt32)Convert.ToUInt32(ASO15_DEF.SFEP_GetEnrollCount());
+            return Convert.ToUInt32(ASO15_DEF.SFEP_GetEnrollCount());
         }
 
         /// <summary>
@@ -527,7 +527,7 @@ namespace UCBioBSP.Cama
 
             // The bitmap is copied and the file-backed one disposed, so GDI+ releases its lock on
             // the temp file before the next capture overwrites it.
-            Bitmap imagem; using (Bitmap imgtemp = new Bitmap(nomeArquivoTemporario)) { imagem = new Bitmap((Image)imgtemp); };
+            Bitmap imagem; using (Bitmap imgtemp = new Bitmap(nomeArquivoTemporario)) { imagem = new Bitmap(imgtemp); };
 
             // The crop result is ignored. If it fails, the uncropped image is stored.
             ajustaImagem(ref imagem);

@@ -760,8 +760,7 @@ namespace UCBioBSP.Cama
             {
                 if (templates[i] == 0) quant0++;
             }
-            // The scale of 100 comes from TAM_BUFER_CIRCULA_AND_ID_TEMP, which has that value.
-            int percentualTOQD = (((tam - quant0) * (TAM_BUFER_CIRCULA_AND_ID_TEMP)) / tam); //tam-quant0 até pode encontrar zero indevido
+            int percentualTOQD = (((tam - quant0) * 100) / tam); //tam-quant0 até pode encontrar zero indevido
             return percentualTOQD;
         }
 

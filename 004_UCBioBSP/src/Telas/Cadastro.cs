@@ -12,6 +12,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Threading;
+using RALTATRA.SDK.UCBioBSP;
 using UCBioBSP.Cama;
 
 namespace UCBioBSP.Telas
@@ -78,7 +79,7 @@ namespace UCBioBSP.Telas
             
             idsTemplates = new uint[10];
             for (int i = 0; i < 10; i++)
-                idsTemplates[i] = 0x7FFFFFFF;
+                idsTemplates[i] = CamaBio.VALOR_INVALIDO;
             
             limparTela();
 
@@ -284,7 +285,7 @@ namespace UCBioBSP.Telas
             if (controleDePosicao >= 10  || quantidadeDedosCadastrados >= numMaxCadastroDigitais)
             {
                 MessageBox.Show("Limite de digitais por usuário atingido.", "Falha ao cadastrar", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                return 257;
+                return UCBioAPI.Error.INIT_MAXFINGERFORENROLL;
             }
 
             
@@ -336,7 +337,7 @@ namespace UCBioBSP.Telas
                 // counter are left untouched.
                 if (resultado != 0)
                 {
-                    if(resultado == 15) 
+                    if(resultado == (uint)CodigosErro.ASO01_ERRO_LEITURA_BIO) 
                     {
                         setTexto(TextoMensagem, textoDigital.LeituraRuim);
                     }
@@ -384,7 +385,7 @@ namespace UCBioBSP.Telas
             resultado = cama.CriarTemplateParaRegistro(templNew, new Bitmap(pics[2].Image), out hfir, out quality);
             // Code 15 shows the low-quality text for two seconds; then the else branch below
             // replaces it and returns 15.
-            if(resultado == 15) 
+            if(resultado == (uint)CodigosErro.ASO01_ERRO_LEITURA_BIO) 
             {
                 setTexto(TextoMensagem, textoDigital.qualidadeAbaixoMin);
                 Thread.Sleep(2000);
@@ -465,7 +466,7 @@ namespace UCBioBSP.Telas
                 bool salvo = true;
                 for (int x = 0; x < 10; x++)
                 {
-                    if (idsTemplates[x] != 0x7FFFFFFF)
+                    if (idsTemplates[x] != CamaBio.VALOR_INVALIDO)
                     {
                         if (salvo == true)
                         {

@@ -463,18 +463,18 @@ namespace UCBioBSP.Telas
             // case idHfir stays 0.
             if (controleDePosicao >= 0)
             {
-                bool salvo = true;
+                bool primeiro = true;
                 for (int x = 0; x < 10; x++)
                 {
                     if (idsTemplates[x] != CamaBio.VALOR_INVALIDO)
                     {
-                        if (salvo == true)
+                        if (primeiro == true)
                         {
                             // Only the first occupied slot is passed the whole idsTemplates array;
                             // the later slots get null.
                             cama.setTemplateBuffer(idsTemplates[x],x, idsTemplates);
                             idHfir = idsTemplates[x];
-                            salvo = false;
+                            primeiro = false;
                         }
                         else
                         {

@@ -286,7 +286,7 @@ namespace RALTATRA.SDK.UCBioBSP
         {
             int retVal = 0;
             IntPtr iSzResPath = Marshal.StringToHGlobalAnsi(szResPath);
-            retVal = (int)UCBioAPI_SetSkinResource((char*)(void*)iSzResPath);
+            retVal = UCBioAPI_SetSkinResource((char*)iSzResPath);
             Marshal.FreeHGlobal(iSzResPath);
 
             if (retVal == 0)
@@ -308,7 +308,7 @@ namespace RALTATRA.SDK.UCBioBSP
             uint result = 0;
 
             Type.VERSION tmpVersion = new Type.VERSION();
-            result = UCBioAPI_GetVersion(m_hUCBioBSP, (Type.VERSION*)&tmpVersion);
+            result = UCBioAPI_GetVersion(m_hUCBioBSP, &tmpVersion);
             Version = tmpVersion;
 
             return result;
@@ -324,7 +324,7 @@ namespace RALTATRA.SDK.UCBioBSP
 
             Type.INIT_INFO_0 tmpInitInfo = new Type.INIT_INFO_0();
             tmpInitInfo.StructureType = 0;
-            result = UCBioAPI_GetInitInfo(m_hUCBioBSP, 0, (Type.INIT_INFO_0*)&tmpInitInfo);
+            result = UCBioAPI_GetInitInfo(m_hUCBioBSP, 0, &tmpInitInfo);
             InitInfo = tmpInitInfo;
 
             return result;
@@ -341,7 +341,7 @@ namespace RALTATRA.SDK.UCBioBSP
             Type.INIT_INFO_0 tmpInitInfo = new Type.INIT_INFO_0();
             tmpInitInfo = InitInfo;
             tmpInitInfo.StructureType = 0;
-            result = UCBioAPI_SetInitInfo(m_hUCBioBSP, 0, (Type.INIT_INFO_0*)&tmpInitInfo);
+            result = UCBioAPI_SetInitInfo(m_hUCBioBSP, 0, &tmpInitInfo);
 
             return result;
         }
@@ -405,7 +405,7 @@ namespace RALTATRA.SDK.UCBioBSP
                 out NumDevice,
                 out DeviceID,
                 out DeviceInfoEx,
-                (uint)0
+                0
                 );
         }
 
@@ -502,7 +502,7 @@ namespace RALTATRA.SDK.UCBioBSP
 
             Type.DEVICE_INFO_0 tmpDeviceInfo = new Type.DEVICE_INFO_0();
             tmpDeviceInfo.StructureType = 0;
-            result = UCBioAPI_GetDeviceInfo(m_hUCBioBSP, DeviceID, 0, (Type.DEVICE_INFO_0*)&tmpDeviceInfo);
+            result = UCBioAPI_GetDeviceInfo(m_hUCBioBSP, DeviceID, 0, &tmpDeviceInfo);
             DeviceInfo = tmpDeviceInfo;
 
             return result;
@@ -527,7 +527,7 @@ namespace RALTATRA.SDK.UCBioBSP
             Type.DEVICE_INFO_0 tmpDeviceInfo = new Type.DEVICE_INFO_0();
             tmpDeviceInfo = DeviceInfo;
             tmpDeviceInfo.StructureType = 0;
-            result = UCBioAPI_SetDeviceInfo(m_hUCBioBSP, DeviceID, 0, (Type.DEVICE_INFO_0*)&tmpDeviceInfo);
+            result = UCBioAPI_SetDeviceInfo(m_hUCBioBSP, DeviceID, 0, &tmpDeviceInfo);
 
             return result;
         }
@@ -629,7 +629,7 @@ namespace RALTATRA.SDK.UCBioBSP
             uint result = 0;
 
             Type.FIR_HEADER tmpHeader = new Type.FIR_HEADER();
-            result = UCBioAPI_GetExtendedHeaderFromHandle(hFIR.hFIR, (Type.FIR_HEADER*)&tmpHeader, (uint)Format);
+            result = UCBioAPI_GetExtendedHeaderFromHandle(hFIR.hFIR, &tmpHeader, (uint)Format);
             Header = tmpHeader;
 
             return result;
@@ -3917,8 +3917,8 @@ namespace RALTATRA.SDK.UCBioBSP
                     CaptionMsg = null;
                     CancelMsg = null;
                     Option2 = null;
-                    Reserved1 = new IntPtr((void*)(uint)0);
-                    Reserved2 = new IntPtr((void*)(uint)0);
+                    Reserved1 = new IntPtr((void*)0);
+                    Reserved2 = new IntPtr((void*)0);
                 }
 
             }
@@ -4583,7 +4583,7 @@ namespace RALTATRA.SDK.UCBioBSP
 
             INIT_INFO_0 tmpInitInfo = new INIT_INFO_0();
             tmpInitInfo.StructureType = 0;
-            result = UCBioAPI_GetFastSearchInitInfo(m_hUCBioBSP, 0, (INIT_INFO_0*)&tmpInitInfo);
+            result = UCBioAPI_GetFastSearchInitInfo(m_hUCBioBSP, 0, &tmpInitInfo);
             InitInfo0 = tmpInitInfo;
 
             return result;
@@ -4600,7 +4600,7 @@ namespace RALTATRA.SDK.UCBioBSP
             INIT_INFO_0 tmpInitInfo = new INIT_INFO_0();
             tmpInitInfo = InitInfo0;
             tmpInitInfo.StructureType = 0;
-            result = UCBioAPI_SetFastSearchInitInfo(m_hUCBioBSP, 0, (INIT_INFO_0*)&tmpInitInfo);
+            result = UCBioAPI_SetFastSearchInitInfo(m_hUCBioBSP, 0, &tmpInitInfo);
 
             return result;
         }
@@ -4908,7 +4908,7 @@ namespace RALTATRA.SDK.UCBioBSP
         {
             uint result = 0;
 
-            sbyte* lpszFilePath = (sbyte *)(IntPtr)Marshal.StringToHGlobalAnsi(szFilepath);
+            sbyte* lpszFilePath = (sbyte*)Marshal.StringToHGlobalAnsi(szFilepath);
             result = UCBioAPI_SaveFastSearchDBToFile(m_hUCBioBSP, lpszFilePath);
             Marshal.FreeHGlobal((IntPtr)lpszFilePath);
 
@@ -4932,7 +4932,7 @@ namespace RALTATRA.SDK.UCBioBSP
         {
             uint result = 0;
 
-            sbyte* lpszFilePath = (sbyte*)(IntPtr)Marshal.StringToHGlobalAnsi(szFilepath);
+            sbyte* lpszFilePath = (sbyte*)Marshal.StringToHGlobalAnsi(szFilepath);
             result = UCBioAPI_LoadFastSearchDBFromFile(m_hUCBioBSP, lpszFilePath);
             Marshal.FreeHGlobal((IntPtr)lpszFilePath);
 

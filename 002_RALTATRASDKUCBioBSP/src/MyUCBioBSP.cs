@@ -336,14 +336,9 @@ namespace RALTATRA.SDK.UCBioBSP
             Type.INIT_INFO_0 InitInfo				//!< The information structure.
         )
         {
-            uint result = 0;
-
-            Type.INIT_INFO_0 tmpInitInfo = new Type.INIT_INFO_0();
-            tmpInitInfo = InitInfo;
+            Type.INIT_INFO_0 tmpInitInfo = InitInfo;
             tmpInitInfo.StructureType = 0;
-            result = UCBioAPI_SetInitInfo(m_hUCBioBSP, 0, &tmpInitInfo);
-
-            return result;
+            return UCBioAPI_SetInitInfo(m_hUCBioBSP, 0, &tmpInitInfo);
         }
 
         #endregion
@@ -368,16 +363,12 @@ namespace RALTATRA.SDK.UCBioBSP
             out short[] DeviceID		
         )
         {
-            uint result = 0;
-
             Type.DEVICE_INFO_EX[] DeviceInfoEx;
-            result = EnumerateDevice(
+            return EnumerateDevice(
                 out NumDevice,
                 out DeviceID,
                 out DeviceInfoEx
                 );
-
-            return result;
         }
 
         /// <summary>
@@ -522,14 +513,9 @@ namespace RALTATRA.SDK.UCBioBSP
             Type.DEVICE_INFO_0 DeviceInfo
         )
         {
-            uint result = 0;
-
-            Type.DEVICE_INFO_0 tmpDeviceInfo = new Type.DEVICE_INFO_0();
-            tmpDeviceInfo = DeviceInfo;
+            Type.DEVICE_INFO_0 tmpDeviceInfo = DeviceInfo;
             tmpDeviceInfo.StructureType = 0;
-            result = UCBioAPI_SetDeviceInfo(m_hUCBioBSP, DeviceID, 0, &tmpDeviceInfo);
-
-            return result;
+            return UCBioAPI_SetDeviceInfo(m_hUCBioBSP, DeviceID, 0, &tmpDeviceInfo);
         }
 
         #endregion
@@ -2284,13 +2270,11 @@ namespace RALTATRA.SDK.UCBioBSP
             Type.FIR_PAYLOAD Payload
         )
         {
-            uint result = 0;
-
             Type.INPUT_FIR tmpStoredTemplate = new Type.INPUT_FIR();
             tmpStoredTemplate.Form = Type.INPUT_FIR_FORM.HANDLE;
             tmpStoredTemplate.InputFIR.FIRinBSP = StoredTemplate;
 
-            result = Verify_Core(
+            return Verify_Core(
                 (StoredTemplate != null) ? tmpStoredTemplate : null,
                 out Result,
                 Payload,
@@ -2298,8 +2282,6 @@ namespace RALTATRA.SDK.UCBioBSP
                 null,
                 null
             );
-
-            return result;
         }
 
         /// <summary>
@@ -2327,13 +2309,11 @@ namespace RALTATRA.SDK.UCBioBSP
             Type.FIR_PAYLOAD Payload
         )
         {
-            uint result = 0;
-
             Type.INPUT_FIR tmpStoredTemplate = new Type.INPUT_FIR();
             tmpStoredTemplate.Form = Type.INPUT_FIR_FORM.FULLFIR;
             tmpStoredTemplate.InputFIR.FIR = StoredTemplate;
 
-            result = Verify_Core(
+            return Verify_Core(
                 (StoredTemplate != null) ? tmpStoredTemplate : null,
                 out Result,
                 Payload,
@@ -2341,8 +2321,6 @@ namespace RALTATRA.SDK.UCBioBSP
                 null,
                 null
             );
-
-            return result;
         }
 
         /// <summary>
@@ -2370,13 +2348,11 @@ namespace RALTATRA.SDK.UCBioBSP
             Type.FIR_PAYLOAD Payload
         )
         {
-            uint result = 0;
-
             Type.INPUT_FIR tmpStoredTemplate = new Type.INPUT_FIR();
             tmpStoredTemplate.Form = Type.INPUT_FIR_FORM.TEXTENCODE;
             tmpStoredTemplate.InputFIR.TextFIR = StoredTemplate;
 
-            result = Verify_Core(
+            return Verify_Core(
                 (StoredTemplate != null) ? tmpStoredTemplate : null,
                 out Result,
                 Payload,
@@ -2384,8 +2360,6 @@ namespace RALTATRA.SDK.UCBioBSP
                 null,
                 null
             );
-
-            return result;
         }
 
         /// <summary>
@@ -2413,9 +2387,7 @@ namespace RALTATRA.SDK.UCBioBSP
             Type.FIR_PAYLOAD Payload
         )
         {
-            uint result = 0;
-
-            result = Verify_Core(
+            return Verify_Core(
                 StoredTemplate,
                 out Result,
                 Payload,
@@ -2423,8 +2395,6 @@ namespace RALTATRA.SDK.UCBioBSP
                 null,
                 null
             );
-
-            return result;
         }
 
         /// <summary>
@@ -4595,14 +4565,9 @@ namespace RALTATRA.SDK.UCBioBSP
             INIT_INFO_0 InitInfo0
         )
         {
-            uint result = 0;
-
-            INIT_INFO_0 tmpInitInfo = new INIT_INFO_0();
-            tmpInitInfo = InitInfo0;
+            INIT_INFO_0 tmpInitInfo = InitInfo0;
             tmpInitInfo.StructureType = 0;
-            result = UCBioAPI_SetFastSearchInitInfo(m_hUCBioBSP, 0, &tmpInitInfo);
-
-            return result;
+            return UCBioAPI_SetFastSearchInitInfo(m_hUCBioBSP, 0, &tmpInitInfo);
         }
 
         #endregion
@@ -4714,12 +4679,9 @@ namespace RALTATRA.SDK.UCBioBSP
             FP_INFO FpInfo
         )
         {
-            uint result = 0;
-            result = UCBioAPI_RemoveFpFromFastSearchDB(
+            return UCBioAPI_RemoveFpFromFastSearchDB(
                 m_hUCBioBSP, &FpInfo
             );
-
-            return result;
         }
 
         /// <summary>
@@ -4744,17 +4706,13 @@ namespace RALTATRA.SDK.UCBioBSP
             byte SampleNumber
         )
         {
-            uint result = 0;
-
             FP_INFO FpInfo = new FP_INFO();
             FpInfo.ID = UserID;
             FpInfo.FingerID = FingerID;
             FpInfo.SampleNumber = SampleNumber;
-            result = UCBioAPI_RemoveFpFromFastSearchDB(
+            return UCBioAPI_RemoveFpFromFastSearchDB(
                 m_hUCBioBSP, &FpInfo
             );
-
-            return result;
         }
         #endregion
         #region RemoveUser

@@ -273,7 +273,7 @@ namespace RALTATRA.SDK.UCBioBSP.Exemplo
                         return UCBioAPI.FastSearch.CALLBACK_RETURN.OK;
                     };
                     UCBioAPI.FastSearch.FP_INFO achado;
-                    if (Mostra("Identify", busca.Identify(LerFIR(args[2]), 5, out achado, callback)) == UCBioAPI.Error.NONE)
+                    if (Mostra("Identify", busca.Identify(LerFIR(args[2]), UCBioAPI.Type.FIR_SECURITY_LEVEL.NORMAL, out achado, callback)) == UCBioAPI.Error.NONE)
                         Console.WriteLine("identificado: usuário {0}, dedo {1}, amostra {2}", achado.ID, achado.FingerID, achado.SampleNumber);
                     Console.WriteLine("digitais comparadas: {0}", comparadas);
                     break;

@@ -5493,7 +5493,7 @@ namespace RALTATRA.SDK.UCBioBSP
             LED_MODE nLED
         )
         {
-            byte[] DataBuff = new byte[4];
+            byte[] DataBuff = new byte[VALUE_SIZE];
             DataBuff[0] = (byte)(Value >> 24);
             DataBuff[1] = (byte)(Value >> 16);
             DataBuff[2] = (byte)(Value >> 8);
@@ -5552,7 +5552,7 @@ namespace RALTATRA.SDK.UCBioBSP
         {
             uint result = 0;
             Value = 0;
-            byte[] ResultBuff = new byte[4];
+            byte[] ResultBuff = new byte[VALUE_SIZE];
 
             result = ReadValue(
                 SectorNum,
@@ -5563,7 +5563,7 @@ namespace RALTATRA.SDK.UCBioBSP
                 nLED
             );
 
-            if (result == 0)
+            if (result == Error.NONE)
             {
                 Value = ((uint)ResultBuff[0] << 24) + ((uint)ResultBuff[1] << 16) + ((uint)ResultBuff[2] << 8) + ResultBuff[3];
             }
@@ -5611,7 +5611,7 @@ namespace RALTATRA.SDK.UCBioBSP
             LED_MODE nLED
         )
         {
-            byte[] DataBuff = new byte[4];
+            byte[] DataBuff = new byte[VALUE_SIZE];
             DataBuff[0] = (byte)(Value >> 24);
             DataBuff[1] = (byte)(Value >> 16);
             DataBuff[2] = (byte)(Value >> 8);
@@ -5668,7 +5668,7 @@ namespace RALTATRA.SDK.UCBioBSP
             LED_MODE nLED
         )
         {
-            byte[] DataBuff = new byte[4];
+            byte[] DataBuff = new byte[VALUE_SIZE];
             DataBuff[0] = (byte)(Value >> 24);
             DataBuff[1] = (byte)(Value >> 16);
             DataBuff[2] = (byte)(Value >> 8);

@@ -273,7 +273,7 @@ namespace RALTATRA.SDK.UCBioBSP
         }
 
         #endregion
-        #region Memberf
+        #region Members
         internal uint m_hUCBioBSP;
         internal uint m_dwResult;
         #endregion
@@ -2898,7 +2898,7 @@ namespace RALTATRA.SDK.UCBioBSP
         }
 
         #endregion
-        #region Error
+        #region Structures
         [StructLayout(LayoutKind.Sequential)]
         internal struct _UCBioAPI_CALLBACK_INFO
         {

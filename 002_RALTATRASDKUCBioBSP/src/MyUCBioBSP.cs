@@ -273,7 +273,7 @@ namespace RALTATRA.SDK.UCBioBSP
         }
 
         #endregion
-        #region Memberf
+        #region Members
         internal uint m_hUCBioBSP;
         internal uint m_dwResult;
         #endregion
@@ -286,7 +286,7 @@ namespace RALTATRA.SDK.UCBioBSP
         {
             int retVal = 0;
             IntPtr iSzResPath = Marshal.StringToHGlobalAnsi(szResPath);
-            retVal = (int)UCBioAPI_SetSkinResource((char*)(void*)iSzResPath);
+            retVal = UCBioAPI_SetSkinResource((char*)iSzResPath);
             Marshal.FreeHGlobal(iSzResPath);
 
             if (retVal == 0)
@@ -308,7 +308,7 @@ namespace RALTATRA.SDK.UCBioBSP
             uint result = 0;
 
             Type.VERSION tmpVersion = new Type.VERSION();
-            result = UCBioAPI_GetVersion(m_hUCBioBSP, (Type.VERSION*)&tmpVersion);
+            result = UCBioAPI_GetVersion(m_hUCBioBSP, &tmpVersion);
             Version = tmpVersion;
 
             return result;
@@ -324,7 +324,7 @@ namespace RALTATRA.SDK.UCBioBSP
 
             Type.INIT_INFO_0 tmpInitInfo = new Type.INIT_INFO_0();
             tmpInitInfo.StructureType = 0;
-            result = UCBioAPI_GetInitInfo(m_hUCBioBSP, 0, (Type.INIT_INFO_0*)&tmpInitInfo);
+            result = UCBioAPI_GetInitInfo(m_hUCBioBSP, 0, &tmpInitInfo);
             InitInfo = tmpInitInfo;
 
             return result;
@@ -336,14 +336,9 @@ namespace RALTATRA.SDK.UCBioBSP
             Type.INIT_INFO_0 InitInfo				//!< The information structure.
         )
         {
-            uint result = 0;
-
-            Type.INIT_INFO_0 tmpInitInfo = new Type.INIT_INFO_0();
-            tmpInitInfo = InitInfo;
+            Type.INIT_INFO_0 tmpInitInfo = InitInfo;
             tmpInitInfo.StructureType = 0;
-            result = UCBioAPI_SetInitInfo(m_hUCBioBSP, 0, (Type.INIT_INFO_0*)&tmpInitInfo);
-
-            return result;
+            return UCBioAPI_SetInitInfo(m_hUCBioBSP, 0, &tmpInitInfo);
         }
 
         #endregion
@@ -368,16 +363,12 @@ namespace RALTATRA.SDK.UCBioBSP
             out short[] DeviceID		
         )
         {
-            uint result = 0;
-
             Type.DEVICE_INFO_EX[] DeviceInfoEx;
-            result = EnumerateDevice(
+            return EnumerateDevice(
                 out NumDevice,
                 out DeviceID,
                 out DeviceInfoEx
                 );
-
-            return result;
         }
 
         /// <summary>
@@ -405,7 +396,7 @@ namespace RALTATRA.SDK.UCBioBSP
                 out NumDevice,
                 out DeviceID,
                 out DeviceInfoEx,
-                (uint)0
+                0
                 );
         }
 
@@ -502,7 +493,7 @@ namespace RALTATRA.SDK.UCBioBSP
 
             Type.DEVICE_INFO_0 tmpDeviceInfo = new Type.DEVICE_INFO_0();
             tmpDeviceInfo.StructureType = 0;
-            result = UCBioAPI_GetDeviceInfo(m_hUCBioBSP, DeviceID, 0, (Type.DEVICE_INFO_0*)&tmpDeviceInfo);
+            result = UCBioAPI_GetDeviceInfo(m_hUCBioBSP, DeviceID, 0, &tmpDeviceInfo);
             DeviceInfo = tmpDeviceInfo;
 
             return result;
@@ -522,14 +513,9 @@ namespace RALTATRA.SDK.UCBioBSP
             Type.DEVICE_INFO_0 DeviceInfo
         )
         {
-            uint result = 0;
-
-            Type.DEVICE_INFO_0 tmpDeviceInfo = new Type.DEVICE_INFO_0();
-            tmpDeviceInfo = DeviceInfo;
+            Type.DEVICE_INFO_0 tmpDeviceInfo = DeviceInfo;
             tmpDeviceInfo.StructureType = 0;
-            result = UCBioAPI_SetDeviceInfo(m_hUCBioBSP, DeviceID, 0, (Type.DEVICE_INFO_0*)&tmpDeviceInfo);
-
-            return result;
+            return UCBioAPI_SetDeviceInfo(m_hUCBioBSP, DeviceID, 0, &tmpDeviceInfo);
         }
 
         #endregion
@@ -629,7 +615,7 @@ namespace RALTATRA.SDK.UCBioBSP
             uint result = 0;
 
             Type.FIR_HEADER tmpHeader = new Type.FIR_HEADER();
-            result = UCBioAPI_GetExtendedHeaderFromHandle(hFIR.hFIR, (Type.FIR_HEADER*)&tmpHeader, (uint)Format);
+            result = UCBioAPI_GetExtendedHeaderFromHandle(hFIR.hFIR, &tmpHeader, (uint)Format);
             Header = tmpHeader;
 
             return result;
@@ -2284,13 +2270,11 @@ namespace RALTATRA.SDK.UCBioBSP
             Type.FIR_PAYLOAD Payload
         )
         {
-            uint result = 0;
-
             Type.INPUT_FIR tmpStoredTemplate = new Type.INPUT_FIR();
             tmpStoredTemplate.Form = Type.INPUT_FIR_FORM.HANDLE;
             tmpStoredTemplate.InputFIR.FIRinBSP = StoredTemplate;
 
-            result = Verify_Core(
+            return Verify_Core(
                 (StoredTemplate != null) ? tmpStoredTemplate : null,
                 out Result,
                 Payload,
@@ -2298,8 +2282,6 @@ namespace RALTATRA.SDK.UCBioBSP
                 null,
                 null
             );
-
-            return result;
         }
 
         /// <summary>
@@ -2327,13 +2309,11 @@ namespace RALTATRA.SDK.UCBioBSP
             Type.FIR_PAYLOAD Payload
         )
         {
-            uint result = 0;
-
             Type.INPUT_FIR tmpStoredTemplate = new Type.INPUT_FIR();
             tmpStoredTemplate.Form = Type.INPUT_FIR_FORM.FULLFIR;
             tmpStoredTemplate.InputFIR.FIR = StoredTemplate;
 
-            result = Verify_Core(
+            return Verify_Core(
                 (StoredTemplate != null) ? tmpStoredTemplate : null,
                 out Result,
                 Payload,
@@ -2341,8 +2321,6 @@ namespace RALTATRA.SDK.UCBioBSP
                 null,
                 null
             );
-
-            return result;
         }
 
         /// <summary>
@@ -2370,13 +2348,11 @@ namespace RALTATRA.SDK.UCBioBSP
             Type.FIR_PAYLOAD Payload
         )
         {
-            uint result = 0;
-
             Type.INPUT_FIR tmpStoredTemplate = new Type.INPUT_FIR();
             tmpStoredTemplate.Form = Type.INPUT_FIR_FORM.TEXTENCODE;
             tmpStoredTemplate.InputFIR.TextFIR = StoredTemplate;
 
-            result = Verify_Core(
+            return Verify_Core(
                 (StoredTemplate != null) ? tmpStoredTemplate : null,
                 out Result,
                 Payload,
@@ -2384,8 +2360,6 @@ namespace RALTATRA.SDK.UCBioBSP
                 null,
                 null
             );
-
-            return result;
         }
 
         /// <summary>
@@ -2413,9 +2387,7 @@ namespace RALTATRA.SDK.UCBioBSP
             Type.FIR_PAYLOAD Payload
         )
         {
-            uint result = 0;
-
-            result = Verify_Core(
+            return Verify_Core(
                 StoredTemplate,
                 out Result,
                 Payload,
@@ -2423,8 +2395,6 @@ namespace RALTATRA.SDK.UCBioBSP
                 null,
                 null
             );
-
-            return result;
         }
 
         /// <summary>
@@ -2928,7 +2898,7 @@ namespace RALTATRA.SDK.UCBioBSP
         }
 
         #endregion
-        #region Error
+        #region Structures
         [StructLayout(LayoutKind.Sequential)]
         internal struct _UCBioAPI_CALLBACK_INFO
         {
@@ -3917,8 +3887,8 @@ namespace RALTATRA.SDK.UCBioBSP
                     CaptionMsg = null;
                     CancelMsg = null;
                     Option2 = null;
-                    Reserved1 = new IntPtr((void*)(uint)0);
-                    Reserved2 = new IntPtr((void*)(uint)0);
+                    Reserved1 = new IntPtr((void*)0);
+                    Reserved2 = new IntPtr((void*)0);
                 }
 
             }
@@ -4583,7 +4553,7 @@ namespace RALTATRA.SDK.UCBioBSP
 
             INIT_INFO_0 tmpInitInfo = new INIT_INFO_0();
             tmpInitInfo.StructureType = 0;
-            result = UCBioAPI_GetFastSearchInitInfo(m_hUCBioBSP, 0, (INIT_INFO_0*)&tmpInitInfo);
+            result = UCBioAPI_GetFastSearchInitInfo(m_hUCBioBSP, 0, &tmpInitInfo);
             InitInfo0 = tmpInitInfo;
 
             return result;
@@ -4595,14 +4565,9 @@ namespace RALTATRA.SDK.UCBioBSP
             INIT_INFO_0 InitInfo0
         )
         {
-            uint result = 0;
-
-            INIT_INFO_0 tmpInitInfo = new INIT_INFO_0();
-            tmpInitInfo = InitInfo0;
+            INIT_INFO_0 tmpInitInfo = InitInfo0;
             tmpInitInfo.StructureType = 0;
-            result = UCBioAPI_SetFastSearchInitInfo(m_hUCBioBSP, 0, (INIT_INFO_0*)&tmpInitInfo);
-
-            return result;
+            return UCBioAPI_SetFastSearchInitInfo(m_hUCBioBSP, 0, &tmpInitInfo);
         }
 
         #endregion
@@ -4714,12 +4679,9 @@ namespace RALTATRA.SDK.UCBioBSP
             FP_INFO FpInfo
         )
         {
-            uint result = 0;
-            result = UCBioAPI_RemoveFpFromFastSearchDB(
+            return UCBioAPI_RemoveFpFromFastSearchDB(
                 m_hUCBioBSP, &FpInfo
             );
-
-            return result;
         }
 
         /// <summary>
@@ -4744,17 +4706,13 @@ namespace RALTATRA.SDK.UCBioBSP
             byte SampleNumber
         )
         {
-            uint result = 0;
-
             FP_INFO FpInfo = new FP_INFO();
             FpInfo.ID = UserID;
             FpInfo.FingerID = FingerID;
             FpInfo.SampleNumber = SampleNumber;
-            result = UCBioAPI_RemoveFpFromFastSearchDB(
+            return UCBioAPI_RemoveFpFromFastSearchDB(
                 m_hUCBioBSP, &FpInfo
             );
-
-            return result;
         }
         #endregion
         #region RemoveUser
@@ -4908,7 +4866,7 @@ namespace RALTATRA.SDK.UCBioBSP
         {
             uint result = 0;
 
-            sbyte* lpszFilePath = (sbyte *)(IntPtr)Marshal.StringToHGlobalAnsi(szFilepath);
+            sbyte* lpszFilePath = (sbyte*)Marshal.StringToHGlobalAnsi(szFilepath);
             result = UCBioAPI_SaveFastSearchDBToFile(m_hUCBioBSP, lpszFilePath);
             Marshal.FreeHGlobal((IntPtr)lpszFilePath);
 
@@ -4932,7 +4890,7 @@ namespace RALTATRA.SDK.UCBioBSP
         {
             uint result = 0;
 
-            sbyte* lpszFilePath = (sbyte*)(IntPtr)Marshal.StringToHGlobalAnsi(szFilepath);
+            sbyte* lpszFilePath = (sbyte*)Marshal.StringToHGlobalAnsi(szFilepath);
             result = UCBioAPI_LoadFastSearchDBFromFile(m_hUCBioBSP, lpszFilePath);
             Marshal.FreeHGlobal((IntPtr)lpszFilePath);
 
@@ -5535,7 +5493,7 @@ namespace RALTATRA.SDK.UCBioBSP
             LED_MODE nLED
         )
         {
-            byte[] DataBuff = new byte[4];
+            byte[] DataBuff = new byte[VALUE_SIZE];
             DataBuff[0] = (byte)(Value >> 24);
             DataBuff[1] = (byte)(Value >> 16);
             DataBuff[2] = (byte)(Value >> 8);
@@ -5594,7 +5552,7 @@ namespace RALTATRA.SDK.UCBioBSP
         {
             uint result = 0;
             Value = 0;
-            byte[] ResultBuff = new byte[4];
+            byte[] ResultBuff = new byte[VALUE_SIZE];
 
             result = ReadValue(
                 SectorNum,
@@ -5605,7 +5563,7 @@ namespace RALTATRA.SDK.UCBioBSP
                 nLED
             );
 
-            if (result == 0)
+            if (result == Error.NONE)
             {
                 Value = ((uint)ResultBuff[0] << 24) + ((uint)ResultBuff[1] << 16) + ((uint)ResultBuff[2] << 8) + ResultBuff[3];
             }
@@ -5653,7 +5611,7 @@ namespace RALTATRA.SDK.UCBioBSP
             LED_MODE nLED
         )
         {
-            byte[] DataBuff = new byte[4];
+            byte[] DataBuff = new byte[VALUE_SIZE];
             DataBuff[0] = (byte)(Value >> 24);
             DataBuff[1] = (byte)(Value >> 16);
             DataBuff[2] = (byte)(Value >> 8);
@@ -5710,7 +5668,7 @@ namespace RALTATRA.SDK.UCBioBSP
             LED_MODE nLED
         )
         {
-            byte[] DataBuff = new byte[4];
+            byte[] DataBuff = new byte[VALUE_SIZE];
             DataBuff[0] = (byte)(Value >> 24);
             DataBuff[1] = (byte)(Value >> 16);
             DataBuff[2] = (byte)(Value >> 8);

@@ -198,7 +198,7 @@ namespace Brarerix.Comunicador
                 if (stream == null)
                 {
                     logEventos.AdicionarErro(string.Format("O Arquivo para o equipamento {0} não foi corretamente criado.", numEquipamento));
-                    return 147;
+                    return RESULTADO.FALHACOLETA_FALHAARQUIVO;
                 }
 
                 stream.Flush();
@@ -217,7 +217,7 @@ namespace Brarerix.Comunicador
             {
                 if (stream == null)
                 {
-                    return 147;
+                    return RESULTADO.FALHACOLETA_FALHAARQUIVO;
                 }
                 
                 stream.Close();
@@ -236,7 +236,7 @@ namespace Brarerix.Comunicador
             {
                 if (stream == null)
                 {
-                    return 147;
+                    return RESULTADO.FALHACOLETA_FALHAARQUIVO;
                 }
 
                 DataRow dt;

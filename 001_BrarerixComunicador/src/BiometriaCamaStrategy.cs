@@ -938,7 +938,7 @@ namespace Brarerix.Comunicador
                         logEventos.AdicionarInformacao(string.Format("Erro {0} ao ler a digitais do usuário {1}", sucesso, cracha.IdsBiometricos[i]));
                 }
                 if (cracha_aux.getDigitais().Count == 0)
-                    return 136; //This Biometric Template Does Not Exist
+                    return (int)ModuloBiometrico.Retorno.NaoExisteNenhumTemplateParaUsuario;
 
                 quantDigitaisTemplate = 0;
                 List<byte[]> digitais = cracha_aux.getDigitais();
@@ -972,7 +972,7 @@ namespace Brarerix.Comunicador
             }
             catch
             {
-                return 2;
+                return ERRO_COMUNICACAO;
             }
 
         }
@@ -1000,9 +1000,9 @@ namespace Brarerix.Comunicador
             if (retornoComandoCama.dadosRecebidos[1] == 0x01)
                 return 0;
             else if (retornoComandoCama.dadosRecebidos[1] == 0x03)
-                return 136;
+                return (int)ModuloBiometrico.Retorno.NaoExisteNenhumTemplateParaUsuario;
 
-            return 2;
+            return ERRO_COMUNICACAO;
         }
 
         /// <summary>
@@ -1023,7 +1023,7 @@ namespace Brarerix.Comunicador
         /// <returns>retorna 0 se sucesso, retorna 2 se falha na comunicação e 3 para timeout na comunicação</returns>
         public int AtualizaFirmware(FileStream arquivoFirmware)
         {
-            return 2;
+            return ERRO_COMUNICACAO;
         }
 
         /// <summary>
@@ -1033,7 +1033,7 @@ namespace Brarerix.Comunicador
         /// <returns>retorna 0 se sucesso, retorna 2 se falha na comunicação e 3 para timeout na comunicação</returns>
         public int PersonalizaLeitorBio(string valorPersonalizado)
         {
-            return 2;
+            return ERRO_COMUNICACAO;
         }
 
         /// <summary>

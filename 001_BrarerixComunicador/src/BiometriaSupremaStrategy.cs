@@ -61,7 +61,7 @@ namespace Brarerix.Comunicador {
         /// </returns>
         private int EnviaPacoteEquipamento(byte[] pacote, bool aguardaACK) {
             if (enviandoPacote)
-                return 34;
+                return Constantes.ERRO_USUARIO_OCUPADO;
             enviandoPacote = true;
             try {
                 if (protocoloPac != null) {
@@ -75,7 +75,7 @@ namespace Brarerix.Comunicador {
                         protocoloPac.EnviarPacote(1, pacote);
                     } catch (Exception ex) {
                         logEventos.AdicionarExcecao(String.Format("Não foi possível enviar a requisição para o equipamento {0}.", numeroEquipamento), ex);
-                        return 2;
+                        return Constantes.ERRO_ENVIAR_COMANDO;
                     }
                     if (!aguardaACK)
                         return Constantes.ERRO_SUCESSO;
@@ -388,7 +388,7 @@ namespace Brarerix.Comunicador {
                     idxTemplatesLidas += protocoloBio.Pacote.Dados.Length;
 
                     // Envia DATA OK
-                    retorno = EnviarComandoBiometria((byte)ComandosSuprema.cmdGET_TEMPLATE, 0, 0, 0x83, null, false);
+                    retorno = EnviarComandoBiometria((byte)ComandosSuprema.cmdGET_TEMPLATE, 0, 0, (byte)RetornoComandosSuprema.flgCMD_DATA_OK, null, false);
                     if (retorno != Constantes.ERRO_SUCESSO)
                         return retorno;
                 }
@@ -696,7 +696,7 @@ namespace Brarerix.Comunicador {
 
                             // Envia DATA OK
                             logEventos.AdicionarInformacao("Enviando DATA_OK");
-                            res = EnviarComandoBiometria((byte)ComandosSuprema.cmdLIST_USER, 0, 0, 0x83, null, false);
+                            res = EnviarComandoBiometria((byte)ComandosSuprema.cmdLIST_USER, 0, 0, (byte)RetornoComandosSuprema.flgCMD_DATA_OK, null, false);
                             if (res != Constantes.ERRO_SUCESSO) {
                                 logEventos.AdicionarInformacao(String.Format("Fala ao enviar o DATA_OK. Erro: 0x{0:x2}.", res));
                                 return res;

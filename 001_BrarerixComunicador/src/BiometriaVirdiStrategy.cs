@@ -99,12 +99,12 @@ namespace Brarerix.Comunicador
 
         public int GravarTemplate(string crachaUsuario, String[] templates)
         {
-            return 2;
+            return ERR_DESCONHECIDO;
         }
 
         public int ExcluirDigitaisUsuario(string idUsuario)
         {
-            return 2;
+            return ERR_DESCONHECIDO;
         }
 
         #endregion

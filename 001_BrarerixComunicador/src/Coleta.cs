@@ -244,7 +244,7 @@ namespace Brarerix.Comunicador
         {
             byte[] dadosEnviados = new byte[3], dadosRecebidos;
 
-            dadosEnviados[0] = 0x0C; // Comando Iniciar
+            dadosEnviados[0] = ComandosDefs.CMD_DADOS_INICIAR_COLETA;
             
             switch (this.tipoColeta)
             {
@@ -297,7 +297,7 @@ namespace Brarerix.Comunicador
             {
                 // requisita a leitura dos registros
                 byte[] dadosEnviados = new byte[1], dadosRecebidos;
-                dadosEnviados[0] = 0x0D;
+                dadosEnviados[0] = ComandosDefs.CMD_DADOS_LERBLOCO_COLETA;
 
                 int retEnviar = EnviarComando(dadosEnviados, out dadosRecebidos);
                 if (retEnviar != 0)
@@ -332,7 +332,7 @@ namespace Brarerix.Comunicador
         {
             byte[] dadosEnviados = new byte[1], dadosRecebidos;
 
-            dadosEnviados[0] = 0x0E;
+            dadosEnviados[0] = ComandosDefs.CMD_DADOS_FINALIZAR_COLETA;
 
             int retEnviar = EnviarComando(dadosEnviados, out dadosRecebidos);
             if (retEnviar != 0)

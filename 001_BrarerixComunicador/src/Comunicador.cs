@@ -110,7 +110,7 @@ namespace Brarerix.Comunicador
         {
             comunicadorObjetos.ListaComandos.Adicionar(
                 new ComandoProtocolo(
-                    0,
+                    ComandosDefs.CMD_DADOS_SAUDACAO,
                     null,
                     true,
                     32,
@@ -118,7 +118,23 @@ namespace Brarerix.Comunicador
 
             comunicadorObjetos.ListaComandos.Adicionar(
                 new ComandoProtocolo(
+                    ComandosDefs.CMD_DADOS_LOGIN,
+                    null,
+                    true,
+                    2,
+                    false));
+
+            comunicadorObjetos.ListaComandos.Adicionar(
+                new ComandoProtocolo(
+                    ComandosDefs.CMD_DADOS_LOGOUT,
+                    null,
+                    true,
                     1,
+                    false));
+
+            comunicadorObjetos.ListaComandos.Adicionar(
+                new ComandoProtocolo(
+                    ComandosDefs.CMD_DADOS_GRAVABLOCO,
                     null,
                     true,
                     2,
@@ -126,23 +142,7 @@ namespace Brarerix.Comunicador
 
             comunicadorObjetos.ListaComandos.Adicionar(
                 new ComandoProtocolo(
-                    2,
-                    null,
-                    true,
-                    1,
-                    false));
-
-            comunicadorObjetos.ListaComandos.Adicionar(
-                new ComandoProtocolo(
-                    4,
-                    null,
-                    true,
-                    2,
-                    false));
-
-            comunicadorObjetos.ListaComandos.Adicionar(
-                new ComandoProtocolo(
-                    5,
+                    ComandosDefs.CMD_DADOS_LEBLOCO,
                     null,
                     true,
                     266,
@@ -150,7 +150,7 @@ namespace Brarerix.Comunicador
 
             comunicadorObjetos.ListaComandos.Adicionar(
                 new ComandoProtocolo(
-                    8,
+                    ComandosDefs.CMD_DADOS_AJUSTADATA,
                     null,
                     true,
                     2,
@@ -158,7 +158,7 @@ namespace Brarerix.Comunicador
 
             comunicadorObjetos.ListaComandos.Adicionar(
                 new ComandoProtocolo(
-                    9,
+                    ComandosDefs.CMD_DADOS_OBTEMDATA,
                     null,
                     true,
                     7,
@@ -166,7 +166,7 @@ namespace Brarerix.Comunicador
 
             comunicadorObjetos.ListaComandos.Adicionar(
                 new ComandoProtocolo(
-                    10,
+                    ComandosDefs.CMD_DADOS_USUARIOS,
                     null,
                     true,
                     2,
@@ -174,7 +174,7 @@ namespace Brarerix.Comunicador
 
             comunicadorObjetos.ListaComandos.Adicionar(
                 new ComandoProtocolo(
-                    11,
+                    ComandosDefs.CMD_DADOS_CONFIGURACAO,
                     null,
                     true,
                     2,
@@ -182,7 +182,7 @@ namespace Brarerix.Comunicador
 
             comunicadorObjetos.ListaComandos.Adicionar(
                 new ComandoProtocolo(
-                    12,
+                    ComandosDefs.CMD_DADOS_INICIAR_COLETA,
                     null,
                     true,
                     4,
@@ -190,7 +190,7 @@ namespace Brarerix.Comunicador
 
             comunicadorObjetos.ListaComandos.Adicionar(
                 new ComandoProtocolo(
-                    13,
+                    ComandosDefs.CMD_DADOS_LERBLOCO_COLETA,
                     null,
                     true,
                     0,
@@ -198,7 +198,7 @@ namespace Brarerix.Comunicador
 
             comunicadorObjetos.ListaComandos.Adicionar(
                 new ComandoProtocolo(
-                    14,
+                    ComandosDefs.CMD_DADOS_FINALIZAR_COLETA,
                     null,
                     true,
                     2,
@@ -206,7 +206,7 @@ namespace Brarerix.Comunicador
 
             comunicadorObjetos.ListaComandos.Adicionar(
                 new ComandoProtocolo(
-                    18,
+                    ComandosDefs.CMD_DADOS_FORMATAR,
                     null,
                     true,
                     1,
@@ -214,7 +214,7 @@ namespace Brarerix.Comunicador
 
             comunicadorObjetos.ListaComandos.Adicionar(
                 new ComandoProtocolo(
-                    6,
+                    ComandosDefs.CMD_ACESSO_SOLICITACAO,
                     listaEquipamentos.OnTratarSolicitacaoAcesso,
                     true,
                     0,
@@ -222,7 +222,7 @@ namespace Brarerix.Comunicador
 
             comunicadorObjetos.ListaComandos.Adicionar(
                 new ComandoProtocolo(
-                    17,
+                    ComandosDefs.CMD_ACESSO_LIBERACAO,
                     null,
                     true,
                     1,
@@ -230,7 +230,7 @@ namespace Brarerix.Comunicador
 
             comunicadorObjetos.ListaComandos.Adicionar(
                new ComandoProtocolo(
-                   7,
+                   ComandosDefs.CMD_ACESSO_STATUS,
                    listaEquipamentos.OnStatusAcesso,
                    true,
                    2,

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Brarerix.Util;
+using Brarerix.Comunicador.Atualizacao;
 
 namespace Brarerix.Comunicador
 {
@@ -994,7 +995,7 @@ namespace Brarerix.Comunicador
             int posicao;
 
             posicao = paginas.AdicionaPagina(paginaAdicionada);
-            paginas.ComandoDados = 0x0B;
+            paginas.ComandoDados = (byte)TipoAtualizacao.Configuracoes;
 
             for (int x = 0; x < parametros.Count; x++)
             {

@@ -1,4 +1,5 @@
 using Brarerix.Util;
+using Brarerix.Comunicador.Atualizacao;
 
 namespace Brarerix.Comunicador
 {
@@ -49,7 +50,7 @@ namespace Brarerix.Comunicador
                 comunicadorObjetos.LogEventos.AdicionarInformacao(string.Format("O arquivo de digitais não foi localizado no caminho {0}. ", caminhoArquivo));
                 return 103;
             }
-            paginas.ComandoDados=0xFF;    
+            paginas.ComandoDados=(byte)TipoAtualizacao.Digitais;    
             if(!this.LerValidarArquivo(paginas, arquivo))
                 return 101;
             return 0;

@@ -549,7 +549,7 @@ namespace Brarerix.Comunicador
             byte keepalivecontrol = 0;
             TimeCount esperaResposta = new TimeCount();
 
-            cmp[0] = 3;
+            cmp[0] = ComandosDefs.CMD_DADOS_CONEXAOATIVA;
 
             while (status == StatusEquipamento.Conectado)
             {
@@ -619,12 +619,12 @@ namespace Brarerix.Comunicador
                 byte keepalivecontrol;
                 if (VerificaManterConexaoAtivaGerenciamentoBiometrico() == true)
                 {
-                    cmp[0] = 51;
+                    cmp[0] = ComandosDefs.CMD_DADOS_CONEXAOATIVA_BIO;
                     keepalivecontrol = 1;
                 }
                 else
                 {
-                    cmp[0] = 3;
+                    cmp[0] = ComandosDefs.CMD_DADOS_CONEXAOATIVA;
                     keepalivecontrol = 0;
                 }
 
@@ -1439,7 +1439,7 @@ namespace Brarerix.Comunicador
             //manter a conexão em comunicação assíncrona
             try
             {
-                retornoComandoRequisicao.comandoEsperado = 0;
+                retornoComandoRequisicao.comandoEsperado = ComandosDefs.CMD_DADOS_SAUDACAO;
                 Interlocked.CompareExchange(ref retornoComandoRequisicao.aguardandoRespostaComando, 1, 0);
                 Protocolo.Conectar(ipConexao, portaConexao, 5000);
             }
@@ -1500,7 +1500,7 @@ namespace Brarerix.Comunicador
                 }
                 versaoFirmware = versaoFirmware.Substring(0, versaoFirmware.Length - 1);
 
-                int vComunicador = Convert.ToInt32("01.03.00".Replace(".", ""));
+                int vComunicador = Convert.ToInt32(ComandosDefs.VERSAO_FIRMWARE_COM_SEGUNDO.Replace(".", ""));
                 int vFirmware = Convert.ToInt32(versaoFirmware.Replace(".", ""));
 
                 //Suporta Segundos
@@ -1514,7 +1514,7 @@ namespace Brarerix.Comunicador
                 this.ComunicacaoSuportaSegundos = false;
                 if (vFirmware >= vComunicador)
                 {
-                    this.funcaoExtra |= 1;
+                    this.funcaoExtra |= ComandosDefs.COMUNICACAO_SUPORTA_SEGUNDO;
                     this.ComunicacaoSuportaSegundos = true;
                 }
                 else
@@ -1600,9 +1600,9 @@ namespace Brarerix.Comunicador
                     dados = new byte[4];
                 }
  
-                dados[0] = 1;
+                dados[0] = ComandosDefs.CMD_DADOS_LOGIN;
                 Conversor.InttoBcd(Convert.ToInt32(senhaComunicacao), 3, dados, 1);
-                retorno = EnviarComandoSolicitacao(0, dados, TipoComando.Login, 1);
+                retorno = EnviarComandoSolicitacao(0, dados, TipoComando.Login, ComandosDefs.CMD_DADOS_LOGIN);
 
                 if (retorno != (int)StatusIOPortaTibbo.Sucess)
                 {
@@ -1670,7 +1670,7 @@ namespace Brarerix.Comunicador
             {
                 comunicadorObjetos.LogEventos.AdicionarInformacao(string.Format("Iniciando a desconexão do equipamento {0}.", NumeroEquipamento));
 
-                dados[0] = 2;
+                dados[0] = (byte)TipoDesconexao.Desconectar;
 
                 retorno = EnviarComandoSolicitacao(0, dados, TipoComando.Requisicao, (byte)TipoDesconexao.Desconectar);
 

@@ -437,7 +437,7 @@ namespace Brarerix.Comunicador
                         else
                         {
                             mensagem = "Erro ao carregar dados da biometria.";
-                            retorno = 134;
+                            retorno = (int)ModuloBiometrico.Retorno.Falha;
                         }
                     }
                 }

@@ -28,12 +28,12 @@ namespace Brarerix.Comunicador
         {
             if (dados == null)
             {
-                return 131;
+                return RESULTADO.PROTOCOLO_TAMDADOSINVALIDO;
             }
             if (!dadosExtendidos)
             {
                 if (dados.Length < 20)
-                    return 131;
+                    return RESULTADO.PROTOCOLO_TAMDADOSINVALIDO;
 
                 int soma = 0;
                 for (int i = 0; i < 18; i++)
@@ -43,20 +43,20 @@ namespace Brarerix.Comunicador
 
                 if ((byte)(soma % 256) != dados[18])
                 {
-                    return 129;
+                    return RESULTADO.PROTOCOLO_CHECKSUMCABECALHOINVALIDO;
                 }
 
                 if (dados[0] != 2 &&
                     dados[0] != 160)
                 {
-                    return 131;
+                    return RESULTADO.PROTOCOLO_TAMDADOSINVALIDO;
                 }
             }
             else   //pacote extendido
             {
                 if (dados.Length < pacote.ExDatalen)
                 {
-                    return 131;
+                    return RESULTADO.PROTOCOLO_TAMDADOSINVALIDO;
                 }
 
                 int soma = 0;
@@ -67,7 +67,7 @@ namespace Brarerix.Comunicador
 
                 if ((byte)soma != pacote.ExCheckSum)
                 {
-                    return 130;
+                    return RESULTADO.PROTOCOLO_CHECKSUMINVALIDO;
                 }
             }
             return 0;

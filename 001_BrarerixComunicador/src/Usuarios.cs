@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using Brarerix.Util;
 using System.IO;
+using Brarerix.Comunicador.Atualizacao;
 
 namespace Brarerix.Comunicador
 {
@@ -299,7 +300,7 @@ namespace Brarerix.Comunicador
                 Array.Copy(registro,0,paginas[indice].DadosPagina,ocupacao,TAMANHO_REGISTRO);
                 ocupacao+=TAMANHO_REGISTRO;
             }
-            paginas.ComandoDados=TOTAL_USR_PORPAGINA;
+            paginas.ComandoDados=(byte)TipoAtualizacao.Usuarios;
             return true;
         }
         

@@ -39,7 +39,7 @@ namespace Brarerix.Comunicador
         internal int AtualizarEquipamento()
         {
             Paginas paginas = new Paginas();
-            Context classe = null;
+            Context contexto = null;
             String nomeArquivo = "";
             int retorno = 0;
 
@@ -52,22 +52,22 @@ namespace Brarerix.Comunicador
             {
                 if (listaArquivo[i].ToString() == "Configuracao.ini")
                 {
-                    classe = new Context(new Configuracoes(), comunicadorObjetos);
+                    contexto = new Context(new Configuracoes(), comunicadorObjetos);
                     comunicadorObjetos.LogEventos.AdicionarInformacao(String.Format("Gravando as configurações do equipamento."));
                 }
                 if (listaArquivo[i].ToString() == "Usuarios.prv")
                 {
-                    classe = new Context(new Usuarios(), comunicadorObjetos);
+                    contexto = new Context(new Usuarios(), comunicadorObjetos);
                     comunicadorObjetos.LogEventos.AdicionarInformacao(String.Format("Gravando os usuários do equipamento.")); 
                 }
 
                 if (listaArquivo[i].ToString() == "Digitais.bin")
                 {
-                    classe = new Context(new Digitais(), comunicadorObjetos);
+                    contexto = new Context(new Digitais(), comunicadorObjetos);
                     comunicadorObjetos.LogEventos.AdicionarInformacao(String.Format("Atualizando o banco de digitais no equipamento."));
                 }
 
-                if (classe == null)
+                if (contexto == null)
                 {
                     comunicadorObjetos.LogEventos.AdicionarInformacao(String.Format("O arquivo {0} inválido.", listaArquivo[i].ToString()));
                     return 2;
@@ -77,7 +77,7 @@ namespace Brarerix.Comunicador
                 if (fProgressoAtualizacao != null)
                     fProgressoAtualizacao.SetInfoAtualizacao(0, String.Format("Lendo as informações do arquivo de {0} ...", nomeArquivo));
 
-                retorno = classe.AtualizarArquivo(caminhoArquivo, listaArquivo[i].ToString(), paginas);
+                retorno = contexto.AtualizarArquivo(caminhoArquivo, listaArquivo[i].ToString(), paginas);
 
 
                 if (retorno == 103)

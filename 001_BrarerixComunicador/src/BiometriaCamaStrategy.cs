@@ -603,7 +603,7 @@ namespace Brarerix.Comunicador
         ///          retorna 3 para TIMEOUT ENVIO DE COMANDO AO EQUIPAMENTO</returns>
         public int ListarUsuarios()
         {
-            int cont;
+            int retorno;
             byte[] aux = new byte[1];
             DadosUsuarios dadosUsuarios = new DadosUsuarios();
 
@@ -612,9 +612,9 @@ namespace Brarerix.Comunicador
 
             usuariosBio = new UsuariosBio();
 
-            cont = LerInformacaoLeitor(usuariosBio);
-            if (cont != (int)PacoteRetornos.Ok)
-                return cont;
+            retorno = LerInformacaoLeitor(usuariosBio);
+            if (retorno != (int)PacoteRetornos.Ok)
+                return retorno;
 
             logEventos.AdicionarInformacao(string.Format("Total de usuários a serem carregados {0}.", usuariosBio.QuantidadeTemplatesCadastardas));
             dadosUsuarios.TotalDados = usuariosBio.QuantidadeTemplatesCadastardas + 1;
@@ -627,11 +627,11 @@ namespace Brarerix.Comunicador
                 while (i < 92)
                 {
                     aux[0] = i;
-                    cont = EnviarComandoBiometria(COMANDO_LER_LISTA_USUARIOS, aux);
-                    if (cont != (int)PacoteRetornos.Ok)
+                    retorno = EnviarComandoBiometria(COMANDO_LER_LISTA_USUARIOS, aux);
+                    if (retorno != (int)PacoteRetornos.Ok)
                     {
                         logEventos.AdicionarErro(string.Format("Erro ao tentar ler a lista de usuários 0x{0:x2} do leitor biométrico.", COMANDO_LER_LISTA_USUARIOS));
-                        return cont;
+                        return retorno;
                     }
 
                     MemoryStream vetorDadosPacote = new MemoryStream(protocoloBio.Pacote.Dados);
@@ -669,7 +669,7 @@ namespace Brarerix.Comunicador
 
         internal bool GravarArquivoUsuariosExportados(FileStream arquivoDestino, UsuariosBio usuariosBio)
         {
-            int size, templateSize, count2, pos;
+            int size, templateSize, quantidadeDigitais, pos;
             byte[] buffer = new byte[0];
             try
             {
@@ -686,13 +686,13 @@ namespace Brarerix.Comunicador
                         buffer[count++] = (byte)((usuariosBio[i].UserID >> 16) & 0xFF);
                         buffer[count++] = (byte)((usuariosBio[i].UserID >> 24) & 0xFF);
 
-                        count2 = usuariosBio[i].NumOfTemplates / 2;
-                        buffer[count++] = (byte)(count2 & 0xFF);
+                        quantidadeDigitais = usuariosBio[i].NumOfTemplates / 2;
+                        buffer[count++] = (byte)(quantidadeDigitais & 0xFF);
                         buffer[count++] = (byte)(templateSize & 0xFF);
                         buffer[count++] = (byte)((templateSize >> 8) & 0xFF);
 
                         pos = 3;
-                        for (int j = 0; j < count2; j++)
+                        for (int j = 0; j < quantidadeDigitais; j++)
                         {
                             Array.Copy(usuariosBio[i].TemplatesData, pos, buffer, count, templateSize);
                             count += templateSize;
@@ -738,7 +738,7 @@ namespace Brarerix.Comunicador
 
         public bool GravarArquivoUsuarios(FileStream arquivoDestino, UsuariosBio usuariosBio)
         {
-            int size, count2;
+            int size, soma;
             byte[] buffer = new byte[0];
 
             try
@@ -771,25 +771,25 @@ namespace Brarerix.Comunicador
                     buffer[count++] = (byte)((size >> 24) & 0xFF);
                     for (int i = 0; i < usuariosBio.QuantidadeUsuarios; i++)
                     {
-                        count2 = 0;
-                        count2 += usuariosBio[i].AdminLevel;
-                        count2 += usuariosBio[i].SecurityLevel;
+                        soma = 0;
+                        soma += usuariosBio[i].AdminLevel;
+                        soma += usuariosBio[i].SecurityLevel;
                         for (int j = 0; j < usuariosBio[i].RegistroUsuario.Length; j++)
                         {
-                            count2 += usuariosBio[i].RegistroUsuario[j];
+                            soma += usuariosBio[i].RegistroUsuario[j];
                         }
                         for (int j = 0; j < usuariosBio[i].TemplatesData.Length; j++)
                         {
-                            count2 += usuariosBio[i].TemplatesData[j];
+                            soma += usuariosBio[i].TemplatesData[j];
                         }
                         buffer[count++] = (byte)(usuariosBio[i].UserID & 0xFF);
-                        count2 += (byte)(usuariosBio[i].UserID & 0xFF);
+                        soma += (byte)(usuariosBio[i].UserID & 0xFF);
                         buffer[count++] = (byte)((usuariosBio[i].UserID >> 8) & 0xFF);
-                        count2 += (byte)((usuariosBio[i].UserID >> 8) & 0xFF);
+                        soma += (byte)((usuariosBio[i].UserID >> 8) & 0xFF);
                         buffer[count++] = (byte)((usuariosBio[i].UserID >> 16) & 0xFF);
-                        count2 += (byte)((usuariosBio[i].UserID >> 16) & 0xFF);
+                        soma += (byte)((usuariosBio[i].UserID >> 16) & 0xFF);
                         buffer[count++] = (byte)((usuariosBio[i].UserID >> 24) & 0xFF);
-                        count2 += (byte)((usuariosBio[i].UserID >> 24) & 0xFF);
+                        soma += (byte)((usuariosBio[i].UserID >> 24) & 0xFF);
 
                         buffer[count++] = (byte)(usuariosBio[i].AdminLevel & 0xFF);
                         Array.Copy(usuariosBio[i].RegistroUsuario, 0, buffer, count, usuariosBio[i].RegistroUsuario.Length);
@@ -799,10 +799,10 @@ namespace Brarerix.Comunicador
                         buffer[count++] = 0x00;
                         buffer[count++] = 0x00;
                         buffer[count++] = 0x00;
-                        buffer[count++] = (byte)(count2 & 0xFF);
-                        buffer[count++] = (byte)((count2 >> 8) & 0xFF);
-                        buffer[count++] = (byte)((count2 >> 16) & 0xFF);
-                        buffer[count++] = (byte)((count2 >> 24) & 0xFF);
+                        buffer[count++] = (byte)(soma & 0xFF);
+                        buffer[count++] = (byte)((soma >> 8) & 0xFF);
+                        buffer[count++] = (byte)((soma >> 16) & 0xFF);
+                        buffer[count++] = (byte)((soma >> 24) & 0xFF);
 
                         Array.Copy(usuariosBio[i].TemplatesData, 0, buffer, count, usuariosBio[i].TemplatesData.Length);
                         count += usuariosBio[i].TemplatesData.Length;
@@ -1203,8 +1203,8 @@ namespace Brarerix.Comunicador
                 if (arquivoBiometrico.QtdFuncionarios == 0)
                     return true;
 
-                string dir = ".";
-                int bytesEnviados, i;
+                string pontos = ".";
+                int retorno, i;
                 int cont = 0;
                 bool fimRegistro = false;
                 byte[] dadosRegBioFun = new byte[2];
@@ -1243,18 +1243,18 @@ namespace Brarerix.Comunicador
                         GetPacoteGravarRegistroBioFunc(regFuncionarioBioId.getDigitais()[i], regFuncionarioBioId.Cracha, out dadosRegBioFun);
 
                         //Enviar dados ao leitor
-                        bytesEnviados = EnviarComandoBiometria(COMANDO_GRAVAR_REGISTRO, dadosRegBioFun);
-                        if (bytesEnviados != 0)
+                        retorno = EnviarComandoBiometria(COMANDO_GRAVAR_REGISTRO, dadosRegBioFun);
+                        if (retorno != 0)
                             return false;
                     }
                     cont += regFuncionarioBioId.getDigitais().Count;
 
-                    SetProgress(regFuncionarioBioId.getDigitais().Count, "Gravando digitais(" + cont + ")" + dir);
+                    SetProgress(regFuncionarioBioId.getDigitais().Count, "Gravando digitais(" + cont + ")" + pontos);
                     quantFuncionariosRestaurados++;
 
-                    if (dir.Length == 3) dir = "";
+                    if (pontos.Length == 3) pontos = "";
 
-                    dir += ".";
+                    pontos += ".";
                 }
 
                 SetProgress(cont);

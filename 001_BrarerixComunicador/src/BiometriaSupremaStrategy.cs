@@ -770,11 +770,11 @@ namespace Brarerix.Comunicador {
                     buffer[running++] = (byte)((tamanho >> 16) & 0xff);
                     buffer[running++] = (byte)((tamanho >> 24) & 0xff);
 
-                    int totalTamanho;
+                    int somaTemplates;
                     for (int i = 0; i < usuariosBio.QuantidadeUsuarios; i++) {
-                        totalTamanho = 0;
+                        somaTemplates = 0;
                         for (int j = 0; j < usuariosBio[i].TemplatesData.Length; j++)
-                            totalTamanho += (int)usuariosBio[i].TemplatesData[j];
+                            somaTemplates += (int)usuariosBio[i].TemplatesData[j];
 
                         // ID do usuario
                         buffer[running++] = (byte)(usuariosBio[i].UserID & 0xff);
@@ -796,10 +796,10 @@ namespace Brarerix.Comunicador {
                         buffer[running++] = 0;
 
                         // Soma dos bytes dos templates
-                        buffer[running++] = (byte)(totalTamanho & 0xff);
-                        buffer[running++] = (byte)((totalTamanho >> 8) & 0xff);
-                        buffer[running++] = (byte)((totalTamanho >> 16) & 0xff);
-                        buffer[running++] = (byte)((totalTamanho >> 24) & 0xff);
+                        buffer[running++] = (byte)(somaTemplates & 0xff);
+                        buffer[running++] = (byte)((somaTemplates >> 8) & 0xff);
+                        buffer[running++] = (byte)((somaTemplates >> 16) & 0xff);
+                        buffer[running++] = (byte)((somaTemplates >> 24) & 0xff);
 
                         Array.Copy(usuariosBio[i].TemplatesData, 0, buffer, running, usuariosBio[i].TemplatesData.Length);
                         running += usuariosBio[i].TemplatesData.Length;

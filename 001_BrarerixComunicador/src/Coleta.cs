@@ -499,7 +499,7 @@ namespace Brarerix.Comunicador
 
                 // Inicia a leitura dos dados coletados
                 bool fimLista = false;
-                int numBlocos2 = 0;
+                int blocosLidos = 0;
 
                 while (this.numBlocos-- != 0 && fimLista == false)
                 {
@@ -578,7 +578,7 @@ namespace Brarerix.Comunicador
                     }
 
                     if (this.form != null)
-                        this.form.SetInfoAtualizacao(++numBlocos2, "Coletando registros...");
+                        this.form.SetInfoAtualizacao(++blocosLidos, "Coletando registros...");
                 }
 
                 // Delay de 50ms ajuda a prevenir o erro de equipamentos novos que não suportam o comando de coleta parcial.

@@ -35,7 +35,7 @@ namespace Brarerix.Comunicador
         internal bool ValidarCracha(string valorParametro)
         {
             int c = 0, numeroBits = 0;
-            string valor = "", valorTaget = "", valor2 = "";
+            string valor = "", valorTaget = "", grupo = "";
 
             valor = valorParametro.ToUpper();
 
@@ -48,14 +48,14 @@ namespace Brarerix.Comunicador
             //Depois valida os dados de varredura.
             for (int x = 0; x < valor.Length; x += 3)
             {
-                valor2 = valor.Substring(x, 3);
+                grupo = valor.Substring(x, 3);
                 numeroBits = 16;
 
-                for (int k = 0; k < valor2.Length; k++)
+                for (int k = 0; k < grupo.Length; k++)
                 {
-                    if (int.TryParse(valor2.Substring(k, 1), out c))
+                    if (int.TryParse(grupo.Substring(k, 1), out c))
                     {
-                        valorTaget += valor2.Substring(k, 1);
+                        valorTaget += grupo.Substring(k, 1);
                     }
                     else
                     {
@@ -63,10 +63,10 @@ namespace Brarerix.Comunicador
                         //Valida se o formato informado tem 9 bits.
                         if (k == 0)
                         {
-                            if (valor2.Substring(k, 1).Equals("D", StringComparison.CurrentCultureIgnoreCase) ||
-                                valor2.Substring(k, 1).Equals("F", StringComparison.CurrentCultureIgnoreCase))
+                            if (grupo.Substring(k, 1).Equals("D", StringComparison.CurrentCultureIgnoreCase) ||
+                                grupo.Substring(k, 1).Equals("F", StringComparison.CurrentCultureIgnoreCase))
                             {
-                                if (valor2.Substring(k, 1).Equals("F", StringComparison.CurrentCultureIgnoreCase))
+                                if (grupo.Substring(k, 1).Equals("F", StringComparison.CurrentCultureIgnoreCase))
                                 {
                                     numeroBits = 9;
                                 }

@@ -989,7 +989,7 @@ namespace Brarerix.Comunicador
 		/// Runs the export synchronously through ExportarDigitaisThread and reports the result with
 		/// the backup messages.
 		/// </summary>
-		private void button1_Click(object sender, EventArgs e)
+		private void btnExportarDigitais_Click(object sender, EventArgs e)
 		{
 			if (busy) {
 				return;

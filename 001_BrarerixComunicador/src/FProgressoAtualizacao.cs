@@ -93,7 +93,7 @@ namespace Brarerix.Comunicador
 
         delegate DialogResult PassStringStringReturnDialogResultDelegate(string texto, MessageBoxButtons messageBoxButtons, MessageBoxIcon messageBoxIcon, MessageBoxDefaultButton Mdefault);
         delegate void SetaPropriedadeProgressoDelegate(Control Objeto, string nomePropriedade, int valor);
-        delegate void SetaPropriedadeProgressoDelegate2(Control Objeto, int valor);
+        delegate void SetaValorProgressoDelegate(Control Objeto, int valor);
 
         /// <summary>
         /// Reached through Invoke or BeginInvoke, so it runs on the UI thread; objLockText
@@ -287,9 +287,9 @@ namespace Brarerix.Comunicador
             // owner.
             if (this.InvokeRequired)
             {
-                object[] obj = { message, messageBoxButtons, messageBoxIcon, Mdefault };
+                object[] argumentos = { message, messageBoxButtons, messageBoxIcon, Mdefault };
                 return (DialogResult)this.Invoke(
-                    new PassStringStringReturnDialogResultDelegate(ShowMessageBox), obj);
+                    new PassStringStringReturnDialogResultDelegate(ShowMessageBox), argumentos);
             }
             else
             {

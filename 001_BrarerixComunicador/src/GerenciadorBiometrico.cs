@@ -1383,8 +1383,8 @@ namespace Brarerix.Comunicador
                         }
 
                         fProgressoAtualizacao.ConfiguraProgresso(usuariosBK.QuantidadeUsuarios, "Iniciando a restauração de digitais.");
-                        int resultado2 = biometric.RestauraBKPDigitais(usuariosBK, fileName);
-                        if (resultado2 != (int)ModuloBiometrico.Retorno.Sucesso)
+                        int resultadoRestauracao = biometric.RestauraBKPDigitais(usuariosBK, fileName);
+                        if (resultadoRestauracao != (int)ModuloBiometrico.Retorno.Sucesso)
                         {
                             return false;
                         }
@@ -1429,8 +1429,8 @@ namespace Brarerix.Comunicador
                         fProgressoAtualizacao.ConfiguraProgresso(listaFuncionariosBiometricos.Count, "Iniciando a restauração de digitais.");
                         // The Cama strategy receives the badge list together with the file name
                         // and returns Sucesso or another code.
-                        int resultado2 = biometric.RestauraBKPDigitais(listaFuncionariosBiometricos, fileName);
-                        if (resultado2 != (int)ModuloBiometrico.Retorno.Sucesso)
+                        int resultadoRestauracao = biometric.RestauraBKPDigitais(listaFuncionariosBiometricos, fileName);
+                        if (resultadoRestauracao != (int)ModuloBiometrico.Retorno.Sucesso)
                         {
                             return false;
                         }

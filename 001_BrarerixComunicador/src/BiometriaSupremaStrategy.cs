@@ -774,7 +774,7 @@ namespace Brarerix.Comunicador {
                     for (int i = 0; i < usuariosBio.QuantidadeUsuarios; i++) {
                         somaTemplates = 0;
                         for (int j = 0; j < usuariosBio[i].TemplatesData.Length; j++)
-                            somaTemplates += (int)usuariosBio[i].TemplatesData[j];
+                            somaTemplates += usuariosBio[i].TemplatesData[j];
 
                         // ID do usuario
                         buffer[running++] = (byte)(usuariosBio[i].UserID & 0xff);

@@ -1223,7 +1223,7 @@ namespace Brarerix.Comunicador
             buffer[tamanhoPacote++] = (byte)(idUsuario >> 24);
 
             //INDEX 4, FLAG USER
-            buffer[tamanhoPacote++] = (byte)userRecord.UserFlag;
+            buffer[tamanhoPacote++] = userRecord.UserFlag;
 
             //Registro User
             Array.Copy(userRecord.RegistroUsuario, 0, buffer, tamanhoPacote, userRecord.RegistroUsuario.Length);

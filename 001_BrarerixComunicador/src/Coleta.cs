@@ -434,7 +434,7 @@ namespace Brarerix.Comunicador
 
             string anoMes = "", anoMesAnt = "";
             bool bNomeArquivoEscolhido = true;
-            var arquivoColeta = ((ArquivoColeta)null);
+            ArquivoColeta arquivoColeta = null;
 
             try
             {

@@ -157,10 +157,8 @@ namespace Brarerix.Comunicador
         /// </summary>
         private string GetVersionString()
         {
-            string str;
             FileVersionInfo FI = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
-            str = FI.FileVersion;
-            return str;
+            return FI.FileVersion;
         }
 
         /// <summary>

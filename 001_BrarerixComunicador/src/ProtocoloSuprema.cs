@@ -106,7 +106,7 @@ namespace Brarerix.Comunicador
             for (int x = 0; x < 11; x++)
                 soma += dados[x];
             dados[11] = (byte)(soma % 256); // Código verificador
-            dados[12] = (byte)10; // 0x0A
+            dados[12] = 10; // 0x0A
 
             if (this.pacote.Dados != null)
             {

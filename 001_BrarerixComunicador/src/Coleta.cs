@@ -244,7 +244,7 @@ namespace Brarerix.Comunicador
         {
             byte[] dadosEnviados = new byte[3], dadosRecebidos;
 
-            dadosEnviados[0] = 0x0C; // Comando Iniciar
+            dadosEnviados[0] = ComandosDefs.CMD_DADOS_INICIAR_COLETA;
             
             switch (this.tipoColeta)
             {
@@ -297,7 +297,7 @@ namespace Brarerix.Comunicador
             {
                 // requisita a leitura dos registros
                 byte[] dadosEnviados = new byte[1], dadosRecebidos;
-                dadosEnviados[0] = 0x0D;
+                dadosEnviados[0] = ComandosDefs.CMD_DADOS_LERBLOCO_COLETA;
 
                 int retEnviar = EnviarComando(dadosEnviados, out dadosRecebidos);
                 if (retEnviar != 0)
@@ -332,7 +332,7 @@ namespace Brarerix.Comunicador
         {
             byte[] dadosEnviados = new byte[1], dadosRecebidos;
 
-            dadosEnviados[0] = 0x0E;
+            dadosEnviados[0] = ComandosDefs.CMD_DADOS_FINALIZAR_COLETA;
 
             int retEnviar = EnviarComando(dadosEnviados, out dadosRecebidos);
             if (retEnviar != 0)
@@ -434,7 +434,7 @@ namespace Brarerix.Comunicador
 
             string anoMes = "", anoMesAnt = "";
             bool bNomeArquivoEscolhido = true;
-            var arquivoColeta = ((ArquivoColeta)null);
+            ArquivoColeta arquivoColeta = null;
 
             try
             {
@@ -499,7 +499,7 @@ namespace Brarerix.Comunicador
 
                 // Inicia a leitura dos dados coletados
                 bool fimLista = false;
-                int numBlocos2 = 0;
+                int blocosLidos = 0;
 
                 while (this.numBlocos-- != 0 && fimLista == false)
                 {
@@ -578,7 +578,7 @@ namespace Brarerix.Comunicador
                     }
 
                     if (this.form != null)
-                        this.form.SetInfoAtualizacao(++numBlocos2, "Coletando registros...");
+                        this.form.SetInfoAtualizacao(++blocosLidos, "Coletando registros...");
                 }
 
                 // Delay de 50ms ajuda a prevenir o erro de equipamentos novos que não suportam o comando de coleta parcial.

@@ -93,7 +93,7 @@ namespace Brarerix.Comunicador
 
         delegate DialogResult PassStringStringReturnDialogResultDelegate(string texto, MessageBoxButtons messageBoxButtons, MessageBoxIcon messageBoxIcon, MessageBoxDefaultButton Mdefault);
         delegate void SetaPropriedadeProgressoDelegate(Control Objeto, string nomePropriedade, int valor);
-        delegate void SetaPropriedadeProgressoDelegate2(Control Objeto, int valor);
+        delegate void SetaValorProgressoDelegate(Control Objeto, int valor);
 
         /// <summary>
         /// Reached through Invoke or BeginInvoke, so it runs on the UI thread; objLockText
@@ -157,10 +157,8 @@ namespace Brarerix.Comunicador
         /// </summary>
         private string GetVersionString()
         {
-            string str;
             FileVersionInfo FI = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
-            str = FI.FileVersion;
-            return str;
+            return FI.FileVersion;
         }
 
         /// <summary>
@@ -287,9 +285,9 @@ namespace Brarerix.Comunicador
             // owner.
             if (this.InvokeRequired)
             {
-                object[] obj = { message, messageBoxButtons, messageBoxIcon, Mdefault };
+                object[] argumentos = { message, messageBoxButtons, messageBoxIcon, Mdefault };
                 return (DialogResult)this.Invoke(
-                    new PassStringStringReturnDialogResultDelegate(ShowMessageBox), obj);
+                    new PassStringStringReturnDialogResultDelegate(ShowMessageBox), argumentos);
             }
             else
             {
@@ -437,7 +435,7 @@ namespace Brarerix.Comunicador
                         else
                         {
                             mensagem = "Erro ao carregar dados da biometria.";
-                            retorno = 134;
+                            retorno = (int)ModuloBiometrico.Retorno.Falha;
                         }
                     }
                 }
